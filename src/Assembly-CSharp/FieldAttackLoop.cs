@@ -1,0 +1,45 @@
+using UnityEngine;
+
+public class FieldAttackLoop : CObject
+{
+    public ParticleSystem _particle;
+    private Transform _target;
+
+    public FieldAttackLoop()
+    {
+
+    }
+
+    public override void Awake()
+    {
+        base.Awake();
+    }
+
+    public override void InitFieldShieldOn(Transform target)
+    {
+        _target = target;
+
+        ObjectOn();
+    }
+
+    void LateUpdate()
+    {
+        if (null != _target)
+        {
+            _transform.position = _target.position;
+        }
+    }
+
+    public override void ObjectOn()
+    {
+        _gameobject.SetActive(true);
+        _particle.Play();
+    }
+
+    public override void ObjectOff()
+    {
+        _particle.Stop();
+        _target = null;
+        SingletonMonoBehaviour<ObjectPool>.Instance.ReturnObject(POOL_NAME.FIELD_ATTACK_EFFECT_LOOP, this);
+    }
+}
