@@ -15,7 +15,7 @@ public class Wolf06 : CWolf
     {
         base.Awake();
         _poolName = POOL_NAME.WOLF06;
-        _size = _collider.size;
+        _size = ((BoxCollider)_collider).size;
 
         _size.y *= 0.73f;
         _size.z *= 0.45f;

@@ -11,7 +11,7 @@ public class Wolf07 : CWolf
     {
         base.Awake();
         _poolName = POOL_NAME.WOLF07;
-        _size = _collider.size;
+        _size = ((BoxCollider)_collider).size;
 
         _size.y *= 0.69f;
         _size.z *= 0.823f;

@@ -294,7 +294,7 @@ public class CWolf : CObject
                 case STATUS.THROW_END:
                     if (null != _bossCancleUI)
                     {
-                        _bossCancleUI.Off();
+                        _bossCancleUI.Off(true);
                         _bossCancleUI = null;
                     }
                     break;

@@ -8,10 +8,6 @@ using System.Text;
 using UnityEngine.SceneManagement;
 
 
-public enum GAME_RESULT_STATUS
-{
-    WIN, LOSE, REGAME, INIT
-}
 
 
 public class GameManager : SingletonMonoBehaviour<GameManager>
@@ -1109,7 +1105,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
     void OnApplicationFocus(bool value)
     {
         //로비에 있을떄 타이머 돌아가도록, 이벤트만듬
-        if (_currentScene == CURRENT_SCENE.LOBBY && !_loginType.Equals(LOGIN_TYPE.GEST) && null != SingletonMonoBehaviour<LobbyManager>.Instance)
+        if (_currentScene == CURRENT_SCENE.LOBBY && !_loginType.Equals(LOGIN_TYPE.GUEST) && null != SingletonMonoBehaviour<LobbyManager>.Instance)
         {
             if (value)
             {

@@ -216,8 +216,8 @@ public class Wolf05 : CWolf
 	}
 	private void OnTriggerEnter(UnityEngine.Collider col)
 	{
-		CWolf.STATUS status = _status;
-		if (status == CWolf.STATUS.IDLE || status == CWolf.STATUS.MOVE)
+		STATUS status = _status;
+		if (status == STATUS.IDLE || status == STATUS.MOVE)
 		{
 			string text = col.tag.ToUpper();
 			if (text == "SOLDIER")

@@ -848,7 +848,7 @@ public class UIDeck : SingletonMonoBehaviour<UIDeck>
                     else
                         _hpLb[2].text = _sb.AppendFormat("[505050]{0:#,##0}[-]", info._hp).ToString();
 
-                    IDnIDX[] idX = SingletonMonoBehaviour<GameManager>.Instance._playData.GetEquipSoldierToArray();
+                    idX = SingletonMonoBehaviour<GameManager>.Instance._playData.GetEquipSoldierToArray();
                     for (int i = 0; i < 5; i++)
                     {
                         info = _soldierInfo[idX[i]._id];

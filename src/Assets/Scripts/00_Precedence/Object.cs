@@ -48,7 +48,7 @@ public abstract class CObject : MonoBehaviour
 
     public virtual void InitFieldShieldOn(Transform target) { }
 
-    public virtual void InitBossSkill(Transform target, bool isAutoOff) { }
+    public virtual void InitBossSkill(Transform target, bool isAutoOff = false) { }
 
     public virtual void InitBossProjectileEffect(Transform target, Color color) { }
 

@@ -145,7 +145,49 @@ public enum AUDIOCLIP
     CARDSELECT,
     FIELD_ACTIVE,
     SOLDIERSHOT,
-    BEARBOMB2
+    BEARBOMB2,
+    BEAR,
+    BEAT_BOMB_HIT_WOLF,
+    BETERAN_HIT_HARD_01,
+    BETERAN_HIT_HARD_02,
+    BREAK_HIT,
+    BREAK_HIT1,
+    BREAK_HIT2,
+    BREAK_HIT3,
+    CHARGE_COMBO_HIT2,
+    CHARGE_HIT1,
+    DAMAGE_GROUND_01,
+    DAMAGE_GROUND_02,
+    EXPLOSION3,
+    FULLENERGYDIE,
+    LOG_HIT1,
+    LOG_HIT2,
+    LOG_HIT3,
+    NORMAL_HIT2,
+    WEAPON_BOOM1,
+    WEAPON_BOOM2,
+    WEAPON_BOOM3,
+    WEAPON_HIT,
+    WEAPON_MAX_HIT,
+    WEAPON_MAX_HIT2,
+    WEAPON_STONE,
+    WOLFDAETH_1,
+    WOLFDAETH_2,
+    WOLFDAETH_3,
+    WOLFDIE_00,
+    WOLFDIE_01,
+    WOLFDIE_02,
+    WOLFDIE_03,
+    WOLFDIE_129,
+    WOLFDIE_229,
+    WOLFDIE_329,
+    WOLFDIE_28,
+    WOLFDIE_299,
+    WOLFEXPLOSION_1,
+    WOLF_DEATH_1,
+    WOLF_DEATH_2,
+    WOLF_DEATH_3,
+    WOLF_DEATH_4
 }
 
 public enum AUDIOMIXER
@@ -221,6 +263,8 @@ public enum BOSS_SKILL_TYPE
 
 public enum BOSS_STOP_POS_INDEX
 {
+    TITLE_FAR_2_3 = 10,
+    TITLE_FAR_1_3 = 15,
     LINE1 = 20,
     LINE2,
     LINE3,
@@ -247,9 +291,13 @@ public enum BGMCLIP
 
 public enum BUTTON_KIND
 {
+    NONE = 0,
     YES = 0x01,     //기본 버튼
     NO = 0x02,
-    OK = 0x04
+    OK = 0x04,
+    YESorNO = YES | NO,
+    OK_CANCEL = YES | NO,
+    RETRY_QUIT = YES | NO
 }
 
 public enum ButtonTypes

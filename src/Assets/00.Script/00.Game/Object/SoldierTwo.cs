@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class SoldierTwo : CSoldier
 {
-
+    enum ANIMATION { IDLE = 0, ATTACK = 1, EMOJI = 2, MOVE = 3 }   // CSoldier._animationName index
     public override void Awake()
     {
         base.Awake();
@@ -37,7 +37,7 @@ public class SoldierTwo : CSoldier
 
                     if (fs > 0.3f)
                     {
-                        wolfList = StageManager.Instance._wolfPerLine[(int)_lineNumber];
+                        wolfList = StageManager.Instance._wolfPerLine[_lineNumber];
 
                         _target = null;
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-public delegate void EndEvent(SKILL_TYPE skillType);
-
 public class WolfHpCompare : System.Collections.Generic.IComparer<CWolf>
 {
     public WolfHpCompare() { }

@@ -1373,7 +1373,7 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 	}
 
 	//메인 카메라 흔들림 //옵션을 다룰 스크립트로 이동
-	public void MainCameraShaking(float time, float shakeAmount, float decreaseFactor, bool dontStop = false) {
+	public void MainCameraShaking(float time = 0.7f, float shakeAmount = 0.4f, float decreaseFactor = 1f, bool dontStop = false) {
 		if(_isDontStop) {
 			return;
 		}
