@@ -1,6 +1,5 @@
 // Stands in for Firebase Realtime Database (Firebase.Database): a small working database, one JSON tree kept in
-// a file in the player's data folder (first filled from Firebase/database.json beside the program, the server's
-// public data). Stored as Firebase stores it: arrays become objects keyed "0", "1", ..., nulls and empty objects
+// a file in the player's data folder (first filled from stubs/Firebase/database.json, the server's public data). Stored as Firebase stores it: arrays become objects keyed "0", "1", ..., nulls and empty objects
 // vanish, and array-like objects read back as arrays. Tasks come back already completed; child-changed events
 // are raised right after a write.
 using System;
@@ -20,12 +19,14 @@ namespace Firebase.Database
         private readonly JObject _root;
         private readonly Dictionary<string, EventHandler<ChildChangedEventArgs>> _childChanged = new();
 
+        static FirebaseDatabase() => UnityEngine.EngineHost.Resetting += () => _default = null;
+
         // One database a data folder: a new folder (a new player) gets its own.
         public static FirebaseDatabase DefaultInstance
         {
             get
             {
-                string file = Path.Combine(UnityEngine.Application.persistentDataPath, "firebase_database.json");
+                string file = Path.Combine(UnityEngine.EngineHost.DataPath, "firebase_database.json");
                 if (_default == null || _default._file != file) _default = new FirebaseDatabase(file);
                 return _default;
             }
@@ -36,7 +37,7 @@ namespace Firebase.Database
         private FirebaseDatabase(string file)
         {
             _file = file;
-            string seed = Path.Combine(AppContext.BaseDirectory, "Firebase", "database.json");
+            string seed = Path.Combine(UnityEngine.EngineHost.ProjectRoot, "stubs", "Firebase", "database.json");
             string text = File.Exists(file) ? File.ReadAllText(file) : File.Exists(seed) ? File.ReadAllText(seed) : "{}";
             _root = Normalize(Parse(text)) as JObject ?? new JObject();
         }

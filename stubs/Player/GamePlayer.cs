@@ -97,7 +97,7 @@ public sealed class GamePlayer
         UILabel label = g.GetComponent<UILabel>();
         if (label != null && label.enabled) sb.Append("  \"").Append((label.text ?? "").Replace("\n", "\\n")).Append('"');
         UISprite sprite = g.GetComponent<UISprite>();
-        if (sprite != null && sprite.enabled) sb.Append("  sprite=").Append(sprite.spriteName);
+        if (sprite != null && sprite.enabled && !string.IsNullOrEmpty(sprite.spriteName)) sb.Append("  sprite=").Append(sprite.spriteName);
         UIProgressBar bar = g.GetComponent<UIProgressBar>();
         if (bar != null) sb.Append("  value=").Append(bar.value.ToString("0.##", Inv));
         UIButtonClick button = g.GetComponent<UIButtonClick>();

@@ -2,7 +2,7 @@
 // 127.0.0.1 that answers GET /info with the info line
 //   yyyy-MM-dd HH:mm:ss@<version>@<update flag>@<image url>@<link>@...@<notices to show>
 // from the current UTC time and its settings, and GET /notice/<image> with a blank PNG.
-// Settings: <data folder>/infoserver.json if there is one, else Services/infoserver.json beside the program.
+// Settings: <data folder>/infoserver.json if there is one, else stubs/Services/infoserver.json.
 using System;
 using System.Buffers.Binary;
 using System.Collections.Generic;
@@ -45,7 +45,7 @@ public static class InfoServer
         if (Settings == null)
         {
             string own = Path.Combine(dataDir, "infoserver.json");
-            string file = File.Exists(own) ? own : Path.Combine(AppContext.BaseDirectory, "Services", "infoserver.json");
+            string file = File.Exists(own) ? own : Path.Combine(UnityEngine.EngineHost.ProjectRoot, "stubs", "Services", "infoserver.json");
             Settings = JsonConvert.DeserializeObject<Setting>(File.ReadAllText(file));
         }
         _baseUrl = "http://127.0.0.1:" + Settings.Port;

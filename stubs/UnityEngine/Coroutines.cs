@@ -1,4 +1,4 @@
-// Stands in for Unity's coroutine scheduler and yield instructions, and MonoBehaviour.Invoke timers.
+// Stands in for Unity's coroutine scheduler and yield instructions.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -123,32 +123,6 @@ namespace UnityEngine
         {
             foreach (Coroutine c in running.ToArray())
                 if (!c.done && Ready(c, endOfFrame)) Step(c);
-        }
-    }
-
-    internal static class Invokes
-    {
-        sealed class Entry { public MonoBehaviour owner; public string name; public double at; public float repeat; }
-        static readonly List<Entry> entries = new List<Entry>();
-
-        internal static void Add(MonoBehaviour o, string name, float time, float repeat)
-        {
-            entries.Add(new Entry { owner = o, name = name, at = Time.scaledClock + time - 1e-6, repeat = repeat });
-        }
-        internal static void Cancel(MonoBehaviour o, string name) { entries.RemoveAll(e => ReferenceEquals(e.owner, o) && (name == null || e.name == name)); }
-        internal static bool IsInvoking(MonoBehaviour o, string name) { return entries.Exists(e => ReferenceEquals(e.owner, o) && e.name == name); }
-        internal static void Clear() { entries.Clear(); }
-
-        internal static void Run()
-        {
-            foreach (Entry e in entries.ToArray())
-            {
-                if (e.owner.destroyed) { entries.Remove(e); continue; }
-                if (Time.scaledClock < e.at || !entries.Contains(e)) continue;
-                if (e.repeat > 0) e.at += e.repeat; else entries.Remove(e);
-                var m = Callbacks.Find(e.owner.GetType(), e.name);
-                if (m != null) Callbacks.Call(e.owner, m, null);
-            }
         }
     }
 }

@@ -34,7 +34,7 @@ namespace UnityEngine
         static readonly List<Object> pendingDestroy = new List<Object>();
         static string pendingScene;
         static AsyncOperation pendingOp;
-        static bool inFrame;
+        static bool inFrame, loading;
 
         #region set-up
         // projectRoot: the folder holding src/Assets (found from the current or program folder when null).
@@ -62,7 +62,6 @@ namespace UnityEngine
             pendingScene = null;
             pendingOp = null;
             Coroutines.running.Clear();
-            Invokes.Clear();
             Resources.ClearCache();
             Time.Reset();
             Input.Reset();
@@ -80,8 +79,7 @@ namespace UnityEngine
         // Loads a scene now (between frames); during a frame the load happens at the frame's end.
         public static void LoadScene(string name) { RequestScene(name, null); }
 
-        // One frame: physics, the input action (as UICamera would in Update), Start, Update, Invoke timers,
-        // coroutines, LateUpdate, end-of-frame coroutines, destruction, a requested scene load, task continuations.
+        // One frame: physics, the input action (as UICamera would in Update), Start, Update, coroutines, LateUpdate, end-of-frame coroutines, destruction, a requested scene load, task continuations.
         public static void Frame(Action input = null) { Invoke(() => FrameBody(input)); }
 
         public static void Run(float seconds)
@@ -96,13 +94,11 @@ namespace UnityEngine
             try
             {
                 Time.Advance();
-                foreach (MonoBehaviour mb in Live()) if (mb.live && mb.started) Callbacks.Invoke(mb, "FixedUpdate");
                 Physics.Step(Time.deltaTime);
                 input?.Invoke();
                 List<MonoBehaviour> live = Live();
                 foreach (MonoBehaviour mb in live) if (mb.live && !mb.started) { mb.started = true; Callbacks.Invoke(mb, "Start"); }
                 foreach (MonoBehaviour mb in live) if (mb.live && mb.started) Callbacks.Invoke(mb, "Update");
-                Invokes.Run();
                 Coroutines.Resume(false);
                 foreach (MonoBehaviour mb in Live()) if (mb.live && mb.started) Callbacks.Invoke(mb, "LateUpdate");
                 Coroutines.Resume(true);
@@ -162,12 +158,12 @@ namespace UnityEngine
         }
         public static bool PointerHeld { get { return Input.held; } }
 
-        // Sends a message (e.g. OnApplicationFocus) to every active MonoBehaviour that has it.
+        // Sends a message (e.g. OnApplicationFocus) to every active object; the MonoBehaviours that have it answer.
         public static void Broadcast(string message, object value = null)
         {
             Invoke(() =>
             {
-                foreach (MonoBehaviour mb in Live()) mb.gameObject.SendMessage(message, value, SendMessageOptions.DontRequireReceiver);
+                foreach (GameObject g in ActiveObjects()) g.SendMessage(message, value, SendMessageOptions.DontRequireReceiver);
             });
         }
 
@@ -223,7 +219,7 @@ namespace UnityEngine
 
         static void Forget(Component c)
         {
-            if (c is MonoBehaviour mb) { mb.StopAllCoroutines(); Invokes.Cancel(mb, null); }
+            if (c is MonoBehaviour mb) mb.StopAllCoroutines();
             c.destroyed = true;
         }
 
@@ -231,7 +227,7 @@ namespace UnityEngine
         internal static void RefreshTree(GameObject g)
         {
             if (g.destroyed) return;
-            foreach (Component c in g.comps.ToArray()) c.Refresh();
+            foreach (Component c in g.comps.ToArray()) c.SyncState();
             foreach (Transform t in g.transform.children.ToArray()) RefreshTree(t.go);
         }
 
@@ -246,7 +242,7 @@ namespace UnityEngine
         #region scenes
         internal static void RequestScene(string name, AsyncOperation op)
         {
-            if (inFrame || op != null) { pendingScene = name; pendingOp = op; return; }
+            if (inFrame || loading || op != null) { pendingScene = name; pendingOp = op; return; }
             Invoke(() => DoLoadScene(name));
         }
 
@@ -255,11 +251,16 @@ namespace UnityEngine
         {
             string path = name.EndsWith(".scene") ? Path.GetFullPath(name) : Path.Combine(ProjectRoot, "src", "Assets", "Scenes", name + ".scene");
             if (!File.Exists(path)) { Debug.LogError("Scene '" + name + "' couldn't be loaded (" + path + ")"); return; }
-            foreach (GameObject g in roots.ToArray()) if (!g.dontDestroy) DestroyNow(g);
-            SceneName = Path.GetFileNameWithoutExtension(path);
-            List<GameObject> built = Layout.Build(path);
-            foreach (GameObject g in built) { Adopt(g); roots.Add(g); }
-            foreach (GameObject g in built) RefreshTree(g);
+            List<GameObject> built = Layout.Build(path);   // first, so a layout error leaves the old scene
+            loading = true;
+            try
+            {
+                foreach (GameObject g in roots.ToArray()) if (!g.dontDestroy) DestroyNow(g);
+                SceneName = Path.GetFileNameWithoutExtension(path);
+                foreach (GameObject g in built) { Adopt(g); roots.Add(g); }
+                foreach (GameObject g in built) RefreshTree(g);
+            }
+            finally { loading = false; }
         }
         #endregion
 

@@ -53,15 +53,9 @@ namespace UnityEngine
         public int renderQueue { get; set; } = 2000;
         public Texture mainTexture { get; set; }
         public Shader shader { get; set; }
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public void SetColor(int nameID, Color value) { _colors[nameID] = value; }
-        public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
         public Color GetColor(int nameID) { return _colors.TryGetValue(nameID, out Color c) ? c : Color.white; }
-        public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name)); }
         public void SetFloat(int nameID, float value) { _floats[nameID] = value; }
-        public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
-        public float GetFloat(int nameID) { return _floats.TryGetValue(nameID, out float f) ? f : 0f; }
-        public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
     }
 
     public class Shader : Object

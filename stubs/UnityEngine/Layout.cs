@@ -12,6 +12,7 @@
 // Special keys: Animation.clips = idle walk:0.5 attack (clip names, optional length in seconds, default 1;
 // the first is the default clip); an AudioClip or AnimationClip field takes a number (its length in seconds).
 // Transform.localPosition / localEulerAngles / localScale place an object.
+// As in Unity, Instantiate copies only serialized fields (public or [SerializeField]): set no others in prefabs.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -66,7 +67,7 @@ namespace UnityEngine
                         {
                             case "off": go.activeSelfValue = false; break;
                             case "tag": go.tag = v; break;
-                            case "layer": go.layer = int.TryParse(v, out int n) ? n : LayerMask.NameToLayer(v); break;
+                            case "layer": go.layer = int.TryParse(v, out int n) ? n : LayerMask.NameToLayer(v); if (go.layer < 0) throw new FormatException("no layer " + v); break;
                             default: throw new FormatException("unknown flag " + f.Value);
                         }
                     }

@@ -37,7 +37,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent); }
 
-        public static T FindObjectOfType<T>() where T : Object { T[] all = FindObjectsOfType<T>(); return all.Length > 0 ? all[0] : null; }
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             var list = new List<T>();
@@ -63,8 +62,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public Component GetComponent(Type t) { return go.GetComponent(t); }
-        public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessage(methodName, value, options); }
@@ -77,7 +74,7 @@ namespace UnityEngine
         internal virtual void EngineDestroy() { }
 
         // Brings Awake/OnEnable/OnDisable in line with the object's active and enabled state.
-        internal void Refresh()
+        internal void SyncState()
         {
             if (destroyed) return;
             if (!go.activeInHierarchy)
@@ -103,7 +100,7 @@ namespace UnityEngine
         public bool enabled
         {
             get { return _enabled; }
-            set { if (_enabled == value) return; _enabled = value; if (go != null && (awoken || go.activeInHierarchy)) Refresh(); }
+            set { if (_enabled == value) return; _enabled = value; if (go != null && (awoken || go.activeInHierarchy)) SyncState(); }
         }
         public bool isActiveAndEnabled { get { return _enabled && go.activeInHierarchy; } }
         internal override bool IsEnabled { get { return _enabled; } }
@@ -161,17 +158,6 @@ namespace UnityEngine
             foreach (Component c in comps) if (t.IsInstanceOfType(c) && !c.destroyed) return c;
             return null;
         }
-        public T[] GetComponents<T>()
-        {
-            var list = new List<T>();
-            foreach (Component c in comps) if (c is T x && !c.destroyed) list.Add(x);
-            return list.ToArray();
-        }
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            T[] all = GetComponentsInChildren<T>(includeInactive);
-            return all.Length > 0 ? all[0] : default(T);
-        }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var list = new List<T>();
@@ -198,7 +184,7 @@ namespace UnityEngine
         public Component AddComponent(Type t)
         {
             Component c = AttachNew(t);
-            if (activeInHierarchy) c.Refresh();
+            if (activeInHierarchy) c.SyncState();
             return c;
         }
         internal Component AttachNew(Type t)
@@ -240,11 +226,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (GameObject go in EngineHost.ActiveObjects()) if (go.tag == tag) return go;
-            return null;
-        }
     }
 
     public class MonoBehaviour : Behaviour
@@ -268,14 +249,6 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.methodName == methodName); }
         public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, c => c == routine); }
         public void StopAllCoroutines() { Coroutines.Stop(this, c => true); }
-
-        public void Invoke(string methodName, float time) { Invokes.Add(this, methodName, time, -1); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Invokes.Add(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Invokes.Cancel(this, null); }
-        public void CancelInvoke(string methodName) { Invokes.Cancel(this, methodName); }
-        public bool IsInvoking(string methodName) { return Invokes.IsInvoking(this, methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     // Finds Unity callbacks by name: public or not, declared on the concrete class or inherited (most-derived wins).

@@ -126,6 +126,8 @@ namespace UnityEngine
         static readonly uint[] _ignore = new uint[32];
         static HashSet<Pair> _touching = new HashSet<Pair>();
 
+        static Physics() { EngineHost.Resetting += () => { System.Array.Clear(_ignore, 0, _ignore.Length); _touching.Clear(); }; }
+
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
         {
             if (ignore) { _ignore[layer1] |= 1u << layer2; _ignore[layer2] |= 1u << layer1; }

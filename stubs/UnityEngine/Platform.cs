@@ -12,7 +12,6 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float time { get { return (float)scaledClock; } }
-        public static float unscaledTime { get { return (float)unscaledClock; } }
         public static float realtimeSinceStartup { get { return (float)unscaledClock; } }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get { return EngineHost.Step; } }
@@ -42,7 +41,6 @@ namespace UnityEngine
     }
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
     public enum SystemLanguage
     {
         Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
@@ -59,9 +57,7 @@ namespace UnityEngine
         public static NetworkReachability internetReachability { get { return EngineHost.Offline ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static string version { get { return EngineHost.Version; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
         public static int targetFrameRate { get; set; }
         public static void OpenURL(string url) { EngineHost.Out.WriteLine("OpenURL " + url); }
         public static void Quit() { EngineHost.Quit(); }
@@ -142,7 +138,6 @@ namespace UnityEngine
     {
         public static string deviceModel { get { return "Stand-in Device"; } }
         public static string operatingSystem { get { return "Android OS 9 / API-28 (stand-in)"; } }
-        public static string deviceUniqueIdentifier { get { return "standin-device-0001"; } }
     }
 
     public class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }

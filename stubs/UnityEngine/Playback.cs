@@ -60,10 +60,7 @@ namespace UnityEngine
             _start = Time.scaledClock;
             return true;
         }
-        public void CrossFade(string animation) { Play(animation); }
         public void Stop() { _playing = null; }
-        public void Stop(string name) { if (_playing != null && _playing.clip.name == name) _playing = null; }
-        public bool IsPlaying(string name) { return isPlaying && _playing.clip.name == name; }
         public bool isPlaying
         {
             get { return _playing != null && isActiveAndEnabled && (Time.scaledClock - _start) * System.Math.Abs(_playing.speed) < _playing.clip.length - 1e-6; }
@@ -118,11 +115,9 @@ namespace UnityEngine
         {
             get { return _playing && go.activeInHierarchy && (_loop || Time.scaledClock - _start < _startDelay + _duration + _startLifetime - 1e-6); }
         }
-        public bool IsAlive(bool withChildren = true) { return isPlaying; }
 
         public void Play(bool withChildren = true) { foreach (ParticleSystem p in Systems(withChildren)) { p._playing = true; p._start = Time.scaledClock; } }
         public void Stop(bool withChildren = true) { foreach (ParticleSystem p in Systems(withChildren)) p._playing = false; }
-        public void Pause(bool withChildren = true) { Stop(withChildren); }
         public void Clear(bool withChildren = true) { }
         // Fast-forwards and leaves the system paused, as Unity does.
         public void Simulate(float t, bool withChildren = true, bool restart = true) { Stop(withChildren); }
@@ -172,7 +167,6 @@ namespace UnityEngine
             _oneShotEnd = System.Math.Max(_oneShotEnd, Time.unscaledClock + c.length - 1e-6);
         }
         public void Stop() { _playing = false; _oneShotEnd = 0; }
-        public void Pause() { Stop(); }
 
         internal override void EngineEnable() { if (playOnAwake) Play(); }
         internal override void EngineDisable() { Stop(); }

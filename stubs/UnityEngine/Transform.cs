@@ -25,7 +25,7 @@ namespace UnityEngine
             if (parentValue is null) EngineHost.roots.Remove(go); else parentValue.children.Remove(this);
             parentValue = p;
             if (p is null) { if (!go.isAsset) EngineHost.roots.Add(go); }
-            else { p.children.Add(this); if (go.isAsset && !p.go.isAsset) EngineHost.Adopt(go); }
+            else p.children.Add(this);
             if (worldPositionStays)
             {
                 position = pos;
@@ -38,9 +38,7 @@ namespace UnityEngine
         public Transform root { get { Transform t = this; while (!(t.parentValue is null)) t = t.parentValue; return t; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
-        public bool IsChildOf(Transform p) { for (Transform t = this; !(t is null); t = t.parentValue) if (ReferenceEquals(t, p)) return true; return false; }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-        public int GetSiblingIndex() { return parentValue is null ? EngineHost.roots.IndexOf(go) : parentValue.children.IndexOf(this); }
 
         // Relative "/"-path of direct children, inactive ones included; null when absent.
         public Transform Find(string path)
@@ -106,7 +104,6 @@ namespace UnityEngine
         {
             position += relativeTo == Space.World ? translation : TransformDirection(translation);
         }
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self) { Translate(new Vector3(x, y, z), relativeTo); }
 
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
         {
@@ -126,13 +123,6 @@ namespace UnityEngine
             position = point + q * (position - point);
             rotation = q * rotation;
         }
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            Vector3 d = worldPosition - position;
-            if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, worldUp);
-        }
-        public void LookAt(Transform target) { LookAt(target.position); }
         #endregion
 
         static float Div(float a, float b) { return b == 0 ? 0 : a / b; }

@@ -73,11 +73,12 @@ namespace UnityEngine
                 for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (f.IsNotSerialized || f.IsInitOnly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
+                        if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
                         if (typeof(System.Collections.IDictionary).IsAssignableFrom(f.FieldType) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                         if (props.Exists(p => p.PropertyName == f.Name)) continue;
                         JsonProperty p = CreateProperty(f, ms);
                         p.Readable = p.Writable = true;
+                        p.ValueProvider = new NullAsEmpty(p.ValueProvider, f.FieldType);
                         props.Add(p);
                     }
                 return props;
@@ -91,6 +92,23 @@ namespace UnityEngine
                     c.OnDeserializedCallbacks.Add((o, _) => ((ISerializationCallbackReceiver)o).OnAfterDeserialize());
                 }
                 return c;
+            }
+        }
+
+        // Unity writes a null string as "" and a null array or list as [].
+        sealed class NullAsEmpty : IValueProvider
+        {
+            readonly IValueProvider inner;
+            readonly Type type;
+            public NullAsEmpty(IValueProvider inner, Type type) { this.inner = inner; this.type = type; }
+            public void SetValue(object target, object value) { inner.SetValue(target, value); }
+            public object GetValue(object target)
+            {
+                object v = inner.GetValue(target);
+                if (v != null) return v;
+                if (type == typeof(string)) return "";
+                if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+                return type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(type) : null;
             }
         }
 
