@@ -14,7 +14,6 @@ namespace UnityEngine
         public static float time { get { return (float)scaledClock; } }
         public static float realtimeSinceStartup { get { return (float)unscaledClock; } }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get { return EngineHost.Step; } }
         public static int frameCount { get; internal set; }
 
         internal static void Reset() { scaledClock = unscaledClock = 0; deltaTime = unscaledDeltaTime = 0; timeScale = 1f; frameCount = 0; }
@@ -118,7 +117,6 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return button == 0 && held; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-        public static bool GetKey(KeyCode key) { return keysDown.Contains(key); }
         public static int touchCount { get { return held || up ? 1 : 0; } }
         public static Touch GetTouch(int index)
         {
