@@ -1,7 +1,8 @@
 // Stands in for Firebase Realtime Database (Firebase.Database): a small working database, one JSON tree kept in
-// a file in the player's data folder (first filled from stubs/Firebase/database.json, the server's public data). Stored as Firebase stores it: arrays become objects keyed "0", "1", ..., nulls and empty objects
-// vanish, and array-like objects read back as arrays. Tasks come back already completed; child-changed events
-// are raised right after a write.
+// a file in the player's data folder (first filled from stubs/Firebase/database.json, the server's public data).
+// Stored as Firebase stores it: arrays become objects keyed "0", "1", ..., nulls and empty objects vanish, and
+// array-like objects read back as arrays. Tasks come back already completed; child-changed events are raised
+// right after a write.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -68,7 +68,8 @@ public class UIPanel : UIRect
 {
     float _alpha = 1f;
     public int depth;
-    public Vector4 baseClipRegion;
+    public Vector4 baseClipRegion;                 // clip centre x y, size z w (no clipping while a size is 0)
+    public Vector2 clipOffset;                     // moved by scrolling, against the content's move
 
     public override float alpha { get { return _alpha; } set { _alpha = System.Math.Clamp(value, 0f, 1f); } }
 

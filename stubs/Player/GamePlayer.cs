@@ -85,9 +85,23 @@ public sealed class GamePlayer
 
     void Print(Transform t, int depth, StringBuilder sb)
     {
-        if (!t.gameObject.activeSelf) return;
+        if (!t.gameObject.activeSelf || Clipped(t)) return;
         sb.Append(' ', depth * 2).Append(t.name).Append(Details(t.gameObject)).AppendLine();
         foreach (Transform c in t) Print(c, depth + 1, sb);
+    }
+
+    // Off the screen: outside the clip region of a clipping panel it is in (NGUI's scroll views).
+    static bool Clipped(Transform t)
+    {
+        for (Transform p = t.parent; p != null; p = p.parent)
+        {
+            UIPanel panel = p.GetComponent<UIPanel>();
+            if (panel == null || panel.baseClipRegion.z <= 0 || panel.baseClipRegion.w <= 0) continue;
+            Vector3 at = p.InverseTransformPoint(t.position);
+            if (Math.Abs(at.x - panel.baseClipRegion.x - panel.clipOffset.x) > panel.baseClipRegion.z / 2
+                || Math.Abs(at.y - panel.baseClipRegion.y - panel.clipOffset.y) > panel.baseClipRegion.w / 2) return true;
+        }
+        return false;
     }
 
     #region what an object shows (NGUI widgets, the game's UIButtonClick, world renderers)
@@ -98,6 +112,7 @@ public sealed class GamePlayer
         if (label != null && label.enabled) sb.Append("  \"").Append((label.text ?? "").Replace("\n", "\\n")).Append('"');
         UISprite sprite = g.GetComponent<UISprite>();
         if (sprite != null && sprite.enabled && !string.IsNullOrEmpty(sprite.spriteName)) sb.Append("  sprite=").Append(sprite.spriteName);
+        if (sprite != null && sprite.enabled && sprite.flip != UIBasicSprite.Flip.Nothing) sb.Append("  flip=").Append(sprite.flip);
         UIProgressBar bar = g.GetComponent<UIProgressBar>();
         if (bar != null) sb.Append("  value=").Append(bar.value.ToString("0.##", Inv));
         UIButtonClick button = g.GetComponent<UIButtonClick>();

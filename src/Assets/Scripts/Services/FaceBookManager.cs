@@ -175,9 +175,11 @@ public class FaceBookManager : SingletonMonoBehaviour<FaceBookManager>
     #endregion
 
     #region Heart
+    /// <summary>
+    /// 하트 대기 시간은 고정 (_heartDelay) 이고 끝나는 시각은 PlayData 에 저장되어 읽는 곳에서 비교한다 : 미리 맞출 것이 없다.
+    /// </summary>
     public void SetHeartDelayTime()
     {
-        // TODO: J24 (the heart cooldowns are end times kept in PlayData and checked where read: nothing known to set up)
     }
 
     /// <summary>

@@ -120,6 +120,20 @@ public class UIShop : SingletonMonoBehaviour<UIShop>
             _presentInfo.Add((PURCHASE_KIND)info._index, info);
         }
 
+        _sb.Length = 0;
+        listHash = SingletonMonoBehaviour<GameData>.Instance.GetGameData(_sb.Append("select * from noads").ToString());
+        _noadsInfo      = new Dictionary<PURCHASE_KIND, PACKAGE_INFO>();
+        for (int i = 0; i < listHash.Count; ++i)
+        {
+            PACKAGE_INFO info   = new PACKAGE_INFO();
+            _sb.Length          = 0;
+            info._index         = Convert.ToInt32(listHash[i][_sb.Append("index").ToString()].ToString());
+            _sb.Length          = 0;
+            info._storeId       = listHash[i][_sb.Append("storeid").ToString()].ToString();
+
+            _noadsInfo.Add((PURCHASE_KIND)info._index, info);
+        }
+
         int count = 0;
         for (int i = 0; i < _count.Length; ++i)
         {
@@ -533,6 +547,13 @@ public class UIShop : SingletonMonoBehaviour<UIShop>
 
     public void CheckNoAds()
     {
+        _noAdsBtn.SetActive(!SingletonMonoBehaviour<GameManager>.Instance._playData._isNoBanner);
+
+        for (int j = 0; j < _info.Count; ++j)
+        {
+            if (_noadsInfo[PURCHASE_KIND.NOADS]._storeId.Equals(_info[j]._id))
+                _noAdsPrice.text = _info[j]._priceString;
+        }
     }
 
     public void CheckPackage()
