@@ -37,7 +37,7 @@ public class UINotice : SingletonMonoBehaviour<UINotice>
 
 		_popupIndex = SingletonMonoBehaviour<GameManager>.Instance._noticeIndex;
 
-		if (_popupIndex.Length == 1 && _popupIndex[0] == 0)
+		if (_popupIndex == null || (_popupIndex.Length == 1 && _popupIndex[0] == 0))
 		{
             _action(true);
 			return;

@@ -30,6 +30,9 @@ public class BloodParticle : CObject
         _particle.Play();
     }
 
+    public override void SetPosition(Transform _parent) { SetPosition(_parent, 0f, false); }
+    public override void SetPosition(Transform _parent, float offDelay) { SetPosition(_parent, offDelay, false); }
+
     public override void SetPosition(Transform _parent, float offDelay = 0, bool _isParent = false, Vector3? point = null, Vector3? customLocalPos = null, Vector3? customLocalRot = null)
     {
         base.SetPosition(_parent, offDelay, false, null, null, null);

@@ -1,5 +1,7 @@
 // Stands in for Firebase Realtime Database (Firebase.Database): a small working database, one JSON tree kept in
-// a file in the player's data folder (first filled from stubs/Firebase/database.json, the server's public data).
+// a file. The database is the cloud: one file for all the data folders (devices) of this machine, in the folder
+// the setting FirebaseDatabase.Folder names (default <temp>/piggy-royale-firebase; tests give it a folder of their
+// own). The server's own data (Public) always comes from stubs/Firebase/database.json.
 // Stored as Firebase stores it: arrays become objects keyed "0", "1", ..., nulls and empty objects vanish, and
 // array-like objects read back as arrays. Tasks come back already completed; child-changed events are raised
 // right after a write.
@@ -22,12 +24,14 @@ namespace Firebase.Database
 
         static FirebaseDatabase() => UnityEngine.EngineHost.Resetting += () => _default = null;
 
-        // One database a data folder: a new folder (a new player) gets its own.
+        // The folder of the database file, shared by all the data folders of this machine.
+        public static string Folder = Path.Combine(Path.GetTempPath(), "piggy-royale-firebase");
+
         public static FirebaseDatabase DefaultInstance
         {
             get
             {
-                string file = Path.Combine(UnityEngine.EngineHost.DataPath, "firebase_database.json");
+                string file = Path.Combine(Folder, "firebase_database.json");
                 if (_default == null || _default._file != file) _default = new FirebaseDatabase(file);
                 return _default;
             }
@@ -39,8 +43,9 @@ namespace Firebase.Database
         {
             _file = file;
             string seed = Path.Combine(UnityEngine.EngineHost.ProjectRoot, "stubs", "Firebase", "database.json");
-            string text = File.Exists(file) ? File.ReadAllText(file) : File.Exists(seed) ? File.ReadAllText(seed) : "{}";
-            _root = Normalize(Parse(text)) as JObject ?? new JObject();
+            _root = (File.Exists(file) ? Normalize(Parse(File.ReadAllText(file))) as JObject : null) ?? new JObject();
+            if (File.Exists(seed))
+                foreach (JProperty node in ((JObject)Normalize(Parse(File.ReadAllText(seed)))).Properties()) _root[node.Name] = node.Value;
         }
 
         internal static JToken Parse(string json)
@@ -64,7 +69,8 @@ namespace Firebase.Database
             foreach (KeyValuePair<string, JToken> value in values)
                 Put(_root, Keys(path + "/" + value.Key), 0, Normalize(value.Value));
             Directory.CreateDirectory(Path.GetDirectoryName(_file));
-            File.WriteAllText(_file, ToJson(_root).ToString(Formatting.Indented));
+            File.WriteAllText(_file + ".new", ToJson(_root).ToString(Formatting.Indented));
+            File.Move(_file + ".new", _file, true);      // the other players of this machine never read half a file
 
             foreach (KeyValuePair<string, JObject> old in before)
             {

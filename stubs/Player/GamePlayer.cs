@@ -90,9 +90,11 @@ public sealed class GamePlayer
         foreach (Transform c in t) Print(c, depth + 1, sb);
     }
 
-    // Off the screen: outside the clip region of a clipping panel it is in (NGUI's scroll views).
+    // Off the screen: outside the clip region of a clipping panel it is in (NGUI's scroll views). A panel itself
+    // is not drawn: a scroll view moved off its parent's region still shows what it holds inside its own.
     static bool Clipped(Transform t)
     {
+        if (t.GetComponent<UIPanel>() != null) return false;
         for (Transform p = t.parent; p != null; p = p.parent)
         {
             UIPanel panel = p.GetComponent<UIPanel>();
@@ -113,6 +115,7 @@ public sealed class GamePlayer
         UISprite sprite = g.GetComponent<UISprite>();
         if (sprite != null && sprite.enabled && !string.IsNullOrEmpty(sprite.spriteName)) sb.Append("  sprite=").Append(sprite.spriteName);
         if (sprite != null && sprite.enabled && sprite.flip != UIBasicSprite.Flip.Nothing) sb.Append("  flip=").Append(sprite.flip);
+        if (sprite != null && sprite.enabled && sprite.color.r == sprite.color.g && sprite.color.g == sprite.color.b && sprite.color.r > 0f && sprite.color.r < 1f) sb.Append("  gray");
         UIProgressBar bar = g.GetComponent<UIProgressBar>();
         if (bar != null) sb.Append("  value=").Append(bar.value.ToString("0.##", Inv));
         UIButtonClick button = g.GetComponent<UIButtonClick>();
@@ -128,7 +131,7 @@ public sealed class GamePlayer
     {
         foreach (Camera c in UnityEngine.Object.FindObjectsOfType<Camera>())
         {
-            if (!c.enabled) continue;
+            if (!c.enabled || c.gameObject.layer == LayerMask.NameToLayer("UI")) continue;     // UI cameras draw only the UI
             Vector3 v = c.WorldToViewportPoint(world);
             if (v.z <= 0 || v.x < 0 || v.x > 1 || v.y < 0 || v.y > 1) continue;
             Vector3 s = c.WorldToScreenPoint(world);

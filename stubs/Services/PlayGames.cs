@@ -10,6 +10,8 @@ namespace GooglePlayGames
 
         bool _authenticated;
 
+        static PlayGamesPlatform() => UnityEngine.EngineHost.Resetting += () => Instance._authenticated = false;
+
         public void Authenticate(Action<bool> callback)
         {
             _authenticated = true;

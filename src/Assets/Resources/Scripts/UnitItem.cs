@@ -27,7 +27,7 @@ public class UnitItem : MonoBehaviour
     public GameObject _levelMax;
     public UILabel _levelMaxLb;
 
-    private static string[] _priceIconName = new string[] { "coin_icon", "meat_icon" };
+    private static string[] _priceIconName = new string[] { "coin1_img", "beaf" };
 
     private Unit_Info _info;
     private bool _isCharacter;

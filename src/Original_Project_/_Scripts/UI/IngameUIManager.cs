@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Text;
 using UnityEngine;
 
 /// <summary>
@@ -33,6 +35,19 @@ public class IngameUIManager : SingletonMonoBehaviour<IngameUIManager>
     public bool _canComboCountAdd { get; private set; }    //콤보 카운트 가능
     #endregion
 
+    #region Private
+    [SerializeField] private UILabel    _waveLabel;         //상단 웨이브
+    [SerializeField] private UILabel    _remainWolfLabel;   //남은 늑대 수
+    [SerializeField] private UILabel    _coinLabel;         //획득 코인
+    [SerializeField] private UILabel    _hpLabel;           //집 HP
+    [SerializeField] private Animation  _waveInfo;          //웨이브 배너
+    [SerializeField] private UILabel    _waveInfoLabel;
+    [SerializeField] private UISprite   _screenBlood;       //화면 피
+    [SerializeField] private GameObject _pauseBtn;          //일시정지 버튼
+
+    private StringBuilder _sb = new StringBuilder();
+    #endregion
+
     protected override void Awake()
     {
         base.Awake();
@@ -42,7 +57,8 @@ public class IngameUIManager : SingletonMonoBehaviour<IngameUIManager>
     //UI 초기화
     public void Init()
     {
-        // TODO: J32 stage set-up (HUD reset)
+        SwitchPauseBtn(false);
+        RefreshCoin(0);
     }
 
     //메인카메라 월드 좌표 -> UI카메라 월드 좌표
@@ -56,7 +72,9 @@ public class IngameUIManager : SingletonMonoBehaviour<IngameUIManager>
     #region HP
     public void SetHp(float hp, float hpPercent)
     {
-        // TODO: J37 wolves attack (HP gauge)
+        _hpGuage.SetValue(hpPercent);
+        _sb.Length = 0;
+        _hpLabel.text = _sb.Append(Mathf.CeilToInt(hp)).ToString();
     }
 
     public void SetAddHp(float hp)
@@ -64,16 +82,19 @@ public class IngameUIManager : SingletonMonoBehaviour<IngameUIManager>
         // TODO: J40 field items (heal number)
     }
 
+    //HP가 적을수록 진하게
     public void ScreenBlood(float hpPercent)
     {
-        // TODO: J37 wolves attack (screen blood)
+        _screenBlood.gameObject.SetActive(true);
+        _screenBlood.alpha = 1f - hpPercent;
     }
     #endregion
 
     #region 코인
     public void RefreshCoin(int coin, bool isOriginal = true)
     {
-        // TODO: J36 coins (coin label)
+        _sb.Length = 0;
+        _coinLabel.text = _sb.AppendFormat("{0:#,##0}", coin).ToString();
     }
 
     public void SetRemainEndCoinMinus()
@@ -85,18 +106,35 @@ public class IngameUIManager : SingletonMonoBehaviour<IngameUIManager>
     #region 웨이브
     public void SetRemainWolf(uint count)
     {
-        // TODO: J34 wave intro (remaining wolves label)
+        _sb.Length = 0;
+        _remainWolfLabel.text = _sb.Append(count).ToString();
     }
 
     public void PlayWaveInfo(int wave, bool isTutorial)
     {
-        // TODO: J34 wave intro (wave banner animation)
+        _isWaveShowComplete = false;
+        _sb.Length = 0;
+        _waveLabel.text = _waveInfoLabel.text = _sb.AppendFormat(MessageManager.Instance.GetMessage(40), wave).ToString();
+        StartCoroutine("WaveInfoProc");
+    }
+
+    //배너 연출이 끝나면 웨이브 시작
+    private IEnumerator WaveInfoProc()
+    {
+        _waveInfo.gameObject.SetActive(true);
+        _waveInfo.Play();
+        while (_waveInfo.isPlaying)
+        {
+            yield return null;
+        }
+        _waveInfo.gameObject.SetActive(false);
         _isWaveShowComplete = true;
     }
 
     public void PlayBossWarning(int index, Action<bool> onEnd)
     {
         // TODO: J41 boss warning
+        onEnd(true);
     }
 
     public void OnWaveEndPopup(int starCount, Action<bool> onClose)
@@ -140,7 +178,7 @@ public class IngameUIManager : SingletonMonoBehaviour<IngameUIManager>
 
     public void SwitchPauseBtn(bool on)
     {
-        // TODO: J42 pause
+        _pauseBtn.SetActive(on);
     }
     #endregion
 
