@@ -1,7 +1,6 @@
 // Jobs J11, J13, J25-J28, J30, J53: hearts over time, focus and local notifications, settings, review popup,
 // exit popup and back key, toggle menu and badges, dev reset.
 using System;
-using System.Linq;
 using Xunit;
 
 public class LobbyLifeTests
