@@ -97,7 +97,7 @@ public class TierTests
     [Fact]
     public void TheWolfSpeedAndBossChargingBonusesActInTheStage()
     {
-        GamePlayer player = Returning(db => { db.SetSpecialTwo(2); db.SetSpecialThree(2); db.SetSpecialThree(2); });
+        GamePlayer player = Returning(db => { db.SetSpecialTwo(2); db.SetSpecialThree(2); db.SetSpecialThree(2); });   // two wolf cards
         player.Run("click UINotice/Popup/Close", "wait 1", "click UIDaily/Popup/Reward", "wait 1",
             "click GameManager/SystemUIRoot/MessagePanel/Ok", "click " + Tab + "StartButton", "wait 10");
         WOLF_PROPERTY wolf = Play.The<StageManager>()._wolfProperty["wolf01"];      // Gray Wolf: speed 250, cancel time 3
