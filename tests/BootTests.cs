@@ -27,7 +27,7 @@ public class BootTests
     {
         string data = Play.NewDataDir();
         GamePlayer player = Play.Guest(data);
-        Assert.Contains("\"WAVE 1\"", player.Run("show Lobby Root/BottomPanel/Button/StartButton"));
+        Assert.Contains("\"WAVE 1\"", player.Run("show Lobby Root/Tutorial01/StartButton"));      // a new player: Tutorial 1 holds the start button
         Assert.Contains("\"5\"", player.Run("show Lobby Root/TopPanel/Heart"));
         Assert.NotNull(UnityEngine.GameObject.Find("BackGround/PlayerPos/pig01(Clone)"));
         Play.NoErrors();

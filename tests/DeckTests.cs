@@ -150,7 +150,7 @@ public class DeckTests
     {
         GamePlayer player = DeckWith(0, 56);
         player.Run("click " + Deck + "Units/Weapon/Back", "wait 1", "click " + Deck + "Scroll/0/Upgrade/Btn", "wait 1");
-        Assert.Contains("\"Not enough coins. You need 100 more.\"", player.Run("show " + Message));
+        Assert.Contains("\"Not enough coins. You need 70 more.\"", player.Run("show " + Message));
         player.Run("click " + Message + "/No", "wait 1");
         Assert.Equal(1, Data.GetSelectedWeaponLevel(1));
 

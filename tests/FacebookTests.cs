@@ -47,7 +47,7 @@ public class FacebookTests : IDisposable
         GamePlayer player = FacebookLogin();
         Assert.Contains("no active object", player.Run("show DataSyncManager/Popup"));
         player.Run("wait 20");
-        Assert.Contains("\"WAVE 1\"", player.Run("show Lobby Root/BottomPanel/Button/StartButton"));
+        Assert.Contains("\"WAVE 1\"", player.Run("show Lobby Root/Tutorial01/StartButton"));      // a new player: Tutorial 1 holds the start button
         Assert.Equal(Uid, Game._playData._userId);
         Assert.Equal(Uid, (string)CloudRecord()["_userId"]);
         Assert.Equal(5, (int)CloudRecord()["_heart"]);

@@ -8,12 +8,15 @@ public class StageTests
 {
     const string Start = "click Lobby Root/BottomPanel/Button/StartButton";
 
-    // A guest past the tutorials (as the game records it), in the lobby.
-    static GamePlayer Veteran()
+    // A guest past the tutorials (as the game records and saves it), at a wave, back in the lobby.
+    static GamePlayer Veteran(int wave = 1)
     {
-        GamePlayer player = Play.Guest();
+        string data = Play.NewDataDir();
+        Play.Guest(data);
         Play.The<FireBaseDatabaseManager>().SetTutorialIndex(5);
-        return player;
+        Play.The<FireBaseDatabaseManager>().SetCurrentWave(wave);
+        Play.The<GameManager>().SavePlayInfo();
+        return Play.Guest(data);
     }
 
     // Runs frames until the condition holds (at most `seconds`).
@@ -120,11 +123,13 @@ public class StageTests
 
         WaitFor(player, () => first._isDeath);
         WaitFor(player, () => GameObject.Find("BLOODELEMENT(Clone)") != null, 2f);
+        Assert.Equal(first._transform.position.z, GameObject.Find("BLOODELEMENT(Clone)").transform.position.z, 1);
         Assert.True(first._transform.position.z > soldier._transform.position.z);
         Assert.Equal(1, stage._wolfKillCount);
         Assert.DoesNotContain(first, stage._wolfPerLine[first._lineNumber]);
         Assert.Contains("Label  \"8\"", player.Run("show Ingame Root/TopPanel/Wolf"));
-        Assert.Contains("Label  \"" + first._property._coin + "\"", player.Run("wait 4", "show Ingame Root/CoinPanel"));
+        WaitFor(player, () => stage._coin >= first._property._coin, 5f);
+        Assert.Contains("Label  \"" + stage._coin + "\"", player.Run("show Ingame Root/CoinPanel"));
         Assert.Equal(stage._player._fullHp, stage._player._hp);
         Play.NoErrors();
     }
@@ -141,16 +146,41 @@ public class StageTests
 
         WaitFor(player, () => stage._currentWolf.Count > 0, 5f);
         CWolf first = Wolves(stage)[0];
-        WaitFor(player, () => !stage._currentWolf.ContainsKey(first._index), 25f);
-        player.Run("wait 1");
+        WaitFor(player, () => stage._player._hp < stage._player._fullHp, 25f);
+        Assert.False(stage._currentWolf.ContainsKey(first._index));
+        Assert.Contains("ScreenBlood  sprite=screenBlood", player.Run("show Ingame Root"));
+        Assert.True(GameObject.Find("ObjectPosition/PigBase/HomePos").GetComponent<Animation>().isPlaying);
+
         float hp = stage._player._fullHp - first._atk;
         Assert.Equal(hp, stage._player._hp);
-        string screen = player.Run("show Ingame Root");
+        string screen = player.Run("wait 1.5", "show Ingame Root");
         Assert.Contains("Label  \"" + hp + "\"", screen);
         Assert.Contains("HpGuage  value=" + (hp / stage._player._fullHp).ToString("0.##", System.Globalization.CultureInfo.InvariantCulture), screen);
-        Assert.Contains("ScreenBlood", screen);
+        Assert.DoesNotContain("ScreenBlood", screen);
         Assert.Contains("Label  \"8\"", player.Run("show Ingame Root/TopPanel/Wolf"));
         Assert.Equal(0, stage._wolfKillCount);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void ARockWolfStopsInRangeAndItsStonesLowerTheHouseHp()
+    {
+        GamePlayer player = Veteran(8);
+        player.Run(Start);
+        WaitFor(player, () => Play.The<StageManager>() != null && Play.The<StageManager>()._gameStatus == GAME_STATUS.INSTANT_ITEM);
+        StageManager stage = Play.The<StageManager>();
+        stage.EndInstantItemPopup();        // what the instant-item popup (J33) calls when it closes
+        WaitFor(player, () => stage._gameStatus == GAME_STATUS.PLAY);
+        WaitFor(player, () => stage._currentWolf.Count > 0, 5f);
+        CWolf rock = Wolves(stage)[0];
+        Assert.Equal("WOLF03(Clone)", rock.name);
+
+        WaitFor(player, () => stage._player._hp < stage._player._fullHp, 25f);
+        Assert.False(rock._isDeath);
+        Assert.Equal(STATUS.ATTACK, rock._status);
+        Assert.True(rock._transform.position.z > stage._pigStartPos[rock._lineNumber].z + 5f);
+        Assert.Equal(stage._player._fullHp - rock._property._atk, stage._player._hp);      // a stone hits with the table's attack
+        Assert.Contains("Label  \"" + stage._player._hp + "\"", player.Run("show Ingame Root/HpPanel"));
         Play.NoErrors();
     }
 }

@@ -1,20 +1,25 @@
 using UnityEngine;
 
-// The legacy Animation on this object, with _isPlaying for the tutorials' wait loops.
+// The legacy Animation on this object, timed on the real-time clock (it plays on while the game is paused, as the
+// tutorials need at timeScale 0), with _isPlaying for the tutorials' wait loops.
 public class AnimationExtention : MonoBehaviour
 {
-    public bool _isPlaying { get { return GetComponent<Animation>().isPlaying; } }
+    private AnimationState _state;
+    private float _startTime;
+
+    public bool _isPlaying { get { return null != _state && Time.realtimeSinceStartup - _startTime < _state.length; } }
 
     public void Play(string clipName = null)
     {
-        if (null == clipName)
-            GetComponent<Animation>().Play();
-        else
-            GetComponent<Animation>().Play(clipName);
+        Animation ani = GetComponent<Animation>();
+        _state = ani[null == clipName ? ani.clip.name : clipName];
+        _startTime = Time.realtimeSinceStartup;
+        ani.Play(_state.name);
     }
 
     public void Stop()
     {
+        _state = null;
         GetComponent<Animation>().Stop();
     }
 }

@@ -54,6 +54,7 @@ public class ObjectPool : SingletonMonoBehaviour<ObjectPool>
     {
         ClearAll();
         CreateObject(POOL_NAME.FEEDBACK, 1);
+        DontDestroyOnLoad(_poolObject);     //씬 로딩 전에 만들어지므로 다음 씬까지 유지
     }
     public void CreateObject(POOL_NAME poolName, int count)
     {

@@ -82,11 +82,22 @@ public class IngameUIManager : SingletonMonoBehaviour<IngameUIManager>
         // TODO: J40 field items (heal number)
     }
 
-    //HP가 적을수록 진하게
+    //맞을 때 화면에 피, HP가 적을수록 진하게
     public void ScreenBlood(float hpPercent)
     {
+        StopCoroutine("ScreenBloodProc");
+        StartCoroutine("ScreenBloodProc", 1f - hpPercent);
+    }
+
+    private IEnumerator ScreenBloodProc(float alpha)
+    {
         _screenBlood.gameObject.SetActive(true);
-        _screenBlood.alpha = 1f - hpPercent;
+        for (float fs = 0f; fs < 1f; fs += Time.unscaledDeltaTime)
+        {
+            _screenBlood.alpha = alpha * (1f - fs);
+            yield return null;
+        }
+        _screenBlood.gameObject.SetActive(false);
     }
     #endregion
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -6,22 +7,52 @@ using UnityEngine;
 /// </summary>
 public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
 {
+    public TutorialBase[] _tutorials;                       //이 씬의 튜토리얼 (1~5번, 없는 것은 null)
+
     public bool _isTutorialProcess { get; private set; }   //튜토리얼 진행중
     public TutorialBase _tutorialBase { get; private set; } //진행중인 튜토리얼
 
-    //로비 튜토리얼 상태 초기화
+    private IEnumerator _tutorialProc;
+    private Action<bool> _onEnd;
+
+    //로비 튜토리얼 : 처음이면 1번 (시작 버튼)
     public void InitTutorialPorcess()
     {
-        _isTutorialProcess = false;
-        _tutorialBase = null;
-        // TODO: J47 tutorial 1 (start it in the lobby while _tutorialIndex == 0)
+        if (false == SingletonMonoBehaviour<GameManager>.Instance._isSkipTutorial && 0 == SingletonMonoBehaviour<GameManager>.Instance._playData._tutorialIndex)
+        {
+            StartTutorial(1);
+        }
     }
 
-    //튜토리얼 시작 (시작 못하면 false)
+    //튜토리얼 시작 (다른 튜토리얼 진행중이면 false)
     public bool StartTutorial(int index, Action<bool> onEnd = null)
     {
-        // TODO: J47-J51 tutorials (run TutorialProc, then FireBaseDatabaseManager.SetTutorialIndex)
-        return false;
+        if (_isTutorialProcess)
+        {
+            return false;
+        }
+        _isTutorialProcess = true;
+        _onEnd = onEnd;
+        _tutorialBase = _tutorials[index - 1];
+        _tutorialProc = _tutorialBase.TutorialProc(index, EndTutorial);
+        StartCoroutine(_tutorialProc);
+        return true;
+    }
+
+    //튜토리얼 끝 (스킵 포함) : 다음 인덱스 저장
+    private void EndTutorial(int index)
+    {
+        if (_tutorialBase._isSkipBtnClick)
+        {
+            StopCoroutine(_tutorialProc);
+        }
+        _isTutorialProcess = false;
+        SingletonMonoBehaviour<FireBaseDatabaseManager>.Instance.SetTutorialIndex(index);
+        SingletonMonoBehaviour<GameManager>.Instance.SavePlayInfo();
+        if (null != _onEnd)
+        {
+            _onEnd(true);
+        }
     }
 
     public void SetTutorialBoss(CWolf boss)

@@ -36,6 +36,8 @@ public class BloodGround : CObject
         _particle.Play();
     }
 
+    public override void SetPosition(Transform _parent) { SetPosition(_parent.position); }
+
     //=========================================================================================
     // 포지션 설정
     /// <summary>
