@@ -6,8 +6,8 @@ using Xunit;
 public class ThrowTests
 {
     // A guest past the tutorials with weapon `weaponId` equipped (the save set through the game's setters, then the game
-    // started again on it), in the running wave 1.
-    static GamePlayer InWave(int weaponId)
+    // started again on it), in the running wave 1; `wolfHp` > 0 gives its wolves that HP (in the stage's wolf table).
+    static GamePlayer InWave(int weaponId, float wolfHp = 0)
     {
         string data = Play.NewDataDir();
         Play.Guest(data);
@@ -17,7 +17,15 @@ public class ThrowTests
         db.SetWeaponId(weaponId);
         Play.The<GameManager>().SavePlayInfo();
         GamePlayer player = Play.Start(data);
-        player.Run("wait 3", "click Lobby Root/BottomPanel/Button/StartButton", "wait 16");
+        player.Run("wait 3", "click Lobby Root/BottomPanel/Button/StartButton");
+        if (wolfHp > 0)
+        {
+            while (Play.The<StageManager>() == null || Play.The<StageManager>()._wolfProperty == null) player.Run("wait 0.1");
+            WOLF_PROPERTY wolf01 = Play.The<StageManager>()._wolfProperty["wolf01"];
+            wolf01._hp = wolfHp;
+            Play.The<StageManager>()._wolfProperty["wolf01"] = wolf01;
+        }
+        player.Run("wait 16");
         return player;
     }
 
@@ -83,6 +91,35 @@ public class ThrowTests
         float normal = 20 - wolf._hp;         // a plain hit, or now and then a critical one (x5)
         Assert.True(normal >= Mathf.Ceil(atk * 0.95f) && normal <= Mathf.Ceil(atk * 1.06f) || normal >= Mathf.Ceil(atk * 4.75f), "normal hit " + normal);
         Play.NoErrors();
+    }
+
+    [Fact]
+    public void AFullChargeKnocksAWolfThatLivesThroughItBackAndAPlainHitDoesNot()
+    {
+        GamePlayer player = InWave(1, 100);
+        CWolf wolf = NearestWolf();
+        player.Run(PressOn(wolf, 2), "wait 0.2", "release");
+        Assert.Equal(0f, Backward(player, wolf));
+        Assert.True(wolf._hp < 100);
+
+        wolf = NearestWolf();
+        player.Run(PressOn(wolf, 5), "wait 1.4", "release");
+        Assert.True(Backward(player, wolf) > 0.2f);
+        Assert.False(wolf._isDeath);
+        Play.NoErrors();
+    }
+
+    // How far the wolf moves away from the house over the next 2 s.
+    static float Backward(GamePlayer player, CWolf wolf)
+    {
+        float back = 0;
+        for (int i = 0; i < 20; i++)
+        {
+            float z = wolf.transform.position.z;
+            player.Run("wait 0.1");
+            back += Mathf.Max(0, wolf.transform.position.z - z);
+        }
+        return back;
     }
 
     [Fact]

@@ -104,7 +104,7 @@ public class Wolf07 : CWolf
         {
             switch(_status)
             {
-                case STATUS.MOVE:
+                case STATUS.IDLE:
                     _nearBossAttackDelay += Time.deltaTime;
                     if (_nearBossAttackDelay >= delay)
                     {

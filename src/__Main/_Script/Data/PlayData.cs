@@ -8,7 +8,6 @@ public class PlayData
 {
     #region Variables
     private const int _maxHeart = 5;
-    private const int _maxTier = 20;
     private const int _soldierCount = 5;        // 병사 슬롯 / 같은 병사 최대 보유 수
 
     public string _userId;
@@ -132,17 +131,7 @@ public class PlayData
     public void SetSpecialThree(int value) { _wolfSpeedDown = value; }
     public void SetSpecialFour(int value) { _soldierAttackSpeedUp = value; }
 
-    // 웨이브 5개마다 티어 업 (GameManager.GetUnlockTier), 레벨 화면에서 스페셜 카드 선택
-    public void SetCurrentWave(int wave)
-    {
-        _currentWave = wave;
-        int tier = Math.Min(SingletonMonoBehaviour<GameManager>.Instance.GetUnlockTier(wave), _maxTier);
-        if (tier > _tier)
-        {
-            SingletonMonoBehaviour<FireBaseDatabaseManager>.Instance.SetTier(tier);
-            SingletonMonoBehaviour<FireBaseDatabaseManager>.Instance.SetExistTierup(true);
-        }
-    }
+    public void SetCurrentWave(int wave) { _currentWave = wave; }
 
     public void SetHeartSendTime(string key, long time) { _heartSendTime[key] = time; }
     public void SetHeartRecieveTime(string key, long time) { _heartRecieveTime[key] = time; }

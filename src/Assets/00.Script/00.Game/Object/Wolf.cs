@@ -147,7 +147,7 @@ public class Wolf01 : CWolf
                         _canBossAttack = true;
                     }
                     break;
-                case STATUS.MOVE:
+                case STATUS.IDLE:
 
                     _nearBossAttackDelay += Time.deltaTime;
 

@@ -137,7 +137,7 @@ public class Wolf03 : CWolf
                         else _canBossAttack = true;
                     }
                     break;
-                case STATUS.MOVE:
+                case STATUS.IDLE:
                     {
                         deltaTime = Time.deltaTime;
                         _attackRangeCheckFs += deltaTime;

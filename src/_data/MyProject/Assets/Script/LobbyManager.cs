@@ -143,6 +143,7 @@ public class LobbyManager : SingletonMonoBehaviour<LobbyManager>
 		{
 		case CURRENT_SCENE.INGAME:
 		case CURRENT_SCENE.LOADING:
+			SingletonMonoBehaviour<LoginManager>.Instance.SetFirstLoadComplete();
 			if(SingletonMonoBehaviour<GameManager>.Instance._isTiearUp)
 			{
 				SingletonMonoBehaviour<LoginManager>.Instance.CheckAuth();

@@ -1799,6 +1799,7 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 	private void RestartGame(string param) {
 		//모두 삭제
 		ObjectPool.Instance.ClearAll();
+		MessagePopupManager.Instance.AllClearCloseFunc();
 
 		GameManager.Instance.LoadLevel("testScene", null, false);
 	}
@@ -1839,6 +1840,7 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 
 		//모두 삭제
 		ObjectPool.Instance.ClearAll();
+		MessagePopupManager.Instance.AllClearCloseFunc();
 
 		//game 씬으로 다시 로드
 		GameManager.Instance.LoadLevel("testScene", null, false);
