@@ -105,7 +105,7 @@ public class Wolf06 : CWolf
         {
             switch (_status)
             {
-                case STATUS.MOVE:
+                case STATUS.IDLE:
                     deltaTime = Time.deltaTime;
 
                     _attackRangeCheckFs += deltaTime;

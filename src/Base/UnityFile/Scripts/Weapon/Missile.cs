@@ -247,7 +247,7 @@ public class Missile : MonoBehaviour
 
                 _missile[0].forward = Vector3.Lerp(_missile[0].forward, _forward[0], _deltaTime * _missileRot);
 
-                _missile[0].Translate(_missile[0].forward * _deltaTime * _speed * _addedSpeed[0], Space.Self);
+                _missile[0].Translate(_missile[0].forward * _deltaTime * _speed * _addedSpeed[0], Space.World);
                 _missile[0].Rotate(Vector3.forward * rot, Space.Self);
             }
 
@@ -315,7 +315,7 @@ public class Missile : MonoBehaviour
 
                 _missile[1].forward = Vector3.Lerp(_missile[1].forward, _forward[1], _deltaTime * _missileRot);
 
-                _missile[1].Translate(_missile[1].forward * _deltaTime * _speed * _addedSpeed[1], Space.Self);
+                _missile[1].Translate(_missile[1].forward * _deltaTime * _speed * _addedSpeed[1], Space.World);
                 _missile[1].Rotate(Vector3.forward * rot, Space.Self);
             }
 
@@ -383,7 +383,7 @@ public class Missile : MonoBehaviour
 
                 _missile[2].forward = Vector3.Lerp(_missile[2].forward, _forward[2], _deltaTime * _missileRot);
 
-                _missile[2].Translate(_missile[2].forward * _deltaTime * _speed * _addedSpeed[2], Space.Self);
+                _missile[2].Translate(_missile[2].forward * _deltaTime * _speed * _addedSpeed[2], Space.World);
                 _missile[2].Rotate(Vector3.forward * rot, Space.Self);
             }
 
@@ -451,7 +451,7 @@ public class Missile : MonoBehaviour
 
                 _missile[3].forward = Vector3.Lerp(_missile[3].forward, _forward[3], _deltaTime * _missileRot);
 
-                _missile[3].Translate(_missile[3].forward * _deltaTime * _speed * _addedSpeed[3], Space.Self);
+                _missile[3].Translate(_missile[3].forward * _deltaTime * _speed * _addedSpeed[3], Space.World);
                 _missile[3].Rotate(Vector3.forward * rot, Space.Self);
             }
 
@@ -519,7 +519,7 @@ public class Missile : MonoBehaviour
 
                 _missile[4].forward = Vector3.Lerp(_missile[4].forward, _forward[4], _deltaTime * _missileRot);
 
-                _missile[4].Translate(_missile[4].forward * _deltaTime * _speed * _addedSpeed[4], Space.Self);
+                _missile[4].Translate(_missile[4].forward * _deltaTime * _speed * _addedSpeed[4], Space.World);
                 _missile[4].Rotate(Vector3.forward * rot, Space.Self);
             }
 

@@ -289,6 +289,7 @@ public class LobbyManager : SingletonMonoBehaviour<LobbyManager>
 		case LOGIN_TYPE.GUEST:
 			SetLobbyCharacter();
 			break;
+		case LOGIN_TYPE.FACEBOOK_FIREBASE:
 		case LOGIN_TYPE.FACEBOOK:
 			SetLobbyCharacter();
 			break;

@@ -61,7 +61,7 @@ public class FieldItemManager : SingletonMonoBehaviour<FieldItemManager>
             FIELD_ITEM item = _fieldItems[_validList[Random.Range(0, _validList.Count)]];
             Vector3 position = StageManager.Instance._wolfStartPos[Random.Range(0, 5)];
             position.y = Random.Range(2f, 4f);
-            position.z = Random.Range(10f, 30f);
+            position.z = Random.Range(15f, 30f);
             POOL_NAME pool = _pools[item._kind.ToInt()];
             ObjectPool.Instance.GetObject(pool).InitFieldItem(position, item._value, item._time, item._kind, pool);
         }

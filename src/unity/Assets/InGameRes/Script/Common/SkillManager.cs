@@ -34,6 +34,11 @@ public class SkillManager : SingletonMonoBehaviour<SkillManager>
         }
     }
 
+    //씬이 내려갈 때 스킬 오브젝트들이 OnDestroy에서 EndEvent 등록을 풀므로 인스턴스를 남겨 둔다
+    protected override void OnDestroy()
+    {
+    }
+
     //스킬 해금 (웨이브 시작마다)
     public void CheckUnlockSkill()
     {
