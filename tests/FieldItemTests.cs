@@ -22,7 +22,7 @@ public class FieldItemTests
         GamePlayer player = Play.Guest(data);
         player.Run("click Lobby Root/BottomPanel/Button/StartButton");
         WaitFor(player, () => Play.The<StageManager>() != null && Play.The<StageManager>()._gameStatus == GAME_STATUS.INSTANT_ITEM);
-        Play.The<StageManager>().EndInstantItemPopup();     // what the instant-item popup (J33) calls when it closes
+        player.Run("click Ingame Root/InstantItemPanel/Start");       // no boosters
         WaitFor(player, () => Play.The<StageManager>()._gameStatus == GAME_STATUS.PLAY);
         return player;
     }
