@@ -10,36 +10,20 @@ public class BossTests
 {
     static StageManager Stage { get { return Play.The<StageManager>(); } }
 
-    static void WaitFor(GamePlayer player, Func<bool> done, float seconds = 60f, float step = 0.25f)
-    {
-        for (float t = 0f; t < seconds && !done(); t += step) player.Run("wait " + step.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        Assert.True(done());
-    }
 
     // A guest past the tutorials whose save is at `wave` (the save set through the game's setters, then the game
     // started again on it), in the stage, the wave begun from the boosters popup.
     static GamePlayer AtWave(int wave)
     {
-        string data = Play.NewDataDir();
-        Play.Guest(data);
-        Play.The<FireBaseDatabaseManager>().SetTutorialIndex(5);
-        Play.The<FireBaseDatabaseManager>().SetCurrentWave(wave);
-        Play.The<GameManager>().SavePlayInfo();
-        GamePlayer player = Play.Guest(data);
-        player.Run("click Lobby Root/BottomPanel/Button/StartButton");
-        if (wave > 1)
-        {
-            WaitFor(player, () => Stage != null && Stage._gameStatus == GAME_STATUS.INSTANT_ITEM);
-            player.Run("click Ingame Root/InstantItemPanel/Start");
-        }
-        WaitFor(player, () => Stage != null && Stage._gameStatus == GAME_STATUS.PLAY);
+        GamePlayer player = Play.Veteran(wave);
+        player.EnterWave();
         return player;
     }
 
     // Fells the wave's wolves as a weapon's hit does until the boss comes on; returns the boss.
     static CWolf Boss(GamePlayer player)
     {
-        WaitFor(player, () =>
+        player.WaitFor(() =>
         {
             foreach (CWolf w in Stage._currentWolf.Values.Where(w => !w._isBoss && !w._isDeath).ToArray())
             {
@@ -67,25 +51,25 @@ public class BossTests
         GamePlayer player = AtWave(2);      // wave 2: Gray Wolves, then the Gray Wolf boss (pattern 1: one stop, one more)
         CWolf boss = Boss(player);
         Assert.Equal(BGMCLIP.BOSS2, Stage._currentClip);
-        WaitFor(player, () => Stage._isBossWarningDelay);
+        player.WaitFor(() => Stage._isBossWarningDelay);
         string warning = player.Run("show Ingame Root/BossWarning");
         Assert.Contains("Label  \"" + Play.The<MessageManager>().GetMessage(43) + "\"", warning);
         Assert.Contains("Wolf  sprite=wolf01", warning);
         Assert.True(GameObject.Find("Main Camera").GetComponent<AnimationExtention>()._isPlaying);    // the boss camera
 
         uint line = boss._lineNumber;
-        WaitFor(player, () => boss._status == STATUS.THROW_LOOP);       // parked at its first stop, howling
+        player.WaitFor(() => boss._status == STATUS.THROW_LOOP);       // parked at its first stop, howling
         Assert.Equal(Grid(20 + (int)line), boss._transform.position);
         Assert.Contains("BOSSCANCLE(Clone)", player.Run("show Ingame Root/HUD"));
         int wolves = Stage._currentWolf.Count;
-        WaitFor(player, () => boss._status == STATUS.MOVE);
+        player.WaitFor(() => boss._status == STATUS.MOVE);
         Assert.Contains("no active object", player.Run("show Ingame Root/BossWarning"));
         Assert.Equal(wolves + 2, Stage._currentWolf.Count);             // its throwcount of Gray Wolves, thrown in
 
-        WaitFor(player, () => boss._status == STATUS.IDLE);             // the next stop, a row nearer
+        player.WaitFor(() => boss._status == STATUS.IDLE);             // the next stop, a row nearer
         Assert.InRange(boss._transform.position.z, Grid(15).z - 1.3f, Grid(15).z + 1.3f);
-        WaitFor(player, () => boss._status == STATUS.THROW_END, 15f);
-        WaitFor(player, () => boss._transform.position.z < Grid(10).z, 10f);   // pattern done: on to the house
+        player.WaitFor(() => boss._status == STATUS.THROW_END, 15f);
+        player.WaitFor(() => boss._transform.position.z < Grid(10).z, 10f);   // pattern done: on to the house
 
         int coins = Stage._coin;
         boss.SetDamage(10000f, true, false, null, 10f, true);
@@ -102,7 +86,7 @@ public class BossTests
     {
         GamePlayer player = AtWave(10);     // the Rock Wolf boss: it charges a skill into the stone it throws
         CWolf boss = Boss(player);
-        WaitFor(player, () => boss._status == STATUS.THROW_LOOP);
+        player.WaitFor(() => boss._status == STATUS.THROW_LOOP);
         string charge = player.Run("wait 0.5", "show Ingame Root/HUD");
         string skill = System.Text.RegularExpressions.Regex.Match(charge, "BOSSCANCLE\\(Clone\\)\\s+Fore  sprite=(\\w+)").Groups[1].Value;
         Assert.Contains(skill, new[] { "ice", "pow", "heal", "dmg", "atk" });
@@ -110,8 +94,8 @@ public class BossTests
         Assert.Matches("hand\\s+PROP[A-Z]+\\(Clone\\)", player.Run("show"));       // the skill's glow in its hand
         Assert.DoesNotContain("BossSkill  sprite=", charge);
 
-        WaitFor(player, () => boss._status == STATUS.THROW_END);
-        WaitFor(player, () => player.Run("show Ingame Root/HUD").Contains("BossSkill  sprite=" + skill), 3f);
+        player.WaitFor(() => boss._status == STATUS.THROW_END);
+        player.WaitFor(() => player.Run("show Ingame Root/HUD").Contains("BossSkill  sprite=" + skill), 3f);
         Assert.DoesNotContain("BOSSCANCLE", player.Run("show Ingame Root/HUD"));
         Play.NoErrors();
     }
@@ -121,20 +105,20 @@ public class BossTests
     {
         GamePlayer player = AtWave(10);
         CWolf boss = Boss(player);
-        WaitFor(player, () => boss._status == STATUS.THROW_LOOP);
+        player.WaitFor(() => boss._status == STATUS.THROW_LOOP);
         float hp = boss._hp;
         Throw(player, boss, false);
-        WaitFor(player, () => boss._hp < hp, 1.5f);
+        player.WaitFor(() => boss._hp < hp, 1.5f);
         Assert.Equal(STATUS.THROW_LOOP, boss._status);                  // hurt, but still charging
         Assert.Contains("BOSSCANCLE(Clone)", player.Run("show Ingame Root/HUD"));
-        WaitFor(player, () => boss._status == STATUS.THROW_END, 3f);    // and it throws
+        player.WaitFor(() => boss._status == STATUS.THROW_END, 3f);    // and it throws
 
-        WaitFor(player, () => boss._status == STATUS.THROW_START, 20f);
+        player.WaitFor(() => boss._status == STATUS.THROW_START, 20f);
         player.Run("wait 0.6");
         hp = boss._hp;
         Throw(player, boss, true);                                      // held to full charge, let go in the charge
         Assert.Equal(STATUS.THROW_LOOP, boss._status);
-        WaitFor(player, () => boss._hp < hp, 1.5f);
+        player.WaitFor(() => boss._hp < hp, 1.5f);
         Assert.Equal(STATUS.KNOCKBACK, boss._status);
         Assert.DoesNotContain("BOSSCANCLE", player.Run("show Ingame Root/HUD"));
         Assert.DoesNotMatch("PROP[A-Z]+\\(Clone\\)", player.Run("show"));
@@ -149,7 +133,7 @@ public class BossTests
     {
         GamePlayer player = AtWave(1);
         BossSkillManager skills = Play.The<BossSkillManager>();
-        WaitFor(player, () => Stage._currentWolf.Count > 0);
+        player.WaitFor(() => Stage._currentWolf.Count > 0);
         CSoldier[] soldiers = Stage._soldiers.Where(s => s != null).ToArray();
         CWolf wolf = Stage._currentWolf.Values.First();
 

@@ -14,24 +14,11 @@ public class FieldItemTests
     // A guest past the tutorials at `wave` (saved through the game's setters, then started again), in the running wave.
     static GamePlayer InWave(int wave)
     {
-        string data = Play.NewDataDir();
-        Play.Guest(data);
-        Play.The<FireBaseDatabaseManager>().SetTutorialIndex(5);
-        Play.The<FireBaseDatabaseManager>().SetCurrentWave(wave);
-        Play.The<GameManager>().SavePlayInfo();
-        GamePlayer player = Play.Guest(data);
-        player.Run("click Lobby Root/BottomPanel/Button/StartButton");
-        WaitFor(player, () => Play.The<StageManager>() != null && Play.The<StageManager>()._gameStatus == GAME_STATUS.INSTANT_ITEM);
-        player.Run("click Ingame Root/InstantItemPanel/Start");       // no boosters
-        WaitFor(player, () => Play.The<StageManager>()._gameStatus == GAME_STATUS.PLAY);
+        GamePlayer player = Play.Veteran(wave);
+        player.EnterWave();
         return player;
     }
 
-    static void WaitFor(GamePlayer player, Func<bool> done, float seconds = 30f)
-    {
-        for (float t = 0f; t < seconds && !done(); t += 0.25f) player.Run("wait 0.25");
-        Assert.True(done());
-    }
 
     static FieldItem ItemOnField()
     {
@@ -73,7 +60,7 @@ public class FieldItemTests
         StageManager stage = Play.The<StageManager>();
         stage._player.SetDamage(100f);
 
-        WaitFor(player, () => ItemOnField() != null, 16f);
+        player.WaitFor(() => ItemOnField() != null, 16f);
         FieldItem item = ItemOnField();
         Assert.Equal("FIELD_REPAIR(Clone)", item.name);             // wave 6 unlocks only the repair (table value 6)
         Vector3 p = item.transform.position;
@@ -135,11 +122,11 @@ public class FieldItemTests
                 break;
             case FILED_ITEM_KIND.GOLD_DOUBLE:
                 Assert.Equal(value, stage._coinDouble);
-                WaitFor(player, () => stage._currentWolf.Values.Any(w => !w._isDeath), 10f);
+                player.WaitFor(() => stage._currentWolf.Values.Any(w => !w._isDeath), 10f);
                 CWolf wolf = stage._currentWolf.Values.First(w => !w._isDeath);
                 int coin = stage._coin;
                 wolf.SetDamage(100000f);
-                WaitFor(player, () => stage._coin == coin + (int)(wolf._property._coin * value), 4f);     // its coins fly in
+                player.WaitFor(() => stage._coin == coin + (int)(wolf._property._coin * value), 4f);     // its coins fly in
                 break;
         }
 

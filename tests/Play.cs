@@ -32,6 +32,36 @@ static class Play
         return player;
     }
 
+    // A guest past the tutorials whose save is at `wave` (set through the game's own setters, then saved), started
+    // again on that save: the lobby.
+    public static GamePlayer Veteran(int wave = 1, string dataDir = null)
+    {
+        string data = dataDir ?? NewDataDir();
+        Guest(data);
+        The<FireBaseDatabaseManager>().SetTutorialIndex(5);
+        The<FireBaseDatabaseManager>().SetCurrentWave(wave);
+        The<GameManager>().SavePlayInfo();
+        return Guest(data);
+    }
+
+    // From the lobby's start button into the running wave (past the boosters popup, which comes from wave 2 on).
+    public static StageManager EnterWave(this GamePlayer player)
+    {
+        player.Run("click Lobby Root/BottomPanel/Button/StartButton");
+        player.WaitFor(() => The<StageManager>() != null && (The<StageManager>()._gameStatus == GAME_STATUS.INSTANT_ITEM
+            || The<StageManager>()._gameStatus == GAME_STATUS.PLAY));
+        if (The<StageManager>()._gameStatus == GAME_STATUS.INSTANT_ITEM) player.Run("click Ingame Root/InstantItemPanel/Start");
+        player.WaitFor(() => The<StageManager>()._gameStatus == GAME_STATUS.PLAY);
+        return The<StageManager>();
+    }
+
+    // Runs frames until the condition holds, `seconds` at most.
+    public static void WaitFor(this GamePlayer player, Func<bool> done, float seconds = 60f, float step = 0.25f)
+    {
+        for (float t = 0f; t < seconds && !done(); t += step) player.Run("wait " + step.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        Assert.True(done());
+    }
+
     public static void NoErrors()
     {
         Assert.Empty(UnityEngine.EngineHost.Errors);

@@ -15,21 +15,11 @@ public class SkillTests
     // A guest past the tutorials (the game's setters, then its save), started again and in the running wave 1.
     static GamePlayer InWave()
     {
-        string data = Play.NewDataDir();
-        Play.Guest(data);
-        Play.The<FireBaseDatabaseManager>().SetTutorialIndex(5);
-        Play.The<GameManager>().SavePlayInfo();
-        GamePlayer player = Play.Start(data);
-        player.Run("wait 3", "click Lobby Root/BottomPanel/Button/StartButton");
-        WaitFor(player, () => Play.The<StageManager>() != null && Play.The<StageManager>()._gameStatus == GAME_STATUS.PLAY);
+        GamePlayer player = Play.Veteran();
+        player.EnterWave();
         return player;
     }
 
-    static void WaitFor(GamePlayer player, Func<bool> done, float seconds = 30f)
-    {
-        for (float t = 0f; t < seconds && !done(); t += 0.25f) player.Run("wait 0.25");
-        Assert.True(done());
-    }
 
     static CWolf[] Wolves()
     {
@@ -39,7 +29,7 @@ public class SkillTests
     // The next wolf on the field killed as a thrown weapon kills it (it drops an eye).
     static void KillOne(GamePlayer player)
     {
-        WaitFor(player, () => Wolves().Length > 0);
+        player.WaitFor(() => Wolves().Length > 0);
         Wolves()[0].SetDamage(1000f, false, false, null, 10f, true);
     }
 
@@ -50,12 +40,12 @@ public class SkillTests
         StageManager stage = Play.The<StageManager>();
         Assert.Contains("ComboGuage  value=0", player.Run(Gauge));
         for (int i = 0; i < stage._maxCombo - 1; i++) KillOne(player);
-        WaitFor(player, () => player.Run(Gauge).Contains("ComboGuage  value=0.8"), 6f);
+        player.WaitFor(() => player.Run(Gauge).Contains("ComboGuage  value=0.8"), 6f);
         Assert.DoesNotContain("SkillBtn", player.Run(Gauge));
         Assert.False(Play.The<IngameUIManager>()._isSkillReady);
 
         KillOne(player);
-        WaitFor(player, () => Play.The<IngameUIManager>()._isSkillReady, 6f);
+        player.WaitFor(() => Play.The<IngameUIManager>()._isSkillReady, 6f);
         Assert.Contains("SkillBtn  sprite=skillBtn  -> Ingame Root.ClickSkill()", player.Run(Gauge));
         string combo = player.Run("show Ingame Root/Combo");
         Assert.Contains("10  sprite=c0", combo);
@@ -75,7 +65,7 @@ public class SkillTests
         GamePlayer player = InWave();
         StageManager stage = Play.The<StageManager>();
         for (int i = 0; i < stage._maxCombo; i++) stage.SetCombo();       // what five collected eyes call
-        WaitFor(player, () => Wolves().Length >= 2);
+        player.WaitFor(() => Wolves().Length >= 2);
         CWolf[] wolves = Wolves();
 
         player.Run(SkillButton);                                           // wave 1: only the arrows (comboskill) are unlocked
@@ -83,13 +73,13 @@ public class SkillTests
         Assert.DoesNotContain("SkillBtn", gauge);
         Assert.Contains("ComboGuage  value=0", gauge);
         string hud = "";
-        WaitFor(player, () => (hud += player.Run("show Ingame Root/HUD")).Length > 0 && wolves.All(w => w._isDeath), 5f);
+        player.WaitFor(() => (hud += player.Run("show Ingame Root/HUD")).Length > 0 && wolves.All(w => w._isDeath), 5f);
         Assert.Contains("Label  \"30\"", hud);                            // the arrows' atk in comboskill
         Assert.False(Play.The<IngameUIManager>()._canComboCountAdd);
 
-        WaitFor(player, () => Play.The<IngameUIManager>()._canComboCountAdd, 4f);
+        player.WaitFor(() => Play.The<IngameUIManager>()._canComboCountAdd, 4f);
         KillOne(player);
-        WaitFor(player, () => player.Run(Gauge).Contains("ComboGuage  value=0.2"), 6f);
+        player.WaitFor(() => player.Run(Gauge).Contains("ComboGuage  value=0.2"), 6f);
         Play.NoErrors();
     }
 
@@ -101,20 +91,20 @@ public class SkillTests
         StageManager stage = Play.The<StageManager>();
         Unlock(SKILL_TYPE.MISSILE);
         for (int i = 0; i < stage._maxCombo; i++) stage.SetCombo();
-        WaitFor(player, () => Wolves().Length > 0);
+        player.WaitFor(() => Wolves().Length > 0);
         foreach (CWolf w in Wolves()) w.SetDamage(1000f);
-        WaitFor(player, () => stage._currentWolf.Count == 0, 2f);
+        player.WaitFor(() => stage._currentWolf.Count == 0, 2f);
 
         player.Run(SkillButton);
         Assert.True(Play.The<IngameUIManager>()._isSkillReady);
         Assert.Contains("SkillBtn", player.Run(Gauge));
 
-        WaitFor(player, () => Wolves().Length > 0);
+        player.WaitFor(() => Wolves().Length > 0);
         CWolf wolf = Wolves()[0];
         player.Run(SkillButton);
         Assert.DoesNotContain("SkillBtn", player.Run(Gauge));
-        WaitFor(player, () => wolf._isDeath, 5f);
-        WaitFor(player, () => Play.The<IngameUIManager>()._canComboCountAdd, 5f);
+        player.WaitFor(() => wolf._isDeath, 5f);
+        player.WaitFor(() => Play.The<IngameUIManager>()._canComboCountAdd, 5f);
         Play.NoErrors();
     }
 
@@ -140,7 +130,7 @@ public class SkillTests
         Unlock(type);
         for (int i = 0; i < stage._maxCombo; i++) stage.SetCombo();
         Func<CWolf, bool> reached = w => type != SKILL_TYPE.LOG || (w._lineNumber >= 1 && w._lineNumber <= 3);
-        WaitFor(player, () => Wolves().Count(reached) >= 1);
+        player.WaitFor(() => Wolves().Count(reached) >= 1);
         CWolf[] wolves = Wolves().Where(reached).ToArray();
 
         player.Run(SkillButton);
@@ -148,10 +138,10 @@ public class SkillTests
         {
             Assert.All(stage._soldiers.Skip(5), s => Assert.True(s._isGo));
             // beyond the reach of the soldiers at the house (z 7, range under 9) only the charging ones hit wolves
-            WaitFor(player, () => Wolves().Any(w => w._hp < w._property._hp && w._transform.position.z > 17f), 10f);
+            player.WaitFor(() => Wolves().Any(w => w._hp < w._property._hp && w._transform.position.z > 17f), 10f);
         }
-        else WaitFor(player, () => wolves.All(w => w._isDeath), 8f);
-        WaitFor(player, () => Play.The<IngameUIManager>()._canComboCountAdd, 40f);      // the charging soldiers fight on the way
+        else player.WaitFor(() => wolves.All(w => w._isDeath), 8f);
+        player.WaitFor(() => Play.The<IngameUIManager>()._canComboCountAdd, 40f);      // the charging soldiers fight on the way
         Assert.All(stage._soldiers.Skip(5), Assert.Null);
         Assert.DoesNotContain("SkillBtn", player.Run(Gauge));
         Play.NoErrors();

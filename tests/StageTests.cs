@@ -8,29 +8,12 @@ public class StageTests
 {
     const string Start = "click Lobby Root/BottomPanel/Button/StartButton";
 
-    // A guest past the tutorials (as the game records and saves it), at a wave, back in the lobby.
-    static GamePlayer Veteran(int wave = 1)
-    {
-        string data = Play.NewDataDir();
-        Play.Guest(data);
-        Play.The<FireBaseDatabaseManager>().SetTutorialIndex(5);
-        Play.The<FireBaseDatabaseManager>().SetCurrentWave(wave);
-        Play.The<GameManager>().SavePlayInfo();
-        return Play.Guest(data);
-    }
-
-    // Runs frames until the condition holds (at most `seconds`).
-    static void WaitFor(GamePlayer player, Func<bool> done, float seconds = 30f)
-    {
-        for (float t = 0f; t < seconds && !done(); t += 0.5f) player.Run("wait 0.5");
-        Assert.True(done());
-    }
 
     // From the lobby to the first frames of the wave (the banner over, wolves about to come).
     static StageManager Playing(GamePlayer player)
     {
         player.Run(Start);
-        WaitFor(player, () => Play.The<StageManager>() != null && Play.The<StageManager>()._gameStatus == GAME_STATUS.PLAY);
+        player.WaitFor(() => Play.The<StageManager>() != null && Play.The<StageManager>()._gameStatus == GAME_STATUS.PLAY);
         return Play.The<StageManager>();
     }
 
@@ -42,7 +25,7 @@ public class StageTests
     [Fact]
     public void StartSpendsAHeartShowsATipThenTheStage()
     {
-        GamePlayer player = Veteran();
+        GamePlayer player = Play.Veteran();
         player.Run(Start, "wait 1");
         Assert.Contains("\"4\"", player.Run("show Lobby Root/TopPanel/Heart/Back/HeartSpr"));
         Assert.Contains("\"19:5", player.Run("show Lobby Root/TopPanel/Heart/Back/Time"));
@@ -51,7 +34,7 @@ public class StageTests
         string loading = player.Run("wait 1.5", "show UI Root/Tip");
         Assert.Matches("Tip  \"[^\"]+\"", loading);
 
-        WaitFor(player, () => Play.The<StageManager>() != null && Play.The<StageManager>()._gameStatus == GAME_STATUS.INTRO);
+        player.WaitFor(() => Play.The<StageManager>() != null && Play.The<StageManager>()._gameStatus == GAME_STATUS.INTRO);
         string stage = player.Run("show Ingame Root");
         StageManager manager = Play.The<StageManager>();
         Assert.Contains("Wave  \"" + string.Format(Play.The<MessageManager>().GetMessage(40), 1) + "\"", stage);
@@ -64,7 +47,7 @@ public class StageTests
         Assert.NotNull(GameObject.Find("ObjectPosition/PigBase/HomePos/house01(Clone)"));
         Assert.NotNull(GameObject.Find("ObjectPosition/FirePos/pig01(Clone)"));
 
-        WaitFor(player, () => manager._gameStatus == GAME_STATUS.PLAY);
+        player.WaitFor(() => manager._gameStatus == GAME_STATUS.PLAY);
         string playing = player.Run("show Ingame Root");
         Assert.DoesNotContain("WaveInfo", playing);
         Assert.Contains("Pause  -> StageManager.ClickPause()", playing);
@@ -74,7 +57,7 @@ public class StageTests
     [Fact]
     public void WithNoHeartStartOffersTheShopsHearts()
     {
-        GamePlayer player = Veteran();
+        GamePlayer player = Play.Veteran();
         Play.The<FireBaseDatabaseManager>().SetHeart(-5);
         string popup = player.Run(Start, "wait 1", "show SystemUIRoot/MessagePanel");
         Assert.Contains(Play.The<MessageManager>().GetMessage(4), popup);
@@ -89,7 +72,7 @@ public class StageTests
     [Fact]
     public void AWaveSpawnsItsWolvesFromItsTable()
     {
-        GamePlayer player = Veteran();
+        GamePlayer player = Play.Veteran();
         StageManager stage = Playing(player);
         var rows = Play.The<GameData>().GetGameData("select * from wave_1");
         string[] lines = { "line1", "line2", "line3", "line4", "line5" };
@@ -114,21 +97,21 @@ public class StageTests
     [Fact]
     public void ASoldierKillsAWolfInItsLaneWithBloodOn()
     {
-        GamePlayer player = Veteran();
+        GamePlayer player = Play.Veteran();
         Play.The<GameManager>().isBlood = true;
         StageManager stage = Playing(player);
-        WaitFor(player, () => stage._currentWolf.Count > 0, 5f);
+        player.WaitFor(() => stage._currentWolf.Count > 0, 5f);
         CWolf first = Wolves(stage)[0];
         CSoldier soldier = stage._soldiers[first._lineNumber];
 
-        WaitFor(player, () => first._isDeath);
-        WaitFor(player, () => GameObject.Find("BLOODELEMENT(Clone)") != null, 2f);
+        player.WaitFor(() => first._isDeath);
+        player.WaitFor(() => GameObject.Find("BLOODELEMENT(Clone)") != null, 2f);
         Assert.Equal(first._transform.position.z, GameObject.Find("BLOODELEMENT(Clone)").transform.position.z, 1);
         Assert.True(first._transform.position.z > soldier._transform.position.z);
         Assert.Equal(1, stage._wolfKillCount);
         Assert.DoesNotContain(first, stage._wolfPerLine[first._lineNumber]);
         Assert.Contains("Label  \"8\"", player.Run("show Ingame Root/TopPanel/Wolf"));
-        WaitFor(player, () => stage._coin >= first._property._coin, 5f);
+        player.WaitFor(() => stage._coin >= first._property._coin, 5f);
         Assert.Contains("Label  \"" + stage._coin + "\"", player.Run("show Ingame Root/CoinPanel"));
         Assert.Equal(stage._player._fullHp, stage._player._hp);
         Play.NoErrors();
@@ -137,16 +120,16 @@ public class StageTests
     [Fact]
     public void WithItsSoldiersDeadAWolfAtTheHouseLineLowersTheHouseHp()
     {
-        GamePlayer player = Veteran();
+        GamePlayer player = Play.Veteran();
         StageManager stage = Playing(player);
         foreach (CSoldier soldier in stage._soldiers.Take(5).ToArray()) soldier.SetDamage(1000f);
         player.Run("wait 1.5");
         Assert.All(stage._soldiersDeath, Assert.True);
         Assert.Equal(5, UnityEngine.Object.FindObjectsOfType<Rip>().Count(r => r.gameObject.activeInHierarchy));
 
-        WaitFor(player, () => stage._currentWolf.Count > 0, 5f);
+        player.WaitFor(() => stage._currentWolf.Count > 0, 5f);
         CWolf first = Wolves(stage)[0];
-        WaitFor(player, () => stage._player._hp < stage._player._fullHp, 25f);
+        player.WaitFor(() => stage._player._hp < stage._player._fullHp, 25f);
         Assert.False(stage._currentWolf.ContainsKey(first._index));
         Assert.Contains("ScreenBlood  sprite=screenBlood", player.Run("show Ingame Root"));
         Assert.True(GameObject.Find("ObjectPosition/PigBase/HomePos").GetComponent<Animation>().isPlaying);
@@ -165,17 +148,17 @@ public class StageTests
     [Fact]
     public void ARockWolfStopsInRangeAndItsStonesLowerTheHouseHp()
     {
-        GamePlayer player = Veteran(8);
+        GamePlayer player = Play.Veteran(8);
         player.Run(Start);
-        WaitFor(player, () => Play.The<StageManager>() != null && Play.The<StageManager>()._gameStatus == GAME_STATUS.INSTANT_ITEM);
+        player.WaitFor(() => Play.The<StageManager>() != null && Play.The<StageManager>()._gameStatus == GAME_STATUS.INSTANT_ITEM);
         StageManager stage = Play.The<StageManager>();
         stage.EndInstantItemPopup();        // what the instant-item popup (J33) calls when it closes
-        WaitFor(player, () => stage._gameStatus == GAME_STATUS.PLAY);
-        WaitFor(player, () => stage._currentWolf.Count > 0, 5f);
+        player.WaitFor(() => stage._gameStatus == GAME_STATUS.PLAY);
+        player.WaitFor(() => stage._currentWolf.Count > 0, 5f);
         CWolf rock = Wolves(stage)[0];
         Assert.Equal("WOLF03(Clone)", rock.name);
 
-        WaitFor(player, () => stage._player._hp < stage._player._fullHp, 25f);
+        player.WaitFor(() => stage._player._hp < stage._player._fullHp, 25f);
         Assert.False(rock._isDeath);
         Assert.Equal(STATUS.ATTACK, rock._status);
         Assert.True(rock._transform.position.z > stage._pigStartPos[rock._lineNumber].z + 5f);

@@ -17,23 +17,12 @@ public class WaveEndTests
     // lobby with the notice closed and the daily reward taken (its coins taken back).
     static GamePlayer Veteran(int wave, int coin = 0, string data = null)
     {
-        data = data ?? Play.NewDataDir();
-        Play.Guest(data);
-        FireBaseDatabaseManager db = Play.The<FireBaseDatabaseManager>();
-        db.SetTutorialIndex(5);
-        db.SetCurrentWave(wave);
-        Game.SavePlayInfo();
-        GamePlayer player = Play.Guest(data);
+        GamePlayer player = Play.Veteran(wave, data);
         player.Run("click UINotice/Popup/Close", "wait 1", "click UIDaily/Popup/Reward", "wait 2", "click SystemUIRoot/MessagePanel/Ok");
         Play.The<FireBaseDatabaseManager>().SetCoin(coin - Game._playData._coin);
         return player;
     }
 
-    static void WaitFor(GamePlayer player, Func<bool> done, float seconds)
-    {
-        for (float t = 0f; t < seconds && !done(); t += 0.5f) player.Run("wait 0.5");
-        Assert.True(done());
-    }
 
     static bool Shown(string path) { return GameObject.Find(Root + path) != null; }
 
@@ -41,9 +30,9 @@ public class WaveEndTests
     static GamePlayer Enter(GamePlayer player, bool take = true)
     {
         player.Run("click Lobby Root/BottomPanel/Button/StartButton");
-        WaitFor(player, () => Stage != null && (Shown("InstantItemPanel") || Stage._gameStatus == GAME_STATUS.PLAY), 30f);
+        player.WaitFor(() => Stage != null && (Shown("InstantItemPanel") || Stage._gameStatus == GAME_STATUS.PLAY), 30f);
         if (take && Shown("InstantItemPanel")) player.Run("click " + Root + "InstantItemPanel/Start");
-        if (take) WaitFor(player, () => Stage._gameStatus == GAME_STATUS.PLAY, 10f);
+        if (take) player.WaitFor(() => Stage._gameStatus == GAME_STATUS.PLAY, 10f);
         return player;
     }
 
@@ -52,7 +41,7 @@ public class WaveEndTests
     {
         string data = Play.NewDataDir();
         GamePlayer player = Enter(Veteran(1, 100, data));
-        WaitFor(player, () => Shown("WaveEndPopup"), 150f);          // the soldiers kill wave 1's wolves
+        player.WaitFor(() => Shown("WaveEndPopup"), 150f);          // the soldiers kill wave 1's wolves
         int coins = Stage._waveCoin;
         string popup = player.Run("show " + Root + "WaveEndPopup");
         Assert.Contains("Label  \"+" + coins + "\"", popup);
@@ -62,12 +51,12 @@ public class WaveEndTests
 
         player.Run("click " + Root + "WaveEndPopup/Ok", "wait 0.2");
         Assert.Contains("COIN(Clone)", player.Run("show " + Root + "WaveEndPanel"));
-        WaitFor(player, () => Stage._currentWave == 2, 5f);
+        player.WaitFor(() => Stage._currentWave == 2, 5f);
         Assert.False(Shown("WaveEndPanel"));
         Assert.Equal(100 + coins, Game._playData._coin);
         Assert.Equal(2, Game._playData._currentWave);
         Assert.Equal(1, Game._playData._tier);
-        WaitFor(player, () => Stage._gameStatus == GAME_STATUS.PLAY, 10f);
+        player.WaitFor(() => Stage._gameStatus == GAME_STATUS.PLAY, 10f);
         Assert.Contains("Wave  \"" + string.Format(Msg(40), 2) + "\"", player.Run("show " + Root + "TopPanel"));
         Play.NoErrors();
 
@@ -87,7 +76,7 @@ public class WaveEndTests
             player.Run("wait 0.5");
         }
         player.Run("click " + Root + "WaveEndPopup/Ok");
-        WaitFor(player, () => Shown("ContinuePopup"), 10f);
+        player.WaitFor(() => Shown("ContinuePopup"), 10f);
         string result = player.Run("show " + Root + "ContinuePopup");
         Assert.Contains("Title  \"" + Msg(100) + "\"", result);
         Assert.DoesNotContain("Continue  ->", result);
@@ -109,7 +98,7 @@ public class WaveEndTests
     public void ALostStageOffersToContinueByAnAdOnceAndContinuingRestoresTheHouse()
     {
         GamePlayer player = Enter(Veteran(40));
-        WaitFor(player, () => Shown("ContinuePopup"), 90f);
+        player.WaitFor(() => Shown("ContinuePopup"), 90f);
         string popup = player.Run("show " + Root + "ContinuePopup");
         Assert.Contains("Title  \"" + Msg(42) + "\"", popup);
         Assert.Contains("Message  \"" + Msg(45) + "\"", popup);
@@ -126,7 +115,7 @@ public class WaveEndTests
         Assert.Equal(GAME_STATUS.PLAY, Stage._gameStatus);
         Assert.Equal(1f, Time.timeScale);
 
-        WaitFor(player, () => Shown("ContinuePopup"), 90f);               // lost again: no second continue
+        player.WaitFor(() => Shown("ContinuePopup"), 90f);               // lost again: no second continue
         popup = player.Run("show " + Root + "ContinuePopup");
         Assert.DoesNotContain("Continue  ->", popup);
         Assert.Contains("Lobby  -> Ingame Root.ClickGiveUp()", popup);
@@ -137,10 +126,10 @@ public class WaveEndTests
     public void GivingUpSavesTheWaveCoinsAndTheLobbyOffersTheDeck()
     {
         GamePlayer player = Enter(Veteran(40, 50));
-        WaitFor(player, () => Stage._currentWolf.Count > 0, 10f);
+        player.WaitFor(() => Stage._currentWolf.Count > 0, 10f);
         Stage.SendMessage("AllKillWolf");
-        WaitFor(player, () => Stage._waveCoin > 0, 5f);
-        WaitFor(player, () => Shown("ContinuePopup"), 90f);
+        player.WaitFor(() => Stage._waveCoin > 0, 5f);
+        player.WaitFor(() => Shown("ContinuePopup"), 90f);
         int coins = Stage._waveCoin;
 
         player.Run("click " + Root + "ContinuePopup/Lobby", "wait 8");
@@ -194,7 +183,7 @@ public class WaveEndTests
             Assert.Equal(i == kind ? 1f + effect : 1f, after[i] / before[i], 2);
         Assert.Equal(400 - price, Game._playData._coin);
         Assert.False(Shown("InstantItemPanel"));
-        WaitFor(player, () => Stage._gameStatus == GAME_STATUS.PLAY, 10f);
+        player.WaitFor(() => Stage._gameStatus == GAME_STATUS.PLAY, 10f);
         Play.NoErrors();
     }
 
@@ -237,11 +226,11 @@ public class WaveEndTests
         player.Run("key Escape");
         Assert.True(Shown("PausePopup"));
         player.Run("click " + Root + "PausePopup/Restart");
-        WaitFor(player, () => Stage != null && Shown("InstantItemPanel"), 30f);
+        player.WaitFor(() => Stage != null && Shown("InstantItemPanel"), 30f);
         Assert.Equal(2, Stage._currentWave);
         Assert.Equal(hearts, Game._playData._heart);
         player.Run("click " + Root + "InstantItemPanel/Start");
-        WaitFor(player, () => Stage._gameStatus == GAME_STATUS.PLAY, 10f);
+        player.WaitFor(() => Stage._gameStatus == GAME_STATUS.PLAY, 10f);
         player.Run("key Escape");                                         // no close function left from the last stage
         Assert.True(Shown("PausePopup"));
         Play.NoErrors();
@@ -255,7 +244,7 @@ public class WaveEndTests
         IngameUIManager.Instance._input.value = "7";
         IngameUIManager.Instance._weapon.value = "3";
         player.Run("click " + Root + "PausePopup/Dev/Go");
-        WaitFor(player, () => Stage != null && Shown("InstantItemPanel"), 30f);
+        player.WaitFor(() => Stage != null && Shown("InstantItemPanel"), 30f);
         Assert.Equal(7, Stage._currentWave);
         Assert.True(Game._playData.CheckOwnWeapon(3));
         Assert.Equal(3, Game._playData._weaponId);
