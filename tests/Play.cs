@@ -11,8 +11,10 @@ static class Play
         return Path.Combine(Path.GetTempPath(), "piggy-tests", Guid.NewGuid().ToString("N"));
     }
 
+    // Random is seeded, so that a test plays the same game each run.
     public static GamePlayer Start(string dataDir = null, bool offline = false, string scene = "Init")
     {
+        UnityEngine.Random.InitState(7);
         return new GamePlayer(dataDir ?? NewDataDir(), offline, scene);
     }
 

@@ -1,4 +1,4 @@
-// Jobs J7, J47, J48, J51: a new player's synopsis and tutorials 1, 2 and 5; each end (or skip) saves the next index.
+// Jobs J7, J47-J51: a new player's synopsis and tutorials 1 to 5; each end (or skip) saves the next index.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -7,14 +7,16 @@ using Xunit;
 public class TutorialTests
 {
     const string T2 = "TutorialManager/Tutorial02";
+    const string T3 = "TutorialManager/Tutorial03";
+    const string T4 = "TutorialManager/Tutorial04";
     const string T5 = "Lobby Root/Tutorial05";
+    const string SkillBtn = "Ingame Root/ComboPanel/ComboGuage/SkillBtn";
 
     static PlayData Data { get { return Play.The<GameManager>()._playData; } }
 
     static void WaitFor(GamePlayer player, Func<bool> done, float seconds = 30f)
     {
-        for (float t = 0f; t < seconds && !done(); t += 0.5f) player.Run("wait 0.5");
-        Assert.True(done());
+        player.WaitFor(done, seconds, 0.5f);
     }
 
     // The index a new session of the game reads back from the save.
@@ -55,6 +57,50 @@ public class TutorialTests
         Vector3 at = Play.The<StageManager>()._mainCamera.WorldToScreenPoint(wolf._transform.position);
         player.Run("wait 1", string.Format("press {0:0} {1:0}", at.x, at.y), "wait 0.3", "release");
         WaitFor(player, () => wolf._isDeath);
+    }
+
+    // Fells the stage's wolves (not the boss) as a weapon's hit does, each dropping an eye for the combo gauge, until done.
+    static void Fell(GamePlayer player, Func<bool> done)
+    {
+        WaitFor(player, () =>
+        {
+            foreach (CWolf w in Play.The<StageManager>()._currentWolf.Values.Where(w => !w._isBoss && !w._isDeath).ToArray())
+                w.SetDamage(1000f, true, false, null, 10f, true);
+            return done();
+        }, 150f);
+    }
+
+    // A guest whose save is at the given index, from the start button through wave 1 (its eyes fill the gauge) into wave 2.
+    static GamePlayer InWave2(int index, string data)
+    {
+        GamePlayer player = At(index, data);
+        player.EnterWave();
+        Fell(player, () => GameObject.Find("Ingame Root/WaveEndPopup") != null);
+        player.Run("click Ingame Root/WaveEndPopup/Ok");
+        return player;
+    }
+
+    static void Hit(GamePlayer player, CWolf wolf, bool fullCharge)
+    {
+        Vector3 at = Play.The<StageManager>()._mainCamera.WorldToScreenPoint(wolf._transform.position);
+        player.Run(string.Format("press {0:0} {1:0}", at.x, at.y), fullCharge ? "wait 1.4" : "wait 0.1", "release");
+    }
+
+    static bool Shows(string bubble, int msg)
+    {
+        GameObject text = GameObject.Find(bubble + "/Text");
+        return text != null && text.GetComponent<UILabel>().text == Play.The<MessageManager>().GetMessage(msg);
+    }
+
+    // Waits for Tutorial 4's first bubble and taps through its three (the boss, cancel it with a full charge, its coins).
+    static void Tutorial4Bubbles(GamePlayer player)
+    {
+        WaitFor(player, () => Shows(T4 + "/Bubble", 73));
+        Assert.Contains(Msg(74), Next(player, T4));
+        Assert.NotNull(GameObject.Find(T4 + "/Finger"));
+        Assert.Contains(Msg(75), Next(player, T4));
+        player.Run("wait 1.2", "click " + T4 + "/Bubble", "wait 0.5");
+        Assert.Null(GameObject.Find(T4 + "/Bubble"));
     }
 
     static string Msg(int index)
@@ -154,6 +200,88 @@ public class TutorialTests
         player.Run("wait 8");
         Assert.Null(GameObject.Find(T2 + "/Bubble"));
         Assert.Equal(2, SavedIndex(data));
+    }
+
+    [Fact]
+    public void Tutorial3StopsWave2WhenTheGaugeIsFullAndPointsAtTheSkillButtonThenSavesIndex3()
+    {
+        string data = Play.NewDataDir();
+        GamePlayer player = InWave2(2, data);
+        WaitFor(player, () => Shows(T3 + "/Bubble", 71));
+        Assert.Equal(0f, Time.timeScale);
+        Assert.NotNull(GameObject.Find(T3 + "/Finger"));
+        player.Run("click " + SkillBtn);                             // held back until the lesson ends
+        Assert.True(Play.The<IngameUIManager>()._isSkillReady);
+        Assert.Contains(Msg(72), Next(player, T3));
+        player.Run("wait 1.2", "click " + T3 + "/Bubble", "wait 0.5");
+        Assert.Null(GameObject.Find(T3 + "/Bubble"));
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(3, Data._tutorialIndex);
+
+        player.Run("click " + SkillBtn, "wait 0.5");
+        Assert.False(Play.The<IngameUIManager>()._isSkillReady);
+        Play.NoErrors();
+        Assert.Equal(3, SavedIndex(data));
+    }
+
+    [Fact]
+    public void SkippingTutorial3GivesBackTheSkillButtonAndTimeAndSavesIndex3()
+    {
+        string data = Play.NewDataDir();
+        GamePlayer player = InWave2(2, data);
+        WaitFor(player, () => GameObject.Find(T3 + "/Skip") != null);
+        player.Run("click " + T3 + "/Skip", "wait 0.5");
+        Assert.Null(GameObject.Find(T3 + "/Bubble"));
+        Assert.Null(GameObject.Find(T3 + "/Dim"));
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(3, Data._tutorialIndex);
+        player.Run("click " + SkillBtn, "wait 0.5");
+        Assert.False(Play.The<IngameUIManager>()._isSkillReady);
+        Assert.Equal(3, SavedIndex(data));
+    }
+
+    [Fact]
+    public void Tutorial4HoldsTheBossChargeUntilAFullChargeHitThenTheStageClearsToTutorial5()
+    {
+        string data = Play.NewDataDir();
+        GamePlayer player = InWave2(3, data);
+        Fell(player, () => GameObject.Find(T4 + "/Bubble") != null);
+        Assert.Null(GameObject.Find(T3 + "/Bubble"));
+        CWolf boss = Play.The<StageManager>()._bossList.Values.Single();
+        Tutorial4Bubbles(player);
+        Assert.Equal(4, Data._tutorialIndex);
+        Assert.True(boss._isWaitForTutorial);
+
+        Hit(player, boss, false);                                   // a plain hit does not cancel: the lesson again
+        Tutorial4Bubbles(player);
+        Assert.True(boss._isWaitForTutorial);
+        Hit(player, boss, true);
+        WaitFor(player, () => !boss._isWaitForTutorial);
+        Assert.Null(GameObject.Find(T4 + "/Bubble"));
+
+        Fell(player, () => { boss.SetDamage(1000f, true, true, null, 10f, true); return GameObject.Find("Ingame Root/WaveEndPopup") != null; });
+        player.Run("click Ingame Root/WaveEndPopup/Ok");
+        WaitFor(player, () => GameObject.Find("Ingame Root/ContinuePopup/Lobby") != null);     // the first stage is a clear
+        player.Run("click Ingame Root/ContinuePopup/Lobby");
+        WaitFor(player, () => GameObject.Find(T5 + "/Bubble") != null);
+        Assert.Null(GameObject.Find("ReviewPopup/Popup"));
+        Play.NoErrors();
+        Assert.Equal(4, SavedIndex(data));
+    }
+
+    [Fact]
+    public void SkippingTutorial4LetsTheBossGoOnAndSavesIndex4()
+    {
+        string data = Play.NewDataDir();
+        GamePlayer player = InWave2(3, data);
+        Fell(player, () => GameObject.Find(T4 + "/Skip") != null);
+        CWolf boss = Play.The<StageManager>()._bossList.Values.Single();
+        player.Run("click " + T4 + "/Skip", "wait 0.5");
+        Assert.Null(GameObject.Find(T4 + "/Bubble"));
+        Assert.False(boss._isWaitForTutorial);
+        Assert.Equal(4, Data._tutorialIndex);
+        Play.NoErrors();
+        Assert.Equal(4, SavedIndex(data));
     }
 
     [Fact]
