@@ -14,6 +14,7 @@ static class Play
     // Random is seeded, so that a test plays the same game each run.
     public static GamePlayer Start(string dataDir = null, bool offline = false, string scene = "Init")
     {
+        if (dataDir != null && Directory.Exists(dataDir)) NoErrors();   // a restart clears the errors of the run before it
         UnityEngine.Random.InitState(7);
         return new GamePlayer(dataDir ?? NewDataDir(), offline, scene);
     }

@@ -165,14 +165,11 @@ public class WaveEndTests
         player.Run("click " + item + "/Coin");
 
         // a second one with coins is more than the 400 can pay
-        var other = offered.Cast<Match>().FirstOrDefault(m => m.Groups[3].Value == "Coin" && m != bought);
-        if (other != null)
-        {
-            int otherPrice = Convert.ToInt32(rows.First(r => r["name"].ToString() == other.Groups[2].Value)["base"].ToString());
-            player.Run("click " + Root + "InstantItemPanel/" + other.Groups[1].Value + "/Coin");
-            Assert.Contains(string.Format(Msg(1), price + otherPrice - 400), player.Run("show SystemUIRoot/MessagePanel"));
-            player.Run("click SystemUIRoot/MessagePanel/Ok");
-        }
+        var other = offered.Cast<Match>().First(m => m.Groups[3].Value == "Coin" && m != bought);
+        int otherPrice = Convert.ToInt32(rows.First(r => r["name"].ToString() == other.Groups[2].Value)["base"].ToString());
+        player.Run("click " + Root + "InstantItemPanel/" + other.Groups[1].Value + "/Coin");
+        Assert.Contains(string.Format(Msg(1), price + otherPrice - 400), player.Run("show SystemUIRoot/MessagePanel"));
+        player.Run("click SystemUIRoot/MessagePanel/Ok");
 
         Func<float[]> values = () => new[] { Stage._player.GetBallProperty._atk, Stage._player._fullHp, Stage._chargingSpeedPercent,
             Stage._soldierAttackPercent, float.Parse(player.Run("show " + Root + "HUD").Split("hp  \"")[1].Split('"')[0]), 1f + Stage._coinPercent };

@@ -802,14 +802,18 @@ public class LobbyManager : SingletonMonoBehaviour<LobbyManager>
 			//엉뚱한 아이디값
 			_tempSb.Length = 0;
 		}
+		RestartRandomPlay();
 	}
 
 	public void StopRandomPlay()
 	{	
+		StopCoroutine("SoldierAniRandomPlay");
 	}
 
 	public void RestartRandomPlay()
 	{
+		StopRandomPlay();
+		StartCoroutine("SoldierAniRandomPlay");
 	}
 
 	IEnumerator SoldierAniRandomPlay()
