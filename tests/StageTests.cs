@@ -118,6 +118,24 @@ public class StageTests
     }
 
     [Fact]
+    public void ASlowFrameWithTheLanesWolfPastItsSoldierDoesNotHangTheGame()
+    {
+        GamePlayer player = Play.Veteran();
+        StageManager stage = Playing(player);
+        player.WaitFor(() => stage._currentWolf.Count > 0, 5f);
+        CWolf wolf = Wolves(stage)[0];
+        Vector3 behind = wolf._transform.position;
+        behind.z = stage._soldiers[wolf._lineNumber]._transform.position.z - 3f;
+        wolf._transform.position = behind;                                  // the lane's only wolf got past its soldier
+
+        Time.timeScale = 10f;                                               // a slow frame: a third of a second
+        bool ran = System.Threading.Tasks.Task.Run(() => player.Run("wait 0.1")).Wait(10000);
+        Time.timeScale = 1f;
+        Assert.True(ran);
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void WithItsSoldiersDeadAWolfAtTheHouseLineLowersTheHouseHp()
     {
         GamePlayer player = Play.Veteran();

@@ -131,6 +131,10 @@ public class Wolf06 : CWolf
                             targetPos = SingletonMonoBehaviour<StageManager>.Instance._housePosition;
                             _target = null;
                         }
+                        else
+                        {
+                            _playerTarget = null;
+                        }
 
                         if(_playerTarget != null)
                         {
@@ -347,6 +351,7 @@ public class Wolf06 : CWolf
                         }
 
                         fs = 0f;
+                        _attackRangeCheckFs = 0f;
                     }
                     break;
 

@@ -1271,6 +1271,11 @@ public class CWolf : CObject
 
     public void SetElectorEffect()
     {
+        if (null != _electroParticle)
+        {
+            _electroParticle.ObjectOff();
+        }
+
         _electroParticle = ObjectPool.Instance.GetObject(POOL_NAME.ELECTRO);
 
         float scale = 1f;
@@ -1356,7 +1361,10 @@ public class CWolf : CObject
             return false;
         }
 
-        StageManager.Instance.FlashMaterial(_renderer.materials);
+        if (null != _renderer)
+        {
+            StageManager.Instance.FlashMaterial(_renderer.materials);
+        }
 
         switch(_status)
         {

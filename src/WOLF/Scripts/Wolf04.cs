@@ -121,6 +121,10 @@ public class Wolf04 : CWolf
 						targetPos = StageManager.Instance._housePosition;
 						_target = null;
 					}
+					else
+					{
+						_playerTarget = null;
+					}
 					if (_playerTarget != null)
 					{
 						if (_bossFarAttackDelay <= 0f && _playerTarget != null)
@@ -286,6 +290,7 @@ public class Wolf04 : CWolf
 						StartCoroutine(_attackProc);
 					}
 					fs = 0f;
+					_attackRangeCheckFs = 0f;
 				}
 			}
 			yield return null;

@@ -57,13 +57,13 @@ public class SoldierOne : CSoldier
                             if (null == _target)
                             {
                                 fs = 0;
-                                continue;
+                                break;
                             }
 
                             distance = (_target._transform.position - _transform.position).sqrMagnitude;
                             for (int i = index + 1; i < wolfList.Count; i++)
                             {
-                                if (wolfList[i]._transform.position.z < this._transform.position.z)
+                                if (wolfList[i]._transform.position.z < this._transform.position.z || wolfList[i]._isWaitForTutorial)
                                 {
                                     continue;
                                 }

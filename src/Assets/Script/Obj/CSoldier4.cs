@@ -57,7 +57,7 @@ public class SoldierFour : CSoldier
                             if (null == _target)
                             {
                                 fs = 0;
-                                continue;
+                                break;
                             }
 
                             distance = (_target._transform.position - _transform.position).sqrMagnitude;

@@ -57,7 +57,7 @@ public class SoldierSix : CSoldier
                             if (null == _target)
                             {
                                 fs = 0;
-                                continue;
+                                break;
                             }
 
                             distance = (_target._transform.position - _transform.position).sqrMagnitude;

@@ -57,7 +57,7 @@ public class SoldierTwo : CSoldier
                             if (null == _target)
                             {
                                 fs = 0f;
-                                continue;
+                                break;
                             }
 
                             distance = (_target._transform.position - _transform.position).sqrMagnitude;

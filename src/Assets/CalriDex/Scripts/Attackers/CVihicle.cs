@@ -240,6 +240,7 @@ public class CVihicle : CObject
 
     private IEnumerator DeathProc()
     {
+        CheckKnockBack();
         SetStatus(STATUS.DEATH);
         _animation.Stop();
         _collider.enabled = false;

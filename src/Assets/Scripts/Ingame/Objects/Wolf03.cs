@@ -159,6 +159,10 @@ public class Wolf03 : CWolf
                                 targetPos = SingletonMonoBehaviour<StageManager>.Instance._housePosition;
                                 _target = null;
                             }
+                            else
+                            {
+                                _playerTarget = null;
+                            }
 
                             if (_playerTarget != null)
                             {
@@ -347,6 +351,7 @@ public class Wolf03 : CWolf
                             }
 
                             fs = 0;
+                            _attackRangeCheckFs = 0;
                         }
                     }
                     break;

@@ -140,6 +140,10 @@ public class Wolf10 : CWolf
                             targetPos = SingletonMonoBehaviour<StageManager>.Instance._housePosition;
                             _target = null;
                         }
+                        else
+                        {
+                            _playerTarget = null;
+                        }
                         
                         if (null != _playerTarget)
                         {
@@ -328,6 +332,7 @@ public class Wolf10 : CWolf
                         }
 
                         fs = 0.0f;
+                        _attackRangeCheckFs = 0.0f;
                     }
                     break;
             }
