@@ -100,7 +100,7 @@ public class FireBaseDatabaseManager : SingletonMonoBehaviour <FireBaseDatabaseM
                 {
                     // Firebase Unity SDK is not safe to use here.
                 }
-            });
+            }, TaskScheduler.FromCurrentSynchronizationContext());
         }
         else
         {
@@ -149,7 +149,7 @@ public class FireBaseDatabaseManager : SingletonMonoBehaviour <FireBaseDatabaseM
 
         if (SingletonMonoBehaviour<FaceBookManager>.Instance.IsLoggedIn)
         {
-            _reference.Child(_rootPath).Child(_userIdValue).GetValueAsync().ContinueWith(OnLoadPlayData);
+            _reference.Child(_rootPath).Child(_userIdValue).GetValueAsync().ContinueWith(OnLoadPlayData, TaskScheduler.FromCurrentSynchronizationContext());
         } else {
             CPlayerData data = new CPlayerData (SingletonMonoBehaviour<GameManager>.Instance._playData);
             _action.Invoke (data, false);
@@ -198,7 +198,7 @@ public class FireBaseDatabaseManager : SingletonMonoBehaviour <FireBaseDatabaseM
         {
             var json = JSON.Parse (task.Result.GetRawJsonValue ());
 
-            if (json ["admobdelay"].Value != null)
+            if (!string.IsNullOrEmpty (json ["admobdelay"].Value))
             {
                 _admobDelay = Convert.ToInt32 (json ["admobdelay"].Value);
             }
