@@ -138,6 +138,27 @@ public class FacebookTests : IDisposable
     }
 
     [Fact]
+    public void ACancelledHeartDialogKeepsTheFriendsListed()
+    {
+        GamePlayer player = FacebookLogin();
+        player.Run("wait 20", "click " + Toggle, "wait 1", "click " + Toggle + "/Mail", "wait 1");
+        Facebook.Unity.FB.CancelRequests = true;           // the user closes the request dialog without sending
+        try
+        {
+            player.Run("click UIFacebookFriends/Popup/Send", "wait 1", "click " + Friends + "/Ok", "wait 1");
+            Assert.Contains("Pinky Pig", player.Run("show " + Friends + "/List"));
+            player.Run("click UIFacebookFriends/Popup/Request", "wait 1", "click " + Friends + "/Ok", "wait 1");
+            Assert.Contains("Pinky Pig", player.Run("show " + Friends + "/List"));
+            Assert.Empty(Game._playData._heartSendTime);
+            Assert.Empty(Game._playData._heartRequestTime);
+        }
+        finally
+        {
+            Facebook.Unity.FB.CancelRequests = false;
+        }
+    }
+
+    [Fact]
     public void LoggingOutInSettingsStopsTheCloudWrites()
     {
         GamePlayer player = FacebookLogin();

@@ -1,7 +1,8 @@
 // Stands in for the Facebook SDK for Unity (Facebook.Unity): a plain local sign-in and Graph API. The user, the
 // friends and the app requests waiting for the user come from <data folder>/facebook.json, first copied from the
 // settings file Facebook/facebook.json beside the program; logging in and out, requests sent and requests deleted
-// are written back to the data folder's copy. Callbacks are called at once.
+// are written back to the data folder's copy. Callbacks are called at once. Only a test's own code may set
+// FB.CancelRequests: the user then closes the app request dialog without sending.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -38,6 +39,7 @@ namespace Facebook.Unity
 
         public static bool IsInitialized => _data != null;
         public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
+        public static bool CancelRequests;
 
         public static void Init(InitDelegate onInitComplete)
         {
@@ -97,6 +99,7 @@ namespace Facebook.Unity
         public static void AppRequest(string message, IEnumerable<string> to, string data, string title, FacebookDelegate callback)
         {
             if (!IsLoggedIn) { callback(new FBResult { Error = "Not logged in" }); return; }
+            if (CancelRequests) { callback(new FBResult { Cancelled = true }); return; }
             if (_data["sent"] is not JArray sent) _data["sent"] = sent = new JArray();
             string request = "request" + DateTime.UtcNow.Ticks;
             foreach (string id in to)

@@ -190,7 +190,7 @@ public class FaceBookManager : SingletonMonoBehaviour<FaceBookManager>
         List<string> ids = new List<string>(friendIds);
         FB.AppRequest("A heart for you!", ids, ((int)HEART_KIND.RECIEVE).ToString(), "Piggy Royale", (FBResult result) =>
         {
-            if (!string.IsNullOrEmpty(result.Error))
+            if (!string.IsNullOrEmpty(result.Error) || result.Cancelled)
                 return;
             long endTime = SingletonMonoBehaviour<GameManager>.Instance.GetUtcTime().Add(_heartDelay).Ticks;
             for (int i = 0; i < ids.Count; ++i)
@@ -208,7 +208,7 @@ public class FaceBookManager : SingletonMonoBehaviour<FaceBookManager>
         List<string> ids = new List<string>(friendIds);
         FB.AppRequest("Send me a heart!", ids, ((int)HEART_KIND.REQUEST).ToString(), "Piggy Royale", (FBResult result) =>
         {
-            if (!string.IsNullOrEmpty(result.Error))
+            if (!string.IsNullOrEmpty(result.Error) || result.Cancelled)
                 return;
             long endTime = SingletonMonoBehaviour<GameManager>.Instance.GetUtcTime().Add(_heartDelay).Ticks;
             for (int i = 0; i < ids.Count; ++i)
