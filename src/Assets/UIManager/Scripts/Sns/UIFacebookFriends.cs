@@ -453,13 +453,16 @@ public class UIFacebookFriends : SingletonMonoBehaviour<UIFacebookFriends>
       for (int i = 0; i < _heartFriendsInfo.Count; i++)
       {
           FACEBOOK_FREIND data = _heartFriendsInfo[i];
+          if (!SingletonMonoBehaviour<FaceBookManager>.Instance._friendsPictureData.ContainsKey(data._id)) continue;
           data._isGetTexture = true;
           data._textrue = SingletonMonoBehaviour<FaceBookManager>.Instance._friendsPictureData[data._id]._picture;
+          _heartFriendsInfo[i] = data;
       }
       LinkedList<CListViewItem> items = _listView.GetList();
       foreach( CListViewItem item in items)
       {
           FacebookFriendItem refresh = item.m_GameObject.GetComponent<FacebookFriendItem>();
+          if (!SingletonMonoBehaviour<FaceBookManager>.Instance._friendsPictureData.ContainsKey(refresh.GetID)) continue;
           refresh.RefreshPicture(SingletonMonoBehaviour<FaceBookManager>.Instance._friendsPictureData[refresh.GetID]._picture);
       }
   }
