@@ -195,6 +195,18 @@ public class RewardTests
     }
 
     [Fact]
+    public void TheMeatMessageWaitsForTheCoinMessageShownBeforeIt()
+    {
+        GamePlayer player = Play.Guest();
+        // the coin is taken while the meat's ad is still to come
+        player.Run("click Lobby Root/TopPanel/FreeCoin", "wait 1", "click " + FreeCoin + "/FreeMeat/Button", "click " + FreeCoin + "/FreeCoin/Button", "wait 3");
+        Assert.Contains(Got(30, 300), player.Run("show " + Message));
+        Assert.Contains(Got(31, 5), player.Run("click " + Message + "/Ok", "wait 1", "show " + Message));
+        Assert.Contains("Count  \"600\"", player.Run("show " + FreeCoin + "/CoinDouble"));
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void AQuestFinishedInAStageIsClaimedOnceThenTheNextStepShowsAndClosingShowsAnInterstitial()
     {
         GamePlayer player = Play.Guest();

@@ -73,7 +73,7 @@ public class MessagePopupManager : SingletonMonoBehaviour<MessagePopupManager>
 
     private System.Collections.IEnumerator MessagePopupProc()
     {
-        MESSAGE_POPUP_INFO info = _messageQueue.Dequeue();
+        MESSAGE_POPUP_INFO info = _messageQueue.Peek();
 
         SingletonMonoBehaviour<SoundManager>.Instance.PlayOneShotDefaultSource(AUDIOMIXERGROUP.EFFECT_MASTER, AUDIOCLIP.CHOICE_FAIL);
 
@@ -92,6 +92,7 @@ public class MessagePopupManager : SingletonMonoBehaviour<MessagePopupManager>
 
         while (_isMessagePopup)
             yield return null;
+        _messageQueue.Dequeue();
 
         if (_messageQueue.Count > 0)
         {
@@ -129,6 +130,7 @@ public class MessagePopupManager : SingletonMonoBehaviour<MessagePopupManager>
     private void CloseMessagePopup(bool value)
     {
         _gameObject.SetActive(false);
+        _isMessagePopup = false;
     }
 
     public void AddCloseFunc(Action<bool> action)
