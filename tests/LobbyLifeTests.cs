@@ -100,6 +100,15 @@ public class LobbyLifeTests
     }
 
     [Fact]
+    public void BackFromTheBackgroundTheClockIsTheServerTime()
+    {
+        GamePlayer player = Play.Guest();
+        Game.GetUtcTime();
+        player.Run("focus off", "wait 300", "focus on", "wait 2");
+        Assert.InRange(Game.GetUtcTime() - DateTime.UtcNow, TimeSpan.FromSeconds(-5), TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
     public void SettingsSwitchesAreKeptAndTheLinksOpen()
     {
         string data = Play.NewDataDir();
@@ -159,6 +168,24 @@ public class LobbyLifeTests
         Assert.Equal(LANGUAGE.ENG, messages._language);
         Assert.Contains("Label  \"Notifications\"", player.Run("show Configuration/Popup/Noti"));
         Play.NoErrors();
+    }
+
+    [Fact]
+    public void AChineseDeviceGetsChineseAndKeepsIt()
+    {
+        UnityEngine.EngineHost.Language = UnityEngine.SystemLanguage.ChineseSimplified;
+        try
+        {
+            string data = Play.NewDataDir();
+            Play.Guest(data);
+            Assert.Equal(LANGUAGE.CHN, Play.The<MessageManager>()._language);
+            GamePlayer player = Play.Guest(data);
+            Assert.Contains("Label  \"繁體中文\"", player.Run("click " + Toggle + "/Setting", "show Configuration/Popup/Language"));
+        }
+        finally
+        {
+            UnityEngine.EngineHost.Language = UnityEngine.SystemLanguage.English;
+        }
     }
 
     // The lobby entered from a stage, as the stage's exit does.

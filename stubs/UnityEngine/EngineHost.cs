@@ -18,6 +18,7 @@ namespace UnityEngine
         public static string ProjectRoot { get; private set; }
         public static string DataPath { get; private set; }
         public static bool Offline { get; set; }
+        public static SystemLanguage Language { get; set; } = SystemLanguage.English;   // the device's language; a test may set it
         public static string Version { get; set; } = "1.0.0";
         public static string SceneName { get; private set; }
         public static bool QuitRequested { get; private set; }

@@ -55,7 +55,7 @@ namespace UnityEngine
         public static string temporaryCachePath { get { string p = Path.Combine(EngineHost.DataPath, "cache"); Directory.CreateDirectory(p); return p; } }
         public static NetworkReachability internetReachability { get { return EngineHost.Offline ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static string version { get { return EngineHost.Version; } }
-        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+        public static SystemLanguage systemLanguage { get { return EngineHost.Language; } }
         public static bool isEditor { get { return false; } }
         public static int targetFrameRate { get; set; }
         public static void OpenURL(string url) { EngineHost.Out.WriteLine("OpenURL " + url); }

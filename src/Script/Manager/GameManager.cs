@@ -417,6 +417,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
                 _isGetTime = true;
                 _utcDateTime = DateTime.UtcNow;
             }
+            _preTime = Time.realtimeSinceStartup;
         }
         StartCoroutine("GameRun");
     }
@@ -466,6 +467,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
                 _isGetTime = true;
                 _utcDateTime = DateTime.UtcNow;
             }
+            _preTime = Time.realtimeSinceStartup;
 
             if (_refreshTimeAction != null)
             {

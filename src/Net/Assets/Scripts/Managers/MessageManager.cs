@@ -33,6 +33,8 @@ public class MessageManager : SingletonMonoBehaviour<MessageManager>
                 case SystemLanguage.Russian:        _language = LANGUAGE.RUS; break;
                 case SystemLanguage.Japanese:       _language = LANGUAGE.JAP; break;
                 case SystemLanguage.Chinese:        _language = LANGUAGE.CHN; break;
+                case SystemLanguage.ChineseSimplified:  _language = LANGUAGE.CHN; break;
+                case SystemLanguage.ChineseTraditional: _language = LANGUAGE.CHN; break;
                 case SystemLanguage.Thai:           _language = LANGUAGE.THA; break;
                 case SystemLanguage.Indonesian:     _language = LANGUAGE.IDS; break;
                 case SystemLanguage.Vietnamese:     _language = LANGUAGE.VIT; break;
@@ -54,6 +56,8 @@ public class MessageManager : SingletonMonoBehaviour<MessageManager>
                 case SystemLanguage.Russian:        _language = LANGUAGE.RUS; break;
                 case SystemLanguage.Japanese:       _language = LANGUAGE.JAP; break;
                 case SystemLanguage.Chinese:        _language = LANGUAGE.CHN; break;
+                case SystemLanguage.ChineseSimplified:  _language = LANGUAGE.CHN; break;
+                case SystemLanguage.ChineseTraditional: _language = LANGUAGE.CHN; break;
                 case SystemLanguage.Thai:           _language = LANGUAGE.THA; break;
                 case SystemLanguage.Indonesian:     _language = LANGUAGE.IDS; break;
                 case SystemLanguage.Vietnamese:     _language = LANGUAGE.VIT; break;
