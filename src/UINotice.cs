@@ -100,9 +100,9 @@ public class UINotice : SingletonMonoBehaviour<UINotice>
 
 			string url = SingletonMonoBehaviour<GameManager>.Instance._noticeUrl[curIndex];
 
-			string localUrl = string.Format("{0}/{1}.png", new object[] { Application.temporaryCachePath, url.Substring(url.Length - 10, 10) });
+			string localUrl = string.Format("file://{0}/{1}.png", new object[] { Application.temporaryCachePath, url.Substring(url.Length - 10, 10) });
 
-			using (WWW asset = WWW.LoadFromCacheOrDownload(localUrl, 1))
+			using (WWW asset = new WWW(localUrl))
 			{
 				yield return asset;
 
@@ -134,8 +134,10 @@ public class UINotice : SingletonMonoBehaviour<UINotice>
 
 				if (www.error == null)
 				{
-					Texture2D tex = new Texture2D(www.texture.width, www.texture.height, TextureFormat.ARGB32, false);
-					tex.SetPixels(0, 0, www.texture.width, www.texture.height, www.texture.GetPixels());
+					Texture2D downloaded = www.texture;
+					Texture2D tex = new Texture2D(downloaded.width, downloaded.height, TextureFormat.ARGB32, false);
+					tex.SetPixels(0, 0, downloaded.width, downloaded.height, downloaded.GetPixels());
+					Destroy(downloaded);
 					tex.Apply();
 
 					_texture.mainTexture = tex;

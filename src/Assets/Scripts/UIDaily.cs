@@ -30,7 +30,7 @@ public class UIDaily : SingletonMonoBehaviour<UIDaily>
 		else
 		{
 			System.DateTime onlineTime = new System.DateTime(SingletonMonoBehaviour<GameManager>.Instance._playData._dailyTime);
-			if (onlineTime.Day == SingletonMonoBehaviour<GameManager>.Instance.GetUtcTime().Day)
+			if (onlineTime.Date == SingletonMonoBehaviour<GameManager>.Instance.GetUtcTime().Date)
 			{
 				_dailyCount = SingletonMonoBehaviour<GameManager>.Instance._playData._dailyCount;
 				isopen = true;

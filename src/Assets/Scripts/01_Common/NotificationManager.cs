@@ -146,7 +146,7 @@ public class NotificationManager : SingletonMonoBehaviour<NotificationManager>
     public void SendNotification(int id, long delay, string title, string message, Color32 bgColor, bool sound = true, bool vibrate = true, bool lights = true, string bigIcon = "", NotificationExecuteMode executeMode = NotificationExecuteMode.Inexact)
     {
         if (pluginClass != null)
-            pluginClass.CallStatic("SetNotification", id, delay * 1000, title, message, message, (sound ? 1 : 0), (vibrate ? 1 : 0), (lights ? 1 : 0), bigIcon, "notify_icon_small", 0, (int)executeMode, mainActivityClassName);
+            pluginClass.CallStatic("SetNotification", id, delay * 1000, title, message, message, (sound ? 1 : 0), (vibrate ? 1 : 0), (lights ? 1 : 0), bigIcon, "notify_icon_small", ((int)bgColor.r * 65536 + (int)bgColor.g * 256 + (int)bgColor.b), (int)executeMode, mainActivityClassName);
     }
 
     /// <summary>
