@@ -40,7 +40,7 @@ public class FireBaseAuthManager : SingletonMonoBehaviour<FireBaseAuthManager>
             }
             _user = task.Result;
             SingletonMonoBehaviour<LoginManager>.Instance.FirebaseLoginComplete();
-        });
+        }, TaskScheduler.FromCurrentSynchronizationContext());
     }
 
     private void RetrySignIn(bool value)
