@@ -143,6 +143,22 @@ public class FieldItemTests
     }
 
     [Fact]
+    public void ASecondAttackItemWhileTheFirstIsOnDoesNotStackTheBonus()
+    {
+        GamePlayer player = InWave(6);
+        StageManager stage = Play.The<StageManager>();
+        FieldInfo canTouch = typeof(FieldItem).GetField("_canTouch", BindingFlags.NonPublic | BindingFlags.Instance);
+        for (int i = 0; i < 2; i++)
+        {
+            CObject item = Play.The<ObjectPool>().GetObject(POOL_NAME.FIELD_ATTACK);
+            item.InitFieldItem(new Vector3(0f, 3f, 20f), 0.5f, 10f, FILED_ITEM_KIND.ATTACK_INCREASE, POOL_NAME.FIELD_ATTACK);
+            ThrowAt(player, "FIELD_ATTACK(Clone)", () => !(bool)canTouch.GetValue(item));
+            Assert.Equal(1.5f, stage._attackIncrease);
+        }
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void BelowTheTablesFirstUnlockWaveNoItemComes()
     {
         GamePlayer player = InWave(4);

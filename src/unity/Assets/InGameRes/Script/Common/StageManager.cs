@@ -1551,6 +1551,7 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 			case FILED_ITEM_KIND.ATTACK_INCREASE :
 				if(null != _attackIncreaseProc) {
 					StopCoroutine(_attackIncreaseProc);
+					_attackIncrease = 1;
 				}
 				_attackIncreaseProc = AttackIncreaseProc(value, time);
 				StartCoroutine(_attackIncreaseProc);
