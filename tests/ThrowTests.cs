@@ -56,7 +56,11 @@ public class ThrowTests
         Assert.Contains("FEEDBACK(Clone)  sprite=touch", player.Run("show Ingame Root/HUD"));
         Assert.Contains("guage  screen=", player.Run("show DestPoint/AIM(Clone)"));
 
-        player.Run("wait 0.2", "release", "wait 1");
+        player.Run("wait 0.2", "release");
+        DeathMesh mesh = null;
+        player.WaitFor(() => (mesh = Object.FindObjectsOfType<DeathMesh>().FirstOrDefault(d => d.gameObject.activeInHierarchy)) != null, 1f, 0.05f);
+        Assert.All(mesh._rigidBody, p => Assert.InRange(p.velocity.z, -1f, 1f));    // its pieces burst up where it fell
+        player.Run("wait 0.7");
         Assert.True(wolf._isDeath);
         Assert.Contains("EYE(Clone)", player.Run("show"));
         player.Run("wait 3");
@@ -65,6 +69,17 @@ public class ThrowTests
         Assert.Equal(10, stage._coin);                 // the Gray Wolf's gold
         Assert.Contains("\"10\"", player.Run("show Ingame Root/CoinPanel/Label"));
         Assert.NotEqual(remain, player.Run("show Ingame Root/TopPanel/Wolf/Label"));
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void AThrownLogRollsOnThenBreaksIntoBitsThatBurstUpWhereItBroke()
+    {
+        GamePlayer player = InWave(3);
+        player.Run("press 640 450", "wait 0.2", "release");
+        Log log = Object.FindObjectsOfType<Log>().Single(l => l.gameObject.activeInHierarchy);
+        player.WaitFor(() => log._bits[0].activeSelf, 5f, 0.05f);
+        Assert.All(log._throwMeshs, b => Assert.InRange(b.velocity.z, -3f, 3f));
         Play.NoErrors();
     }
 

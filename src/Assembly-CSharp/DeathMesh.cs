@@ -44,7 +44,7 @@ public class DeathMesh : CObject
     {
         for (int i = 0; i < _rigidBody.Length; i++)
         {
-            _rigidBody[i].AddExplosionForce(_power, _randomDir[i], 200, 10, ForceMode.Acceleration);
+            _rigidBody[i].AddExplosionForce(_power, _transform.position - _randomDir[i], 200, 10, ForceMode.Acceleration);
         }
         yield return _wait;
 

@@ -188,7 +188,7 @@ public class Log : CWeapon
         for (int x = 0; x < _throwMeshs.Length; ++x)
         {
             _randomDir = new Vector3(Random.Range(-10.0f, 10.0f), Random.Range(1.0f, 10.0f), Random.Range(-10.0f, 10.0f)).normalized;
-            _throwMeshs[x].AddExplosionForce(500.0f, _randomDir, 300.0f, 5.0f, ForceMode.Acceleration);
+            _throwMeshs[x].AddExplosionForce(500.0f, _bitsParent.position - _randomDir, 300.0f, 5.0f, ForceMode.Acceleration);
         }
 
         yield return _wait;
