@@ -15,6 +15,7 @@ namespace UnityEngine
     {
         internal AnimationClip clip;
         public float speed { get; set; } = 1f;
+        public float time { get; set; }
         public string name { get { return clip.name; } }
         public float length { get { return clip.length; } }
     }
@@ -61,6 +62,7 @@ namespace UnityEngine
             return true;
         }
         public void Stop() { _playing = null; }
+        public void Sample() { }
         public bool isPlaying
         {
             get { return _playing != null && isActiveAndEnabled && (Time.scaledClock - _start) * System.Math.Abs(_playing.speed) < _playing.clip.length - 1e-6; }

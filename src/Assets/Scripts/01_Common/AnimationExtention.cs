@@ -17,6 +17,16 @@ public class AnimationExtention : MonoBehaviour
         ani.Play(_state.name);
     }
 
+    // The legacy Animation runs on scaled time: sample the clip at the real time played, so it moves at timeScale 0 too.
+    void Update()
+    {
+        if (_isPlaying)
+        {
+            _state.time = Time.realtimeSinceStartup - _startTime;
+            GetComponent<Animation>().Sample();
+        }
+    }
+
     public void Stop()
     {
         _state = null;
