@@ -7,7 +7,7 @@ public class ParticleExtention : MonoBehaviour
     private GameObject _gameobject;
     private ParticleSystem _particle;
 
-    private bool _withChildren;
+    private bool _withChildren = true;
     public bool _isPlaying { get; private set; }
     private float _length;
 
@@ -41,7 +41,10 @@ public class ParticleExtention : MonoBehaviour
     public void Play()
     {
         _gameobject.SetActive(true);
+        _withChildren = true;
 
+        if (null != _playProc)
+            StopCoroutine(_playProc);
         _playProc = PlayParticle();
         StartCoroutine(_playProc);
     }
@@ -51,6 +54,8 @@ public class ParticleExtention : MonoBehaviour
         _gameobject.SetActive(true);
         _withChildren = withChildren;
 
+        if (null != _playProc)
+            StopCoroutine(_playProc);
         _playProc = PlayParticle();
 
         StartCoroutine(_playProc);
@@ -70,11 +75,11 @@ public class ParticleExtention : MonoBehaviour
         {
             if (_isLoop)
             {
-                _particle.Simulate(Time.unscaledDeltaTime, true, true);
+                _particle.Simulate(Time.unscaledDeltaTime, _withChildren, true);
 
                 while (_isPlaying)
                 {
-                    _particle.Simulate(Time.unscaledDeltaTime, true, false);
+                    _particle.Simulate(Time.unscaledDeltaTime, _withChildren, false);
                     fs += Time.unscaledDeltaTime;
 
                     if (fs >= _length)
@@ -85,11 +90,11 @@ public class ParticleExtention : MonoBehaviour
             }
             else
             {
-                _particle.Simulate(Time.unscaledDeltaTime, true, true);
+                _particle.Simulate(Time.unscaledDeltaTime, _withChildren, true);
 
-                while (fs <= _length)
+                while (_isPlaying && fs <= _length)
                 {
-                    _particle.Simulate(Time.unscaledDeltaTime, true, false);
+                    _particle.Simulate(Time.unscaledDeltaTime, _withChildren, false);
                     fs += Time.unscaledDeltaTime;
 
                     yield return null;
@@ -98,9 +103,9 @@ public class ParticleExtention : MonoBehaviour
         }
         else
         {
-            _particle.Play();
+            _particle.Play(_withChildren);
 
-            while (_particle.isPlaying)
+            while (_isPlaying && _particle.isPlaying)
                 yield return null;
         }
         _playProc = null;
