@@ -120,7 +120,7 @@ public class BattleAxe : CWeapon
                 }
                 if (isInWolf)
                 {
-                    _dmgPercent -= 0.2f * _attackCount;
+                    _dmgPercent = 1f - 0.2f * _attackCount;
                     _dmgPercent = Mathf.Max(0.1f, _dmgPercent);
                     _targetWolf.SetDamage(GetDamage(_isMaxPower, _dmgPercent), true, _isMaxPower, _transform.position, 10f, true, _isCritical);
                     ++_attackCount;

@@ -69,6 +69,7 @@ public class ContinueThreeLog : SingletonMonoBehaviour<ContinueThreeLog> {//ìŠ¤í
 
 	public void Init(){
 		if (_startProc != null) StopCoroutine(_startProc);
+		for (int i = 0; i < _shotProces.Length; i++) StopCoroutine(_shotProces[i]);
 
 		_isUsing = true;
 		_gameobject.SetActive(true);

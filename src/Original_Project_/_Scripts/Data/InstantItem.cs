@@ -109,7 +109,7 @@ public class InstantItem : MonoBehaviour
             for (int j = 0; j < _percentList.Count; j++)
             {
                 current += _percentList[j];
-                if (randomValue <= current)
+                if (randomValue < current)
                 {
                     index = _idList[j];
                     _appearItemList.Add(index);

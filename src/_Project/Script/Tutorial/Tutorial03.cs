@@ -117,6 +117,7 @@ public class Tutorial03 : TutorialBase
         _fingerAni.Play(_fingerAniName[0]);
         _feedObj.SetActive(true);
 
+        fs = 0;
         _nextArrow.SetActive(false);
         _isStartBtnClick = false;
         _click.SetActive(false);

@@ -236,6 +236,7 @@ public class CWeapon : CObject
     {
         if (isCharging == true)
         {
+            _isCritical = false;
             _damge = _atkValue * StageManager.Instance._addDamage;
             return Mathf.Ceil((_atkValue * (1.0f + Random.Range(-0.05f, 0.06f)) * StageManager.Instance._attackIncrease + _damge) * damagePercent);
         }
