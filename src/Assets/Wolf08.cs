@@ -357,7 +357,7 @@ public class Wolf08 : CWolf
 		}
 		else
 		{
-			SingletonMonoBehaviour<SoundManager>.Instance.PlayOneshot(AUDIOMIXERGROUP.EFFECT_MASTER, _audioSource, (AUDIOCLIP)(_isFullcharging ? 29 : Random.Range(1, 4)));
+			SingletonMonoBehaviour<SoundManager>.Instance.PlayOneshot(AUDIOMIXERGROUP.EFFECT_MASTER, _audioSource, (AUDIOCLIP)(_isFullcharging ? (int)AUDIOCLIP.WOLF_DIE : Random.Range((int)AUDIOCLIP.WOLFDEATH1, (int)AUDIOCLIP.WOLFDEATH3 + 1)));
 		}
 	}
 	#endregion

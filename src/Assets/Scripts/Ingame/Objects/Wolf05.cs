@@ -303,7 +303,7 @@ public class Wolf05 : CWolf
 		}
 		else
 		{
-			SoundManager.Instance.PlayOneshot(AUDIOMIXERGROUP.EFFECT_MASTER, _audioSource, (AUDIOCLIP)((!_isFullcharging) ? UnityEngine.Random.Range(1, 4) : 29));
+			SoundManager.Instance.PlayOneshot(AUDIOMIXERGROUP.EFFECT_MASTER, _audioSource, (AUDIOCLIP)((!_isFullcharging) ? UnityEngine.Random.Range((int)AUDIOCLIP.WOLFDEATH1, (int)AUDIOCLIP.WOLFDEATH3 + 1) : (int)AUDIOCLIP.WOLF_DIE));
 		}
 	}
 }
