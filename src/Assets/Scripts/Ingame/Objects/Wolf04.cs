@@ -84,10 +84,9 @@ public class Wolf04 : CWolf
 		_playerTarget = StageManager.Instance._player;
 		while (!_isDeath && !_bossPattern._isPatternEnd)
 		{
-			STATUS status = _status;
-			if (status != STATUS.IDLE)
+			if (_status != STATUS.IDLE)
 			{
-				if (status == STATUS.KNOCKBACK)
+				if (_status == STATUS.KNOCKBACK)
 				{
 					if (_bossFarAttackDelay > 0f)
 					{
@@ -224,7 +223,7 @@ public class Wolf04 : CWolf
 									_bossPattern._dstLine = (int)_lineNumber + UnityEngine.Random.Range(-1, 2);
 									_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
 									_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
-									_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + ((long)_bossPattern._dstLine - (long)((ulong)_lineNumber)));
+									_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + (_bossPattern._dstLine - _lineNumber));
 								}
 								break;
 							}
@@ -253,7 +252,7 @@ public class Wolf04 : CWolf
 									_bossPattern._dstLine = (int)_lineNumber + UnityEngine.Random.Range(-1, 2);
 									_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
 									_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
-									_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + ((long)_bossPattern._dstLine - (long)((ulong)_lineNumber)));
+									_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + (_bossPattern._dstLine - _lineNumber));
 								}
 								break;
 							}
@@ -272,7 +271,7 @@ public class Wolf04 : CWolf
 									_bossPattern._dstLine = (int)_lineNumber + UnityEngine.Random.Range(-1, 2);
 									_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
 									_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
-									_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + ((long)_bossPattern._dstLine - (long)((ulong)_lineNumber)));
+									_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + (_bossPattern._dstLine - _lineNumber));
 								}
 								break;
 							}
@@ -310,8 +309,7 @@ public class Wolf04 : CWolf
 		float shotTime = 0f;
 		bool isShot = false;
 		float fs = 0f;
-		STATUS status = _status;
-		if (status != STATUS.ATTACK)
+		if (_status != STATUS.ATTACK)
 		{
 			yield return null;
 		}
@@ -353,8 +351,7 @@ public class Wolf04 : CWolf
 		float range = 885f * _property._range * 0.01f;
 		while (true)
 		{
-			STATUS status = _status;
-			if (status != STATUS.MOVE)
+			if (_status != STATUS.MOVE)
 			{
 				_attackRangeCheckFs = _attackCheckDelay;
 			}
@@ -410,8 +407,7 @@ public class Wolf04 : CWolf
 		bool isShot = false;
 		float fs = 0f;
 		Wolf4Spear _weapon = null;
-		STATUS status = _status;
-		if (status != STATUS.ATTACK)
+		if (_status != STATUS.ATTACK)
 		{
 			yield return null;
 		}

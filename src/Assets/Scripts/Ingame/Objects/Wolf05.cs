@@ -84,10 +84,9 @@ public class Wolf05 : CWolf
 		float aniLenth = 0f;
 		while (!_isDeath && !_bossPattern._isPatternEnd)
 		{
-			STATUS status = _status;
-			if (status != STATUS.IDLE)
+			if (_status != STATUS.IDLE)
 			{
-				if (status == STATUS.KNOCKBACK)
+				if (_status == STATUS.KNOCKBACK)
 				{
 					_nearBossAttackDelay += Time.deltaTime;
 					if (_nearBossAttackDelay >= delay)
@@ -157,7 +156,7 @@ public class Wolf05 : CWolf
 							_bossPattern._dstLine = (int)_lineNumber + UnityEngine.Random.Range(-1, 2);
 							_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
 							_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
-							_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + ((long)_bossPattern._dstLine - (long)((ulong)_lineNumber)));
+							_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + (_bossPattern._dstLine - _lineNumber));
 						}
 						break;
 					}
@@ -184,7 +183,7 @@ public class Wolf05 : CWolf
 							_bossPattern._dstLine = (int)_lineNumber + UnityEngine.Random.Range(-1, 2);
 							_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
 							_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
-							_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + ((long)_bossPattern._dstLine - (long)((ulong)_lineNumber)));
+							_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + (_bossPattern._dstLine - _lineNumber));
 						}
 						break;
 					}
@@ -202,7 +201,7 @@ public class Wolf05 : CWolf
 							_bossPattern._dstLine = (int)_lineNumber + UnityEngine.Random.Range(-1, 2);
 							_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
 							_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
-							_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + ((long)_bossPattern._dstLine - (long)((ulong)_lineNumber)));
+							_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + (_bossPattern._dstLine - _lineNumber));
 						}
 						break;
 					}
@@ -216,11 +215,9 @@ public class Wolf05 : CWolf
 	}
 	private void OnTriggerEnter(UnityEngine.Collider col)
 	{
-		STATUS status = _status;
-		if (status == STATUS.IDLE || status == STATUS.MOVE)
+		if (_status == STATUS.IDLE || _status == STATUS.MOVE)
 		{
-			string text = col.tag.ToUpper();
-			if (text == "SOLDIER")
+			if (col.tag.ToUpper() == "SOLDIER")
 			{
 				_target = col.GetComponent<CSoldier>();
 				if (_target._lineNumber != _lineNumber)
