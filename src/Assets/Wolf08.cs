@@ -42,7 +42,7 @@ public class Wolf08 : CWolf
 	#region Throw & Boss
 	protected override IEnumerator ThrowProc()
 	{
-		SetAnimation(_animationName[5]);
+		SetAnimation(_animationName[(int)ANIMATION_NAME.THROW]);
 
 		int index		= (int)_lineNumber + 5;
 		float fs		= 0f;
@@ -73,7 +73,7 @@ public class Wolf08 : CWolf
 		bool isStanding		= false;
 
 		SetStatus(STATUS.THROW_BOSS);
-		SetAnimation(_animationName[5]);
+		SetAnimation(_animationName[(int)ANIMATION_NAME.THROW]);
 
 		Vector3 start	= _transform.position;
 		Vector3 end		= SingletonMonoBehaviour<GridPosManager>.Instance.GetGridPos(_bossStopIndex).position;
@@ -90,7 +90,7 @@ public class Wolf08 : CWolf
 			if( isStanding == false && fs >= 0.8f )
 			{
 				isStanding = true;
-				SetAnimation(_animationName[0]);
+				SetAnimation(_animationName[(int)ANIMATION_NAME.IDLE]);
 			}
 
 			ShadowYposZero();
@@ -144,7 +144,7 @@ public class Wolf08 : CWolf
 				delay				= Random.Range(_property._bossAtkDelay, _property._bossAtkDelay + 3f);
 
 				SetStatus(STATUS.THROW_START);
-				aniLenth = SetAnimation(_animationName[6]);
+				aniLenth = SetAnimation(_animationName[(int)ANIMATION_NAME.BOSS_ATTACK_START]);
 				while( fs < aniLenth )
 				{
 					fs += Time.deltaTime;
@@ -152,7 +152,7 @@ public class Wolf08 : CWolf
 				}
 
 				SetStatus(STATUS.THROW_LOOP);
-				SetAnimation(_animationName[7]);
+				SetAnimation(_animationName[(int)ANIMATION_NAME.BOSS_ATTACK_LOOP]);
 				_isBossSkillChargingSound = true;
 				SingletonMonoBehaviour<SoundManager>.Instance.PlayLoop(AUDIOMIXERGROUP.EFFECT_MASTER, _audioSource, AUDIOCLIP.BOSS_CHARGING);
 
@@ -170,7 +170,7 @@ public class Wolf08 : CWolf
 				{
 					SetStatus(STATUS.THROW_END);
 					fs = 0f;
-					aniLenth = SetAnimation(_animationName[8]);
+					aniLenth = SetAnimation(_animationName[(int)ANIMATION_NAME.BOSS_ATTACK_END]);
 					SingletonMonoBehaviour<SoundManager>.Instance.PlayOneshot(AUDIOMIXERGROUP.EFFECT_MASTER, _audioSource, AUDIOCLIP.BOSS_SHOT);
 					SingletonMonoBehaviour<StageManager>.Instance.BossCallWolf(_transform.position, _property._bossThrowCount, 4, _throwingSpeed, null);
 
@@ -181,7 +181,7 @@ public class Wolf08 : CWolf
 					}
 
 					SetStatus(STATUS.MOVE);
-					SetAnimation(_animationName[1]);
+					SetAnimation(_animationName[(int)ANIMATION_NAME.RUN]);
 				}
 
 				SetNextBossStop();
@@ -300,7 +300,7 @@ public class Wolf08 : CWolf
 				continue;
 			}
 
-			length			= SetAnimation(_animationName[2]);
+			length			= SetAnimation(_animationName[(int)ANIMATION_NAME.ATTACK]);
 			attackLength	= length * 0.47f;
 
 			while( fs < length )
@@ -318,7 +318,7 @@ public class Wolf08 : CWolf
 				yield return null;
 			}
 
-			SetAnimation(_animationName[0]);
+			SetAnimation(_animationName[(int)ANIMATION_NAME.IDLE]);
 			isAttack		= false;
 			fs				= 0f;
 			_preClipName	= string.Empty;
@@ -327,7 +327,7 @@ public class Wolf08 : CWolf
 				yield return _attackWait;
 		}
 
-		SetAnimation(_animationName[1]);
+		SetAnimation(_animationName[(int)ANIMATION_NAME.RUN]);
 		_target = null;
 		SetStatus(STATUS.MOVE);
 		_attackProc = null;

@@ -43,8 +43,8 @@ public class Wolf09 : CWolf
 	#region Throw & Boss
 	protected override IEnumerator ThrowProc()
 	{
-		SetAnimation(_animationName[5]);
-		_vihicle.SetAnimation(_animationName[5]);
+		SetAnimation(_animationName[(int)ANIMATION_NAME.THROW]);
+		_vihicle.SetAnimation(_animationName[(int)ANIMATION_NAME.THROW]);
 
 		int index		= (int)_lineNumber + 5;
 		float fs		= 0f;
@@ -69,8 +69,8 @@ public class Wolf09 : CWolf
 		float fs = 0f;
 
 		SetStatus(STATUS.THROW_BOSS);
-		SetAnimation(_animationName[5]);
-		_vihicle.SetAnimation(_animationName[5]);
+		SetAnimation(_animationName[(int)ANIMATION_NAME.THROW]);
+		_vihicle.SetAnimation(_animationName[(int)ANIMATION_NAME.THROW]);
 
 		Vector3 start	= _vihicle._transform.position;
 		Vector3 end		= SingletonMonoBehaviour<GridPosManager>.Instance.GetGridPos(_bossStopIndex).position;
@@ -82,8 +82,8 @@ public class Wolf09 : CWolf
 			yield return null;
 		}
 
-		SetAnimation(_animationName[0]);
-		_vihicle.SetAnimation(_animationName[0]);
+		SetAnimation(_animationName[(int)ANIMATION_NAME.IDLE]);
+		_vihicle.SetAnimation(_animationName[(int)ANIMATION_NAME.IDLE]);
 		_vihicle._transform.position = end;
 
 		SingletonMonoBehaviour<ObjectPool>.Instance.GetObject(POOL_NAME.WOLFDUST).SetPosition(end, 0f);
@@ -129,8 +129,8 @@ public class Wolf09 : CWolf
 				delay				= Random.Range(_property._bossAtkDelay, _property._bossAtkDelay + 3f);
 
 				SetStatus(STATUS.THROW_START);
-				aniLenth = SetAnimation(_animationName[6]);
-				_vihicle.SetAnimation(_animationName[0]);
+				aniLenth = SetAnimation(_animationName[(int)ANIMATION_NAME.BOSS_ATTACK_START]);
+				_vihicle.SetAnimation(_animationName[(int)ANIMATION_NAME.IDLE]);
 				while( fs < aniLenth )
 				{
 					fs += Time.deltaTime;
@@ -138,7 +138,7 @@ public class Wolf09 : CWolf
 				}
 
 				SetStatus(STATUS.THROW_LOOP);
-				SetAnimation(_animationName[7]);
+				SetAnimation(_animationName[(int)ANIMATION_NAME.BOSS_ATTACK_LOOP]);
 				_isBossSkillChargingSound = true;
 				SingletonMonoBehaviour<SoundManager>.Instance.PlayLoop(AUDIOMIXERGROUP.EFFECT_MASTER, _audioSource, AUDIOCLIP.BOSS_CHARGING);
 
@@ -156,7 +156,7 @@ public class Wolf09 : CWolf
 				{
 					SetStatus(STATUS.THROW_END);
 					fs = 0f;
-					aniLenth = SetAnimation(_animationName[8]);
+					aniLenth = SetAnimation(_animationName[(int)ANIMATION_NAME.BOSS_ATTACK_END]);
 					SingletonMonoBehaviour<SoundManager>.Instance.PlayOneshot(AUDIOMIXERGROUP.EFFECT_MASTER, _audioSource, AUDIOCLIP.BOSS_SHOT);
 					SingletonMonoBehaviour<StageManager>.Instance.BossCallWolf(_transform.position, _property._bossThrowCount, 5, _throwingSpeed, null);
 
@@ -167,8 +167,8 @@ public class Wolf09 : CWolf
 					}
 
 					SetStatus(STATUS.MOVE);
-					SetAnimation(_animationName[1]);
-					_vihicle.SetAnimation(_animationName[1]);
+					SetAnimation(_animationName[(int)ANIMATION_NAME.RUN]);
+					_vihicle.SetAnimation(_animationName[(int)ANIMATION_NAME.RUN]);
 				}
 
 				SetNextBossStop();
@@ -290,8 +290,8 @@ public class Wolf09 : CWolf
 				continue;
 			}
 
-			length			= SetAnimation(_animationName[2]);
-			_vihicle.SetAnimation(_animationName[2]);
+			length			= SetAnimation(_animationName[(int)ANIMATION_NAME.ATTACK]);
+			_vihicle.SetAnimation(_animationName[(int)ANIMATION_NAME.ATTACK]);
 			attackLength	= length * 0.54f;
 
 			while( fs < length )
@@ -307,8 +307,8 @@ public class Wolf09 : CWolf
 				yield return null;
 			}
 
-			SetAnimation(_animationName[0]);
-			_vihicle.SetAnimation(_animationName[0]);
+			SetAnimation(_animationName[(int)ANIMATION_NAME.IDLE]);
+			_vihicle.SetAnimation(_animationName[(int)ANIMATION_NAME.IDLE]);
 			isAttack		= false;
 			fs				= 0f;
 			_preClipName	= string.Empty;
@@ -317,8 +317,8 @@ public class Wolf09 : CWolf
 				yield return _attackWait;
 		}
 
-		SetAnimation(_animationName[1]);
-		_vihicle.SetAnimation(_animationName[1]);
+		SetAnimation(_animationName[(int)ANIMATION_NAME.RUN]);
+		_vihicle.SetAnimation(_animationName[(int)ANIMATION_NAME.RUN]);
 		_target = null;
 		SetStatus(STATUS.MOVE);
 		_vihicle.SetStatus(STATUS.MOVE);

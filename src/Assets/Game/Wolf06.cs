@@ -50,7 +50,7 @@ public class Wolf06 : CWolf
 
         SetStatus(STATUS.THROW_BOSS);
 
-        SetAnimation(CWolf._animationName[5]);
+        SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.THROW]);
 
         Vector3 start = _transform.position;
         Vector3 end = SingletonMonoBehaviour<GridPosManager>.Instance.GetGridPos(27).position;
@@ -72,7 +72,7 @@ public class Wolf06 : CWolf
 
         SingletonMonoBehaviour<StageManager>.Instance.MainCameraShaking(0.7f, 0.4f, 1f);
 
-        SetAnimation(CWolf._animationName[0]);
+        SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.IDLE]);
         StartCoroutine("SwitchPos");
 
         _throwingSpeed = 0.5f;
@@ -150,7 +150,7 @@ public class Wolf06 : CWolf
                                 _bossSkillType = SingletonMonoBehaviour<BossSkillManager>.Instance.GetBossSkill(_poolName, BOSS_SKILL_TYPE.NONE);
 
                                 SetStatus(STATUS.THROW_START);
-                                aniLenth = SetAnimation(CWolf._animationName[6]);
+                                aniLenth = SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.BOSS_ATTACK_START]);
 
                                 while (fs < aniLenth)
                                 {
@@ -184,7 +184,7 @@ public class Wolf06 : CWolf
 
                                 _skillProperty.SetPosition(_bossSkillEffectParent);
 
-                                SetAnimation(CWolf._animationName[7]);
+                                SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.BOSS_ATTACK_LOOP]);
 
                                 _isBossSkillChargingSound = true;
 
@@ -216,7 +216,7 @@ public class Wolf06 : CWolf
                                 else
                                 {
                                     SetStatus(STATUS.THROW_END);
-                                    aniLenth = SetAnimation(CWolf._animationName[8]);
+                                    aniLenth = SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.BOSS_ATTACK_END]);
                                     shotTime = aniLenth * 0.32f;
                                     fs = 0f;
 
@@ -251,7 +251,7 @@ public class Wolf06 : CWolf
                                         yield return null;
                                     }
                                     SetStatus(STATUS.MOVE);
-                                    SetAnimation(CWolf._animationName[1]);
+                                    SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.RUN]);
                                 }
 
                                 _bossFarAttackDelay = _property._bossAtkDelay;
@@ -390,7 +390,7 @@ public class Wolf06 : CWolf
         switch (_status)
         {
             case STATUS.ATTACK:
-                distance = SetAnimation(CWolf._animationName[2]);
+                distance = SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.ATTACK]);
                 shotTime = distance * 0.32f;
 
                 OffAtkParticle();
@@ -425,7 +425,7 @@ public class Wolf06 : CWolf
 
                 isShot = false;
                 fs = 0f;
-                SetAnimation(CWolf._animationName[0]);
+                SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.IDLE]);
 
                 OnAtkParticle();
 
@@ -440,7 +440,7 @@ public class Wolf06 : CWolf
 
         _attackRangeCheckFs = _attackCheckDelay;
 
-        SetAnimation(CWolf._animationName[0]);
+        SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.IDLE]);
 
         _playerTarget = null;
         _target = null;
@@ -527,7 +527,7 @@ public class Wolf06 : CWolf
         switch (_status)
         {
             case STATUS.ATTACK:
-                distance = SetAnimation(CWolf._animationName[2]);
+                distance = SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.ATTACK]);
                 shotTime = distance * 0.15f;
 
                 while ((null != _target || null != _playerTarget) && fs < distance)
@@ -563,7 +563,7 @@ public class Wolf06 : CWolf
                 isShot = false;
                 fs = 0f;
 
-                SetAnimation(CWolf._animationName[0]);
+                SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.IDLE]);
 
                 if ((null != _target && !_target._isDeath) || (null != _playerTarget && !_playerTarget._isDeath))
                     yield return _attackWait;
@@ -576,7 +576,7 @@ public class Wolf06 : CWolf
 
         _attackRangeCheckFs = _attackCheckDelay;
 
-        SetAnimation(CWolf._animationName[1]);
+        SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.RUN]);
 
         _playerTarget = null;
         _target = null;

@@ -52,7 +52,7 @@ public class Wolf07 : CWolf
 
         _renderer.enabled = true;
 
-        SetAnimation(CWolf._animationName[5]);
+        SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.THROW]);
     }
     #endregion // 커스텀 클래스
 
@@ -70,7 +70,7 @@ public class Wolf07 : CWolf
         yield return null;
         _renderer.enabled = true;
 
-        SetAnimation(CWolf._animationName[5]);
+        SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.THROW]);
 
         SingletonMonoBehaviour<SoundManager>.Instance.PlayOneshot(
             AUDIOMIXERGROUP.EFFECT_MASTER,
@@ -115,7 +115,7 @@ public class Wolf07 : CWolf
                         delay = UnityEngine.Random.Range(_property._bossAtkDelay, _property._bossAtkDelay + 3f);
 
                         SetStatus(STATUS.THROW_START);
-                        aniLenth = SetAnimation(CWolf._animationName[6]);
+                        aniLenth = SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.BOSS_ATTACK_START]);
 
                         while (fs < aniLenth)
                         {
@@ -124,7 +124,7 @@ public class Wolf07 : CWolf
                         }
                         SetStatus(STATUS.THROW_LOOP);
 
-                        SetAnimation(CWolf._animationName[7]);
+                        SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.BOSS_ATTACK_LOOP]);
 
                         _isBossSkillChargingSound = true;
 
@@ -151,7 +151,7 @@ public class Wolf07 : CWolf
                             SetStatus(STATUS.THROW_END);
 
                             fs = 0f;
-                            aniLenth = SetAnimation(CWolf._animationName[8]);
+                            aniLenth = SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.BOSS_ATTACK_END]);
 
                             SingletonMonoBehaviour<SoundManager>.Instance.PlayOneshot(
                                     AUDIOMIXERGROUP.EFFECT_MASTER,
@@ -173,7 +173,7 @@ public class Wolf07 : CWolf
                             }
 
                             SetStatus(STATUS.MOVE);
-                            SetAnimation(CWolf._animationName[1]);
+                            SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.RUN]);
                         }
 
                         switch (_bossPattern._currentRow)
@@ -320,7 +320,7 @@ public class Wolf07 : CWolf
                 continue;
             }
 
-            length = SetAnimation(CWolf._animationName[2]);
+            length = SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.ATTACK]);
             attackLength = length * 0.24f;
             attackLength2 = length * 0.42f;
 
@@ -355,7 +355,7 @@ public class Wolf07 : CWolf
                 yield return null;
             }
 
-            SetAnimation(CWolf._animationName[0]);
+            SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.IDLE]);
             
             isAttack = isAttack2 = false;
             fs = 0f;
@@ -368,7 +368,7 @@ public class Wolf07 : CWolf
             }
         }
 
-        SetAnimation(CWolf._animationName[1]);
+        SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.RUN]);
 
         _target = null;
         SetStatus(STATUS.MOVE);
