@@ -1,4 +1,4 @@
-// CWolf._animationName index for Wolf01 (Wolf.cs) and Wolf02 (SoldierTwo has its own nested ANIMATION).
+// CWolf._animationName index for Wolf01 and Wolf02 (SoldierTwo has its own nested ANIMATION).
 public enum ANIMATION
 {
     IDLE = 0,

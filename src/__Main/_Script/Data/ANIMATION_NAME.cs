@@ -1,4 +1,4 @@
-// CWolf._animationName index for Wolf03, Wolf10 and Wolf11.
+// CWolf._animationName index for Wolf03 and Wolf06 to Wolf11.
 public enum ANIMATION_NAME
 {
     IDLE = 0,
