@@ -202,7 +202,7 @@ public class Wolf08 : CWolf
 			if( _bossPattern._one <= 0 )
 			{
 				_bossPattern._currentRow++;
-				_bossStopIndex				= (BOSS_STOP_POS_INDEX)(_lineNumber + 15);
+				_bossStopIndex				= (BOSS_STOP_POS_INDEX)(_lineNumber + (int)BOSS_STOP_POS_INDEX.TITLE_FAR_1_3);
 				_throwingSpeed				= 0.8f;
 				_bossPattern._direction		= BOSS_MOVE_DIRECTION.VERTICAL;
 			}
@@ -224,7 +224,7 @@ public class Wolf08 : CWolf
 				else
 				{
 					_throwingSpeed	= 1f;
-					_bossStopIndex	= (BOSS_STOP_POS_INDEX)(_lineNumber + 10);
+					_bossStopIndex	= (BOSS_STOP_POS_INDEX)(_lineNumber + (int)BOSS_STOP_POS_INDEX.TITLE_FAR_2_3);
 				}
 				_bossPattern._direction = BOSS_MOVE_DIRECTION.VERTICAL;
 			}
@@ -252,7 +252,7 @@ public class Wolf08 : CWolf
 	private void MoveBossSideways()
 	{
 		_bossPattern._direction	= BOSS_MOVE_DIRECTION.HORIZONTAL;
-		_bossPattern._dstLine	= Mathf.Clamp((int)_lineNumber + Random.Range(-1, 2), 0, 4);
+		_bossPattern._dstLine	= Mathf.Clamp((int)_lineNumber + Random.Range(-1, 2), (int)LINE_NUMBER.LINE_0, (int)LINE_NUMBER.LINE_4);
 		_bossStopIndex			= (BOSS_STOP_POS_INDEX)(EnumExtention.ToInt(_bossStopIndex) + _bossPattern._dstLine - (int)_lineNumber);
 	}
 	#endregion

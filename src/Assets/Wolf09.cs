@@ -189,7 +189,7 @@ public class Wolf09 : CWolf
 			if( _bossPattern._one <= 0 )
 			{
 				_bossPattern._currentRow++;
-				_bossStopIndex				= (BOSS_STOP_POS_INDEX)(_lineNumber + 15);
+				_bossStopIndex				= (BOSS_STOP_POS_INDEX)(_lineNumber + (int)BOSS_STOP_POS_INDEX.TITLE_FAR_1_3);
 				_throwingSpeed				= 0.8f;
 				_bossPattern._direction		= BOSS_MOVE_DIRECTION.VERTICAL;
 			}
@@ -211,7 +211,7 @@ public class Wolf09 : CWolf
 				else
 				{
 					_throwingSpeed	= 1f;
-					_bossStopIndex	= (BOSS_STOP_POS_INDEX)(_lineNumber + 10);
+					_bossStopIndex	= (BOSS_STOP_POS_INDEX)(_lineNumber + (int)BOSS_STOP_POS_INDEX.TITLE_FAR_2_3);
 				}
 				_bossPattern._direction = BOSS_MOVE_DIRECTION.VERTICAL;
 			}
@@ -239,7 +239,7 @@ public class Wolf09 : CWolf
 	private void MoveBossSideways()
 	{
 		_bossPattern._direction	= BOSS_MOVE_DIRECTION.HORIZONTAL;
-		_bossPattern._dstLine	= Mathf.Clamp((int)_lineNumber + Random.Range(-1, 2), 0, 4);
+		_bossPattern._dstLine	= Mathf.Clamp((int)_lineNumber + Random.Range(-1, 2), (int)LINE_NUMBER.LINE_0, (int)LINE_NUMBER.LINE_4);
 		_bossStopIndex			= (BOSS_STOP_POS_INDEX)(EnumExtention.ToInt(_bossStopIndex) + _bossPattern._dstLine - (int)_lineNumber);
 	}
 	#endregion

@@ -185,7 +185,7 @@ public class Wolf07 : CWolf
                                     if (_bossPattern._one <= 0)
                                     {
                                         ++_bossPattern._currentRow;
-                                        _bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_lineNumber + 15);
+                                        _bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_lineNumber + (int)BOSS_STOP_POS_INDEX.TITLE_FAR_1_3);
                                         _throwingSpeed = 0.8f;
                                         _bossPattern._direction = BOSS_MOVE_DIRECTION.VERTICAL;
                                     }
@@ -193,8 +193,8 @@ public class Wolf07 : CWolf
                                     {
                                         _bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
                                         _bossPattern._dstLine = (int)_lineNumber + UnityEngine.Random.Range(-1, 2);
-                                        _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-                                        _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
+                                        _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+                                        _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
                                         _bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + (_bossPattern._dstLine - (int)_lineNumber));
                                     }
                                 }
@@ -215,7 +215,7 @@ public class Wolf07 : CWolf
                                         else
                                         {
                                             _throwingSpeed = 1f;
-                                            _bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_lineNumber + 10);
+                                            _bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_lineNumber + (int)BOSS_STOP_POS_INDEX.TITLE_FAR_2_3);
                                         }
 
                                         _bossPattern._direction = BOSS_MOVE_DIRECTION.VERTICAL;
@@ -224,8 +224,8 @@ public class Wolf07 : CWolf
                                     {
                                         _bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
                                         _bossPattern._dstLine = (int)_lineNumber + UnityEngine.Random.Range(-1, 2);
-                                        _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-                                        _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
+                                        _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+                                        _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
                                         _bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + (_bossPattern._dstLine - (int)_lineNumber));
                                     }
                                 }
@@ -243,8 +243,8 @@ public class Wolf07 : CWolf
                                     {
                                         _bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
                                         _bossPattern._dstLine = (int)_lineNumber + UnityEngine.Random.Range(-1, 2);
-                                        _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-                                        _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
+                                        _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+                                        _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
                                         _bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + (_bossPattern._dstLine - (int)_lineNumber));
                                     }
                                 }

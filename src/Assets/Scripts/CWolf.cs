@@ -187,7 +187,7 @@ public class CWolf : CObject
             _fullHp = _hp = (_property._hp + ((StageManager.Instance._currentWave - 1) * 5)) * _property._bossHp;
             _speed = _property._speed * _property._bossSpeed;
             _atk = (_property._atk + ((StageManager.Instance._currentWave - 1) * 2)) * _property._bossAtk;
-            _bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + 20);
+            _bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + (int)BOSS_STOP_POS_INDEX.LINE1);
             _bossFarAttackDelay = 0.0f;
 
             StringBuilder sb = new StringBuilder();

@@ -241,7 +241,7 @@ public class Wolf01 : CWolf
                                 if (_bossPattern._one <= 0)
                                 {
                                     ++_bossPattern._currentRow;
-                                    _bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + 15);
+                                    _bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + (int)BOSS_STOP_POS_INDEX.TITLE_FAR_1_3);
                                     _throwingSpeed = 0.8f;
                                     _bossPattern._direction = BOSS_MOVE_DIRECTION.VERTICAL;
                                 }
@@ -250,8 +250,8 @@ public class Wolf01 : CWolf
                                     //좌우로 움직인다
                                     _bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
                                     _bossPattern._dstLine = (int) _lineNumber + Random.Range(-1, 2);
-                                    _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-                                    _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
+                                    _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+                                    _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
 
                                     _bossStopIndex = (BOSS_STOP_POS_INDEX)(int)(_bossStopIndex.ToInt() + (_bossPattern._dstLine - _lineNumber));
                                 }
@@ -269,7 +269,7 @@ public class Wolf01 : CWolf
                                     else
                                     {
                                         _throwingSpeed = 1f;
-                                        _bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + 10);
+                                        _bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + (int)BOSS_STOP_POS_INDEX.TITLE_FAR_2_3);
                                     }
                                     _bossPattern._direction = BOSS_MOVE_DIRECTION.VERTICAL;
                                 }
@@ -277,8 +277,8 @@ public class Wolf01 : CWolf
                                     //좌우로 움직인다
                                     _bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
                                     _bossPattern._dstLine = (int) _lineNumber + Random.Range(-1, 2);
-                                    _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-                                    _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
+                                    _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+                                    _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
 
                                     _bossStopIndex = (BOSS_STOP_POS_INDEX)(int) (_bossStopIndex.ToInt() +  (_bossPattern._dstLine - _lineNumber));
                                 }
@@ -297,8 +297,8 @@ public class Wolf01 : CWolf
                                     //좌우로 움직인다
                                     _bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
                                     _bossPattern._dstLine = (int) _lineNumber + Random.Range(-1, 2);
-                                    _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-                                    _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
+                                    _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+                                    _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
 
                                     _bossStopIndex = (BOSS_STOP_POS_INDEX)(int) (_bossStopIndex.ToInt() + (_bossPattern._dstLine - _lineNumber));
                                 }

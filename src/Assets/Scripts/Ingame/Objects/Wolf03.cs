@@ -267,7 +267,7 @@ public class Wolf03 : CWolf
                                                 if (_bossPattern._one <= 0)
                                                 {
                                                     _bossPattern._currentRow++;
-                                                    _bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + 15);
+                                                    _bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + (int)BOSS_STOP_POS_INDEX.TITLE_FAR_1_3);
                                                     _throwingSpeed = 0.8f;
                                                     _bossPattern._direction = BOSS_MOVE_DIRECTION.VERTICAL;
                                                 }
@@ -275,8 +275,8 @@ public class Wolf03 : CWolf
                                                 {
                                                     _bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
                                                     _bossPattern._dstLine = (int)_lineNumber + Random.Range(-1, 2);
-                                                    _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-                                                    _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
+                                                    _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+                                                    _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
                                                     _bossStopIndex += (int)(_bossPattern._dstLine - _lineNumber);
                                                 }
 
@@ -300,7 +300,7 @@ public class Wolf03 : CWolf
                                                     else
                                                     {
                                                         _throwingSpeed = 1;
-                                                        _bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + 10);
+                                                        _bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + (int)BOSS_STOP_POS_INDEX.TITLE_FAR_2_3);
                                                     }
 
                                                     _bossPattern._direction = BOSS_MOVE_DIRECTION.VERTICAL;
@@ -309,8 +309,8 @@ public class Wolf03 : CWolf
                                                 {
                                                     _bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
                                                     _bossPattern._dstLine = (int)_lineNumber + Random.Range(-1, 2);
-                                                    _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-                                                    _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
+                                                    _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+                                                    _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
                                                     _bossStopIndex += (int)(_bossPattern._dstLine - _lineNumber);
                                                 }
 
@@ -331,8 +331,8 @@ public class Wolf03 : CWolf
                                                 {
                                                     _bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
                                                     _bossPattern._dstLine = (int)_lineNumber + Random.Range(-1, 2);
-                                                    _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-                                                    _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
+                                                    _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+                                                    _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
                                                     _bossStopIndex += (int)(_bossPattern._dstLine - _lineNumber);
                                                 }
 

@@ -146,7 +146,7 @@ public class Wolf05 : CWolf
 						if (_bossPattern._one <= 0)
 						{
 							_bossPattern._currentRow++;
-							_bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + 15u);
+							_bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + (int)BOSS_STOP_POS_INDEX.TITLE_FAR_1_3);
 							_throwingSpeed = 0.8f;
 							_bossPattern._direction = BOSS_MOVE_DIRECTION.VERTICAL;
 						}
@@ -154,8 +154,8 @@ public class Wolf05 : CWolf
 						{
 							_bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
 							_bossPattern._dstLine = (int)_lineNumber + UnityEngine.Random.Range(-1, 2);
-							_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-							_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
+							_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+							_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
 							_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + (_bossPattern._dstLine - _lineNumber));
 						}
 						break;
@@ -173,7 +173,7 @@ public class Wolf05 : CWolf
 							else
 							{
 								_throwingSpeed = 1f;
-								_bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + 10u);
+								_bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + (int)BOSS_STOP_POS_INDEX.TITLE_FAR_2_3);
 							}
 							_bossPattern._direction = BOSS_MOVE_DIRECTION.VERTICAL;
 						}
@@ -181,8 +181,8 @@ public class Wolf05 : CWolf
 						{
 							_bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
 							_bossPattern._dstLine = (int)_lineNumber + UnityEngine.Random.Range(-1, 2);
-							_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-							_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
+							_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+							_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
 							_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + (_bossPattern._dstLine - _lineNumber));
 						}
 						break;
@@ -199,8 +199,8 @@ public class Wolf05 : CWolf
 						{
 							_bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
 							_bossPattern._dstLine = (int)_lineNumber + UnityEngine.Random.Range(-1, 2);
-							_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-							_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
+							_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+							_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
 							_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + (_bossPattern._dstLine - _lineNumber));
 						}
 						break;

@@ -338,7 +338,7 @@ public class Wolf02 : CWolf
                                     if (_bossPattern._one <= 0)
                                     {
                                         _bossPattern._currentRow++;
-                                        _bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_lineNumber + 15);
+                                        _bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_lineNumber + (int)BOSS_STOP_POS_INDEX.TITLE_FAR_1_3);
                                         _throwingSpeed = 0.8f;
                                         _bossPattern._direction = BOSS_MOVE_DIRECTION.VERTICAL;
                                     }
@@ -346,8 +346,8 @@ public class Wolf02 : CWolf
                                     {
                                         _bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
                                         _bossPattern._dstLine = (int)_lineNumber + Random.Range(-1, 1 + 1);
-                                        _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-                                        _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
+                                        _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+                                        _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
                                         _bossStopIndex = (BOSS_STOP_POS_INDEX)(EnumExtention.ToInt(_bossStopIndex) + (_bossPattern._dstLine - (int)_lineNumber));
                                     }
                                 }
@@ -365,7 +365,7 @@ public class Wolf02 : CWolf
                                         else
                                         {
                                             _throwingSpeed = 1.0f;
-                                            _bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_lineNumber + 10);
+                                            _bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_lineNumber + (int)BOSS_STOP_POS_INDEX.TITLE_FAR_2_3);
                                         }
 
                                         _bossPattern._direction = BOSS_MOVE_DIRECTION.VERTICAL;
@@ -374,8 +374,8 @@ public class Wolf02 : CWolf
                                     {
                                         _bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
                                         _bossPattern._dstLine = (int)_lineNumber + Random.Range(-1, 1 + 1);
-                                        _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-                                        _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
+                                        _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+                                        _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
                                         _bossStopIndex = (BOSS_STOP_POS_INDEX)(EnumExtention.ToInt(_bossStopIndex) + (_bossPattern._dstLine - (int)_lineNumber));
                                     }
                                 }
@@ -393,8 +393,8 @@ public class Wolf02 : CWolf
                                     {
                                         _bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
                                         _bossPattern._dstLine = (int)_lineNumber + Random.Range(-1, 1 + 1);
-                                        _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-                                        _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
+                                        _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+                                        _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
                                         _bossStopIndex = (BOSS_STOP_POS_INDEX)(EnumExtention.ToInt(_bossStopIndex) + (_bossPattern._dstLine - (int)_lineNumber));
                                     }
                                 }
