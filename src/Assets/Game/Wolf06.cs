@@ -382,7 +382,7 @@ public class Wolf06 : CWolf
     private IEnumerator BossAttackProc()
     {
         SetStatus(STATUS.ATTACK);
-        float distance = 0f;
+        float length = 0f;
         float shotTime = 0f;
         bool isShot = false;
         float fs = 0f;
@@ -390,12 +390,12 @@ public class Wolf06 : CWolf
         switch (_status)
         {
             case STATUS.ATTACK:
-                distance = SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.ATTACK]);
-                shotTime = distance * 0.32f;
+                length = SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.ATTACK]);
+                shotTime = length * 0.32f;
 
                 OffAtkParticle();
 
-                while ((null != _target || null != _playerTarget) && fs < distance)
+                while ((null != _target || null != _playerTarget) && fs < length)
                 {
                     fs += Time.deltaTime;
 
@@ -519,7 +519,7 @@ public class Wolf06 : CWolf
     private IEnumerator AttackProc()
     {
         SetStatus(STATUS.ATTACK);
-        float distance = 0f;
+        float length = 0f;
         float shotTime = 0f;
         bool isShot = false;
         float fs = 0f;
@@ -527,10 +527,10 @@ public class Wolf06 : CWolf
         switch (_status)
         {
             case STATUS.ATTACK:
-                distance = SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.ATTACK]);
-                shotTime = distance * 0.15f;
+                length = SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.ATTACK]);
+                shotTime = length * 0.15f;
 
-                while ((null != _target || null != _playerTarget) && fs < distance)
+                while ((null != _target || null != _playerTarget) && fs < length)
                 {
                     fs += Time.deltaTime;
 

@@ -101,7 +101,7 @@ public class SoldierOne : CSoldier
     {
         SetStatus(STATUS.ATTACK);
 
-        float distance = 0f;
+        float length = 0f;
         float shotTime = 0f;
         bool isShot = false;
 
@@ -119,10 +119,10 @@ public class SoldierOne : CSoldier
                     break;
 
                 case STATUS.ATTACK:
-                    distance = SetAnimation(_animationName[1]);
-                    shotTime = distance * 0.34f;
+                    length = SetAnimation(_animationName[1]);
+                    shotTime = length * 0.34f;
 
-                    while (fs < distance)
+                    while (fs < length)
                     {
                         fs += Time.deltaTime * _bossIceSkillSpeed;
                         if (fs > shotTime && !isShot)

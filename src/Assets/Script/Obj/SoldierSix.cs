@@ -102,7 +102,7 @@ public class SoldierSix : CSoldier
     {
         SetStatus(STATUS.ATTACK);
 
-        float distance = 0f;
+        float length = 0f;
         float shotTime = 0f;
         bool isShot = false;
 
@@ -120,10 +120,10 @@ public class SoldierSix : CSoldier
                     break;
 
                 case STATUS.ATTACK:
-                    distance = SetAnimation(_animationName[1]);
-                    shotTime = distance * 0.45f;
+                    length = SetAnimation(_animationName[1]);
+                    shotTime = length * 0.45f;
 
-                    while (fs < distance)
+                    while (fs < length)
                     {
                         fs += Time.deltaTime * _bossIceSkillSpeed;
                         if (fs > shotTime && !isShot)

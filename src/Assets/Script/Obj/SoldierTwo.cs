@@ -108,7 +108,7 @@ public class SoldierTwo : CSoldier
         SetStatus(STATUS.ATTACK);
 
         var ballDelay = 0.34f;
-        float distance = 0f;
+        float length = 0f;
         float shotTime = 0f;
         bool isShot = false;
         float fs = 0f;
@@ -121,10 +121,10 @@ public class SoldierTwo : CSoldier
             switch (_status)
             {
                 case STATUS.ATTACK:
-                    distance = SetAnimation(_animationName[(int)ANIMATION.ATTACK]);
-                    shotTime = distance * ballDelay;
+                    length = SetAnimation(_animationName[(int)ANIMATION.ATTACK]);
+                    shotTime = length * ballDelay;
 
-                    while (fs < distance)
+                    while (fs < length)
                     {
                         fs += Time.deltaTime * _bossIceSkillSpeed;
                         //총알 쏜다

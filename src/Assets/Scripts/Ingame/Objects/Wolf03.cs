@@ -371,7 +371,7 @@ public class Wolf03 : CWolf
     {
         SetStatus(STATUS.ATTACK);
 
-        float distance = 0;
+        float length = 0;
 
         float shotTime = 0;
         bool isShot = false;
@@ -380,11 +380,11 @@ public class Wolf03 : CWolf
         switch (_status)
         {
             case STATUS.ATTACK:
-                distance = SetAnimation(_animationName[(int)ANIMATION_NAME.ATTACK]);
-                shotTime = distance * 0.32f;
+                length = SetAnimation(_animationName[(int)ANIMATION_NAME.ATTACK]);
+                shotTime = length * 0.32f;
 
                 OffAtkParticle();
-                while (((null != _target) || (null != _playerTarget)) && fs < distance)
+                while (((null != _target) || (null != _playerTarget)) && fs < length)
                 {
                     fs += Time.deltaTime;
 
@@ -484,7 +484,7 @@ public class Wolf03 : CWolf
     {
         SetStatus(STATUS.ATTACK);
 
-        float distance = 0;
+        float length = 0;
 
         float shotTime = 0;
         bool isShot = false;
@@ -494,11 +494,11 @@ public class Wolf03 : CWolf
         switch (_status)
         {
             case STATUS.ATTACK:
-                distance = SetAnimation(_animationName[(int)ANIMATION_NAME.ATTACK]);
-                shotTime = distance * 0.32f;
+                length = SetAnimation(_animationName[(int)ANIMATION_NAME.ATTACK]);
+                shotTime = length * 0.32f;
 
                 OffAtkParticle();
-                while (((null != _target) || (null != _playerTarget)) && fs < distance)
+                while (((null != _target) || (null != _playerTarget)) && fs < length)
                 {
                     fs += Time.deltaTime;
 

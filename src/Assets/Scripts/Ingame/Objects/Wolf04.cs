@@ -305,7 +305,7 @@ public class Wolf04 : CWolf
 	private IEnumerator BossAttackProc()
 	{
 		SetStatus(STATUS.ATTACK);
-		float distance = 0f;
+		float length = 0f;
 		float shotTime = 0f;
 		bool isShot = false;
 		float fs = 0f;
@@ -315,10 +315,10 @@ public class Wolf04 : CWolf
 		}
 		else
 		{
-			distance = SetAnimation(_animationName[(int)WOLF_ANIMATION.ATTACK]);
-			shotTime = distance * 0.32f;
+			length = SetAnimation(_animationName[(int)WOLF_ANIMATION.ATTACK]);
+			shotTime = length * 0.32f;
 			this.OffAtkParticle();
-			while (null != _target && fs < distance)
+			while (null != _target && fs < length)
 			{
 				fs += Time.deltaTime;
 				if (fs > shotTime && !isShot)
@@ -402,7 +402,7 @@ public class Wolf04 : CWolf
 	private IEnumerator AttackProc()
 	{
 		SetStatus(STATUS.ATTACK);
-		float distance = 0f;
+		float length = 0f;
 		float shotTime = 0f;
 		bool isShot = false;
 		float fs = 0f;
@@ -413,9 +413,9 @@ public class Wolf04 : CWolf
 		}
 		else
 		{
-			distance = SetAnimation(_animationName[(int)WOLF_ANIMATION.ATTACK]);
-			shotTime = distance * 0.57f;
-			while (null != _target && fs < distance)
+			length = SetAnimation(_animationName[(int)WOLF_ANIMATION.ATTACK]);
+			shotTime = length * 0.57f;
+			while (null != _target && fs < length)
 			{
 				fs += Time.deltaTime;
 				if (fs > shotTime && !isShot)

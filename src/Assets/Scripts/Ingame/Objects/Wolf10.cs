@@ -363,20 +363,20 @@ public class Wolf10 : CWolf
     private IEnumerator BossAttackProc()
     {
         SetStatus(STATUS.ATTACK);
-        float distance = 0.0f;
+        float length = 0.0f;
         float shotTime = 0.0f;
         bool isShot = false;
         float fs = 0.0f;
         switch (_status)
         {
             case STATUS.ATTACK:
-                distance = SetAnimation(_animationName[(int)ANIMATION_NAME.ATK]);
+                length = SetAnimation(_animationName[(int)ANIMATION_NAME.ATK]);
 
                 // 대기 상태에서는 근거리 공격으로 원거리 공격을 상쇄하므로 타격 타이밍이 늦게 하여 약한 공격이미지 완화
-                shotTime = (distance * 0.32f);
+                shotTime = (length * 0.32f);
                 OffAtkParticle();
 
-                while ((null != _target || null != _playerTarget) && fs < distance)
+                while ((null != _target || null != _playerTarget) && fs < length)
                 {
                     fs += Time.deltaTime;
 
@@ -493,17 +493,17 @@ public class Wolf10 : CWolf
     private IEnumerator AttackProc()
     {
         SetStatus(STATUS.ATTACK);
-        float distance = 0.0f;
+        float length = 0.0f;
         float shotTime = 0.0f;
         bool isShot = false;
         float fs = 0.0f;
         switch (_status)
         {
             case STATUS.ATTACK:
-                distance = SetAnimation(_animationName[(int)ANIMATION_NAME.ATK]);
-                shotTime = (distance * 0.21f);
+                length = SetAnimation(_animationName[(int)ANIMATION_NAME.ATK]);
+                shotTime = (length * 0.21f);
 
-                while ((null != _target || null != _playerTarget) && fs < distance)
+                while ((null != _target || null != _playerTarget) && fs < length)
                 {
                     fs += Time.deltaTime;
 
