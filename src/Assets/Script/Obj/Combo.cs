@@ -33,10 +33,10 @@ public class Combo : CObject
         _transform.localScale = Vector3.one;
         _transform.position = _pos;
 
-        uint b = combo / 10;
+        uint tens = combo / 10;
         combo %= 10;
 
-        _combo10.spriteName = string.Format("c{0}", b);
+        _combo10.spriteName = string.Format("c{0}", tens);
         _combo1.spriteName = string.Format("c{0}", combo);
 
         ObjectOn();

@@ -58,11 +58,11 @@ public class SoldierGo : MonoBehaviour {
 		CSoldier soldier = null;											//병사 오브젝트.
 
 		//인덱스로 현재 장비 중인 병사 받아오기.
-		IDnIDX temp = SingletonMonoBehaviour<GameManager>.Instance._playData.GetEquipSoldierIndex ((int)index);
+		IDnIDX equipSoldier = SingletonMonoBehaviour<GameManager>.Instance._playData.GetEquipSoldierIndex ((int)index);
 
 		//쿼리 검색.
 		_sb.Length = 0;
-		list = SingletonMonoBehaviour<GameData>.Instance.GetGameData(_sb.AppendFormat("select * from soldier where id = {0}", temp._id).ToString());
+		list = SingletonMonoBehaviour<GameData>.Instance.GetGameData(_sb.AppendFormat("select * from soldier where id = {0}", equipSoldier._id).ToString());
 
 		//병사 속성 생성.
 		SOLDIER_PROPERTY data;
@@ -76,7 +76,7 @@ public class SoldierGo : MonoBehaviour {
 			_sb.Length = 0;
 			data._id = System.Convert.ToInt32(list[0][_sb.Append("id").ToString()].ToString());				//Key값.
 			//레벨.
-			data._level = SingletonMonoBehaviour<GameManager>.Instance._playData.GetSoldierLevel(temp._id, temp._idx);
+			data._level = SingletonMonoBehaviour<GameManager>.Instance._playData.GetSoldierLevel(equipSoldier._id, equipSoldier._idx);
 
 			//쿼리 언어를 만들기 위한 처리 과정.
 			_sb.Length = 0;
@@ -107,7 +107,7 @@ public class SoldierGo : MonoBehaviour {
 			data._speed = GameManager.CultureNumeric(list[0][_sb.Append("speed").ToString()].ToString()) * 0.01f;
 
 			//풀링 정해주기.
-			switch(temp._id){
+			switch(equipSoldier._id){
 			case 1:
 				poolName = POOL_NAME.SOLDIER01;
 				break;

@@ -47,11 +47,11 @@ public class Wolf01 : CWolf
         CObject _wolfRoll = ObjectPool.Instance.GetObject(POOL_NAME.WOLFROLL);
 
         _wolfRoll.SetPosition(_transform);
-        int temp = (int)_lineNumber + 5;
+        int index = (int)_lineNumber + 5;
 
         float fs = 0f;
         Vector3 start = _transform.position;
-        Vector3 end = GridPosManager.Instance.GetGridPos(temp).position;
+        Vector3 end = GridPosManager.Instance.GetGridPos(index).position;
         Vector3 mid = start + ((end - start) * 0.4f);
         _transform.forward = (end - start).normalized;
         mid.y += 20f;
