@@ -29,7 +29,7 @@ public class BloodGround : CObject
         if (_poolName == POOL_NAME.BLOODGROUND)
         {
             Texture[] textures = SingletonMonoBehaviour<ObjectPool>.Instance._bloodGroundTextures;
-            _particleMatrial.mainTexture = (Texture)textures[Random.Range(0, textures.Length)];
+            _particleMatrial.mainTexture = textures[Random.Range(0, textures.Length)];
         }
 
         _gameobject.SetActive(true);

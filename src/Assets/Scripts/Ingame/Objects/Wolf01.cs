@@ -253,7 +253,7 @@ public class Wolf01 : CWolf
                                     _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
                                     _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
 
-                                    _bossStopIndex = (BOSS_STOP_POS_INDEX)(int)(_bossStopIndex.ToInt() + (_bossPattern._dstLine - _lineNumber));
+                                    _bossStopIndex = (BOSS_STOP_POS_INDEX)(_bossStopIndex.ToInt() + (_bossPattern._dstLine - _lineNumber));
                                 }
                                 break;
                             case 1:
@@ -280,7 +280,7 @@ public class Wolf01 : CWolf
                                     _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
                                     _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
 
-                                    _bossStopIndex = (BOSS_STOP_POS_INDEX)(int) (_bossStopIndex.ToInt() +  (_bossPattern._dstLine - _lineNumber));
+                                    _bossStopIndex = (BOSS_STOP_POS_INDEX)(_bossStopIndex.ToInt() + (_bossPattern._dstLine - _lineNumber));
                                 }
 
                                 break;
@@ -300,7 +300,7 @@ public class Wolf01 : CWolf
                                     _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
                                     _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
 
-                                    _bossStopIndex = (BOSS_STOP_POS_INDEX)(int) (_bossStopIndex.ToInt() + (_bossPattern._dstLine - _lineNumber));
+                                    _bossStopIndex = (BOSS_STOP_POS_INDEX)(_bossStopIndex.ToInt() + (_bossPattern._dstLine - _lineNumber));
                                 }
                                 break;
                         }
