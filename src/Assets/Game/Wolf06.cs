@@ -50,7 +50,7 @@ public class Wolf06 : CWolf
 
         SetStatus(STATUS.THROW_BOSS);
 
-        SetAnimation(CWolf._animationName[5]);
+        SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.THROW]);
 
         Vector3 start = _transform.position;
         Vector3 end = SingletonMonoBehaviour<GridPosManager>.Instance.GetGridPos(27).position;
@@ -72,7 +72,7 @@ public class Wolf06 : CWolf
 
         SingletonMonoBehaviour<StageManager>.Instance.MainCameraShaking(0.7f, 0.4f, 1f);
 
-        SetAnimation(CWolf._animationName[0]);
+        SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.IDLE]);
         StartCoroutine("SwitchPos");
 
         _throwingSpeed = 0.5f;
@@ -150,7 +150,7 @@ public class Wolf06 : CWolf
                                 _bossSkillType = SingletonMonoBehaviour<BossSkillManager>.Instance.GetBossSkill(_poolName, BOSS_SKILL_TYPE.NONE);
 
                                 SetStatus(STATUS.THROW_START);
-                                aniLenth = SetAnimation(CWolf._animationName[6]);
+                                aniLenth = SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.BOSS_ATTACK_START]);
 
                                 while (fs < aniLenth)
                                 {
@@ -184,7 +184,7 @@ public class Wolf06 : CWolf
 
                                 _skillProperty.SetPosition(_bossSkillEffectParent);
 
-                                SetAnimation(CWolf._animationName[7]);
+                                SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.BOSS_ATTACK_LOOP]);
 
                                 _isBossSkillChargingSound = true;
 
@@ -216,7 +216,7 @@ public class Wolf06 : CWolf
                                 else
                                 {
                                     SetStatus(STATUS.THROW_END);
-                                    aniLenth = SetAnimation(CWolf._animationName[8]);
+                                    aniLenth = SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.BOSS_ATTACK_END]);
                                     shotTime = aniLenth * 0.32f;
                                     fs = 0f;
 
@@ -251,7 +251,7 @@ public class Wolf06 : CWolf
                                         yield return null;
                                     }
                                     SetStatus(STATUS.MOVE);
-                                    SetAnimation(CWolf._animationName[1]);
+                                    SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.RUN]);
                                 }
 
                                 _bossFarAttackDelay = _property._bossAtkDelay;
@@ -267,7 +267,7 @@ public class Wolf06 : CWolf
                                             if (_bossPattern._one <= 0)
                                             {
                                                 ++_bossPattern._currentRow;
-                                                _bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_lineNumber + 15);
+                                                _bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_lineNumber + (int)BOSS_STOP_POS_INDEX.TITLE_FAR_1_3);
                                                 _throwingSpeed = 0.8f;
                                                 _bossPattern._direction = BOSS_MOVE_DIRECTION.VERTICAL;
                                             }
@@ -275,8 +275,8 @@ public class Wolf06 : CWolf
                                             {
                                                 _bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
                                                 _bossPattern._dstLine = (int)_lineNumber + UnityEngine.Random.Range(-1, 2);
-                                                _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-                                                _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
+                                                _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+                                                _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
                                                 _bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + (_bossPattern._dstLine - (int)_lineNumber));
                                             }
                                         }
@@ -300,7 +300,7 @@ public class Wolf06 : CWolf
                                                 else
                                                 {
                                                     _throwingSpeed = 1f;
-                                                    _bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_lineNumber + 10);
+                                                    _bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_lineNumber + (int)BOSS_STOP_POS_INDEX.TITLE_FAR_2_3);
                                                 }
 
                                                 _bossPattern._direction = BOSS_MOVE_DIRECTION.VERTICAL;
@@ -309,8 +309,8 @@ public class Wolf06 : CWolf
                                             {
                                                 _bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
                                                 _bossPattern._dstLine = (int)_lineNumber + UnityEngine.Random.Range(-1, 2);
-                                                _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-                                                _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
+                                                _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+                                                _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
                                                 _bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + (_bossPattern._dstLine - (int)_lineNumber));
                                             }
                                         }
@@ -330,8 +330,8 @@ public class Wolf06 : CWolf
                                             {
                                                 _bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
                                                 _bossPattern._dstLine = (int)_lineNumber + UnityEngine.Random.Range(-1, 2);
-                                                _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-                                                _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
+                                                _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+                                                _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
                                                 _bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + (_bossPattern._dstLine - (int)_lineNumber));
                                             }
                                         }
@@ -382,7 +382,7 @@ public class Wolf06 : CWolf
     private IEnumerator BossAttackProc()
     {
         SetStatus(STATUS.ATTACK);
-        float distance = 0f;
+        float length = 0f;
         float shotTime = 0f;
         bool isShot = false;
         float fs = 0f;
@@ -390,12 +390,12 @@ public class Wolf06 : CWolf
         switch (_status)
         {
             case STATUS.ATTACK:
-                distance = SetAnimation(CWolf._animationName[2]);
-                shotTime = distance * 0.32f;
+                length = SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.ATTACK]);
+                shotTime = length * 0.32f;
 
                 OffAtkParticle();
 
-                while ((null != _target || null != _playerTarget) && fs < distance)
+                while ((null != _target || null != _playerTarget) && fs < length)
                 {
                     fs += Time.deltaTime;
 
@@ -425,7 +425,7 @@ public class Wolf06 : CWolf
 
                 isShot = false;
                 fs = 0f;
-                SetAnimation(CWolf._animationName[0]);
+                SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.IDLE]);
 
                 OnAtkParticle();
 
@@ -440,7 +440,7 @@ public class Wolf06 : CWolf
 
         _attackRangeCheckFs = _attackCheckDelay;
 
-        SetAnimation(CWolf._animationName[0]);
+        SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.IDLE]);
 
         _playerTarget = null;
         _target = null;
@@ -519,7 +519,7 @@ public class Wolf06 : CWolf
     private IEnumerator AttackProc()
     {
         SetStatus(STATUS.ATTACK);
-        float distance = 0f;
+        float length = 0f;
         float shotTime = 0f;
         bool isShot = false;
         float fs = 0f;
@@ -527,10 +527,10 @@ public class Wolf06 : CWolf
         switch (_status)
         {
             case STATUS.ATTACK:
-                distance = SetAnimation(CWolf._animationName[2]);
-                shotTime = distance * 0.15f;
+                length = SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.ATTACK]);
+                shotTime = length * 0.15f;
 
-                while ((null != _target || null != _playerTarget) && fs < distance)
+                while ((null != _target || null != _playerTarget) && fs < length)
                 {
                     fs += Time.deltaTime;
 
@@ -563,7 +563,7 @@ public class Wolf06 : CWolf
                 isShot = false;
                 fs = 0f;
 
-                SetAnimation(CWolf._animationName[0]);
+                SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.IDLE]);
 
                 if ((null != _target && !_target._isDeath) || (null != _playerTarget && !_playerTarget._isDeath))
                     yield return _attackWait;
@@ -576,7 +576,7 @@ public class Wolf06 : CWolf
 
         _attackRangeCheckFs = _attackCheckDelay;
 
-        SetAnimation(CWolf._animationName[1]);
+        SetAnimation(CWolf._animationName[(int)ANIMATION_NAME.RUN]);
 
         _playerTarget = null;
         _target = null;

@@ -84,10 +84,9 @@ public class Wolf04 : CWolf
 		_playerTarget = StageManager.Instance._player;
 		while (!_isDeath && !_bossPattern._isPatternEnd)
 		{
-			STATUS status = _status;
-			if (status != STATUS.IDLE)
+			if (_status != STATUS.IDLE)
 			{
-				if (status == STATUS.KNOCKBACK)
+				if (_status == STATUS.KNOCKBACK)
 				{
 					if (_bossFarAttackDelay > 0f)
 					{
@@ -214,7 +213,7 @@ public class Wolf04 : CWolf
 								if (_bossPattern._one <= 0)
 								{
 									_bossPattern._currentRow++;
-									_bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + 15u);
+									_bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + (int)BOSS_STOP_POS_INDEX.TITLE_FAR_1_3);
 									_throwingSpeed = 0.8f;
 									_bossPattern._direction = BOSS_MOVE_DIRECTION.VERTICAL;
 								}
@@ -222,9 +221,9 @@ public class Wolf04 : CWolf
 								{
 									_bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
 									_bossPattern._dstLine = (int)_lineNumber + UnityEngine.Random.Range(-1, 2);
-									_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-									_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
-									_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + ((long)_bossPattern._dstLine - (long)((ulong)_lineNumber)));
+									_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+									_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
+									_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + (_bossPattern._dstLine - _lineNumber));
 								}
 								break;
 							}
@@ -243,7 +242,7 @@ public class Wolf04 : CWolf
 									else
 									{
 										_throwingSpeed = 1f;
-										_bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + 10u);
+										_bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + (int)BOSS_STOP_POS_INDEX.TITLE_FAR_2_3);
 									}
 									_bossPattern._direction = BOSS_MOVE_DIRECTION.VERTICAL;
 								}
@@ -251,9 +250,9 @@ public class Wolf04 : CWolf
 								{
 									_bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
 									_bossPattern._dstLine = (int)_lineNumber + UnityEngine.Random.Range(-1, 2);
-									_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-									_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
-									_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + ((long)_bossPattern._dstLine - (long)((ulong)_lineNumber)));
+									_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+									_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
+									_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + (_bossPattern._dstLine - _lineNumber));
 								}
 								break;
 							}
@@ -270,9 +269,9 @@ public class Wolf04 : CWolf
 								{
 									_bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
 									_bossPattern._dstLine = (int)_lineNumber + UnityEngine.Random.Range(-1, 2);
-									_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-									_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
-									_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + ((long)_bossPattern._dstLine - (long)((ulong)_lineNumber)));
+									_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+									_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
+									_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + (_bossPattern._dstLine - _lineNumber));
 								}
 								break;
 							}
@@ -306,21 +305,20 @@ public class Wolf04 : CWolf
 	private IEnumerator BossAttackProc()
 	{
 		SetStatus(STATUS.ATTACK);
-		float distance = 0f;
+		float length = 0f;
 		float shotTime = 0f;
 		bool isShot = false;
 		float fs = 0f;
-		STATUS status = _status;
-		if (status != STATUS.ATTACK)
+		if (_status != STATUS.ATTACK)
 		{
 			yield return null;
 		}
 		else
 		{
-			distance = SetAnimation(_animationName[(int)WOLF_ANIMATION.ATTACK]);
-			shotTime = distance * 0.32f;
+			length = SetAnimation(_animationName[(int)WOLF_ANIMATION.ATTACK]);
+			shotTime = length * 0.32f;
 			this.OffAtkParticle();
-			while (null != _target && fs < distance)
+			while (null != _target && fs < length)
 			{
 				fs += Time.deltaTime;
 				if (fs > shotTime && !isShot)
@@ -353,8 +351,7 @@ public class Wolf04 : CWolf
 		float range = 885f * _property._range * 0.01f;
 		while (true)
 		{
-			STATUS status = _status;
-			if (status != STATUS.MOVE)
+			if (_status != STATUS.MOVE)
 			{
 				_attackRangeCheckFs = _attackCheckDelay;
 			}
@@ -405,21 +402,20 @@ public class Wolf04 : CWolf
 	private IEnumerator AttackProc()
 	{
 		SetStatus(STATUS.ATTACK);
-		float distance = 0f;
+		float length = 0f;
 		float shotTime = 0f;
 		bool isShot = false;
 		float fs = 0f;
 		Wolf4Spear _weapon = null;
-		STATUS status = _status;
-		if (status != STATUS.ATTACK)
+		if (_status != STATUS.ATTACK)
 		{
 			yield return null;
 		}
 		else
 		{
-			distance = SetAnimation(_animationName[(int)WOLF_ANIMATION.ATTACK]);
-			shotTime = distance * 0.57f;
-			while (null != _target && fs < distance)
+			length = SetAnimation(_animationName[(int)WOLF_ANIMATION.ATTACK]);
+			shotTime = length * 0.57f;
+			while (null != _target && fs < length)
 			{
 				fs += Time.deltaTime;
 				if (fs > shotTime && !isShot)
@@ -463,7 +459,7 @@ public class Wolf04 : CWolf
 		}
 		else
 		{
-			SoundManager.Instance.PlayOneshot(AUDIOMIXERGROUP.EFFECT_MASTER, _audioSource, (AUDIOCLIP)((!_isFullcharging) ? UnityEngine.Random.Range(1, 4) : 29));
+			SoundManager.Instance.PlayOneshot(AUDIOMIXERGROUP.EFFECT_MASTER, _audioSource, (AUDIOCLIP)((!_isFullcharging) ? UnityEngine.Random.Range((int)AUDIOCLIP.WOLFDEATH1, (int)AUDIOCLIP.WOLFDEATH3 + 1) : (int)AUDIOCLIP.WOLF_DIE));
 		}
 	}
 }

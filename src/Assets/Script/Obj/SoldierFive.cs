@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public class SoldierThree : CSoldier
+public class SoldierFive : CSoldier
 {
     public override void Awake()
     {
@@ -101,12 +101,12 @@ public class SoldierThree : CSoldier
     {
         SetStatus(STATUS.ATTACK);
 
-        float distance = 0f;
+        float length = 0f;
         float shotTime = 0f;
         bool isShot = false;
 
         float fs = 0;
-        Soldier3Arrow _weapon = null;
+        Soldier5Iron _weapon = null;
 
         bool isThrow = false;
         while (!_target._isDeath && _target._lineNumber == _lineNumber && !isThrow)
@@ -119,16 +119,16 @@ public class SoldierThree : CSoldier
                     break;
 
                 case STATUS.ATTACK:
-                    distance = SetAnimation(_animationName[1]);
-                    shotTime = distance * 0.34f;
+                    length = SetAnimation(_animationName[1]);
+                    shotTime = length * 0.34f;
 
-                    while (fs < distance)
+                    while (fs < length)
                     {
                         fs += Time.deltaTime * _bossIceSkillSpeed;
                         if (fs > shotTime && !isShot)
                         {
                             SoundManager.Instance.PlayOneshot(AUDIOMIXERGROUP.EFFECT_MASTER, _audioSource, AUDIOCLIP.SOLDIERSHOT);
-                            _weapon = (Soldier3Arrow)ObjectPool.Instance.GetObject(POOL_NAME.SOLDIER03_ARROW);
+                            _weapon = (Soldier5Iron)ObjectPool.Instance.GetObject(POOL_NAME.SOLDIER05_IRON);
                             _weapon.Init(_property._atk, _target, _transform.position);
                             isShot = true;
                         }
@@ -174,11 +174,11 @@ public class SoldierThree : CSoldier
     {
         base.ObjectOff();
 
-        ObjectPool.Instance.ReturnObject(POOL_NAME.SOLDIER03, this);
+        ObjectPool.Instance.ReturnObject(POOL_NAME.SOLDIER05, this);
     }
 
     protected override void ThrowMesh(float power, float delay)
     {
-        ObjectPool.Instance.GetObject(POOL_NAME.SOLDIER03_DEATH).InitDeathMesh(_transform.position, power, delay, 2f);
+        ObjectPool.Instance.GetObject(POOL_NAME.SOLDIER05_DEATH).InitDeathMesh(_transform.position, power, delay, 2f);
     }
 }

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public class SoldierSix : CSoldier
+public class SoldierOne : CSoldier
 {
     public override void Awake()
     {
@@ -23,7 +23,7 @@ public class SoldierSix : CSoldier
 
         float distance = 0;
         float tempDistance = 0;
-        float range = 885*_property._range*0.01f;
+        float range = 885 * _property._range * 0.01f;
 
         int index = 0;
 
@@ -46,7 +46,7 @@ public class SoldierSix : CSoldier
                             for (int i = 0; i < wolfList.Count; i++)
                             {
                                 //즉, 울프는 solider의 앞에 있는 것이므로 검색이 멈춤.
-                                if (wolfList[i]._transform.position.z > this._transform.position.z)
+                                if (wolfList[i]._transform.position.z > this._transform.position.z && !wolfList[i]._isWaitForTutorial)
                                 {
                                     _target = wolfList[i];
                                     index = i;
@@ -61,9 +61,9 @@ public class SoldierSix : CSoldier
                             }
 
                             distance = (_target._transform.position - _transform.position).sqrMagnitude;
-                            for (int i = 1; i < wolfList.Count; i++)
+                            for (int i = index + 1; i < wolfList.Count; i++)
                             {
-                                if (wolfList[i]._transform.position.z < this._transform.position.z)
+                                if (wolfList[i]._transform.position.z < this._transform.position.z || wolfList[i]._isWaitForTutorial)
                                 {
                                     continue;
                                 }
@@ -94,7 +94,6 @@ public class SoldierSix : CSoldier
             }
 
             yield return null;
-            yield return null;
         }
     }
 
@@ -102,12 +101,12 @@ public class SoldierSix : CSoldier
     {
         SetStatus(STATUS.ATTACK);
 
-        float distance = 0f;
+        float length = 0f;
         float shotTime = 0f;
         bool isShot = false;
 
         float fs = 0;
-        Soldier6Cannon _weapon = null;
+        Soldier1Stick _weapon = null;
 
         bool isThrow = false;
         while (!_target._isDeath && _target._lineNumber == _lineNumber && !isThrow)
@@ -120,16 +119,16 @@ public class SoldierSix : CSoldier
                     break;
 
                 case STATUS.ATTACK:
-                    distance = SetAnimation(_animationName[1]);
-                    shotTime = distance * 0.45f;
+                    length = SetAnimation(_animationName[1]);
+                    shotTime = length * 0.34f;
 
-                    while (fs < distance)
+                    while (fs < length)
                     {
                         fs += Time.deltaTime * _bossIceSkillSpeed;
                         if (fs > shotTime && !isShot)
                         {
                             SoundManager.Instance.PlayOneshot(AUDIOMIXERGROUP.EFFECT_MASTER, _audioSource, AUDIOCLIP.SOLDIERSHOT);
-                            _weapon = (Soldier6Cannon)ObjectPool.Instance.GetObject(POOL_NAME.SOLDIER06_CANNON);
+                            _weapon = (Soldier1Stick)ObjectPool.Instance.GetObject(POOL_NAME.SOLDIER01_STICK);
                             _weapon.Init(_property._atk, _target, _transform.position);
                             isShot = true;
                         }
@@ -175,11 +174,11 @@ public class SoldierSix : CSoldier
     {
         base.ObjectOff();
 
-        ObjectPool.Instance.ReturnObject(POOL_NAME.SOLDIER06, this);
+        ObjectPool.Instance.ReturnObject(POOL_NAME.SOLDIER01, this);
     }
 
     protected override void ThrowMesh(float power, float delay)
     {
-        ObjectPool.Instance.GetObject(POOL_NAME.SOLDIER06_DEATH).InitDeathMesh(_transform.position, power, delay, 2f);
+        ObjectPool.Instance.GetObject(POOL_NAME.SOLDIER01_DEATH).InitDeathMesh(_transform.position, power, delay, 2f);
     }
 }

@@ -47,11 +47,11 @@ public class Wolf01 : CWolf
         CObject _wolfRoll = ObjectPool.Instance.GetObject(POOL_NAME.WOLFROLL);
 
         _wolfRoll.SetPosition(_transform);
-        int temp = (int)_lineNumber + 5;
+        int index = (int)_lineNumber + 5;
 
         float fs = 0f;
         Vector3 start = _transform.position;
-        Vector3 end = GridPosManager.Instance.GetGridPos(temp).position;
+        Vector3 end = GridPosManager.Instance.GetGridPos(index).position;
         Vector3 mid = start + ((end - start) * 0.4f);
         _transform.forward = (end - start).normalized;
         mid.y += 20f;
@@ -241,7 +241,7 @@ public class Wolf01 : CWolf
                                 if (_bossPattern._one <= 0)
                                 {
                                     ++_bossPattern._currentRow;
-                                    _bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + 15);
+                                    _bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + (int)BOSS_STOP_POS_INDEX.TITLE_FAR_1_3);
                                     _throwingSpeed = 0.8f;
                                     _bossPattern._direction = BOSS_MOVE_DIRECTION.VERTICAL;
                                 }
@@ -250,10 +250,10 @@ public class Wolf01 : CWolf
                                     //좌우로 움직인다
                                     _bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
                                     _bossPattern._dstLine = (int) _lineNumber + Random.Range(-1, 2);
-                                    _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-                                    _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
+                                    _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+                                    _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
 
-                                    _bossStopIndex = (BOSS_STOP_POS_INDEX)(int)(_bossStopIndex.ToInt() + (_bossPattern._dstLine - _lineNumber));
+                                    _bossStopIndex = (BOSS_STOP_POS_INDEX)(_bossStopIndex.ToInt() + (_bossPattern._dstLine - _lineNumber));
                                 }
                                 break;
                             case 1:
@@ -269,7 +269,7 @@ public class Wolf01 : CWolf
                                     else
                                     {
                                         _throwingSpeed = 1f;
-                                        _bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + 10);
+                                        _bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + (int)BOSS_STOP_POS_INDEX.TITLE_FAR_2_3);
                                     }
                                     _bossPattern._direction = BOSS_MOVE_DIRECTION.VERTICAL;
                                 }
@@ -277,10 +277,10 @@ public class Wolf01 : CWolf
                                     //좌우로 움직인다
                                     _bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
                                     _bossPattern._dstLine = (int) _lineNumber + Random.Range(-1, 2);
-                                    _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-                                    _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
+                                    _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+                                    _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
 
-                                    _bossStopIndex = (BOSS_STOP_POS_INDEX)(int) (_bossStopIndex.ToInt() +  (_bossPattern._dstLine - _lineNumber));
+                                    _bossStopIndex = (BOSS_STOP_POS_INDEX)(_bossStopIndex.ToInt() + (_bossPattern._dstLine - _lineNumber));
                                 }
 
                                 break;
@@ -297,10 +297,10 @@ public class Wolf01 : CWolf
                                     //좌우로 움직인다
                                     _bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
                                     _bossPattern._dstLine = (int) _lineNumber + Random.Range(-1, 2);
-                                    _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-                                    _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
+                                    _bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+                                    _bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
 
-                                    _bossStopIndex = (BOSS_STOP_POS_INDEX)(int) (_bossStopIndex.ToInt() + (_bossPattern._dstLine - _lineNumber));
+                                    _bossStopIndex = (BOSS_STOP_POS_INDEX)(_bossStopIndex.ToInt() + (_bossPattern._dstLine - _lineNumber));
                                 }
                                 break;
                         }

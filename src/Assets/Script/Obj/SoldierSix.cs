@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public class SoldierFive : CSoldier
+public class SoldierSix : CSoldier
 {
     public override void Awake()
     {
@@ -23,7 +23,7 @@ public class SoldierFive : CSoldier
 
         float distance = 0;
         float tempDistance = 0;
-        float range = 885 * _property._range * 0.01f;
+        float range = 885*_property._range*0.01f;
 
         int index = 0;
 
@@ -94,6 +94,7 @@ public class SoldierFive : CSoldier
             }
 
             yield return null;
+            yield return null;
         }
     }
 
@@ -101,12 +102,12 @@ public class SoldierFive : CSoldier
     {
         SetStatus(STATUS.ATTACK);
 
-        float distance = 0f;
+        float length = 0f;
         float shotTime = 0f;
         bool isShot = false;
 
         float fs = 0;
-        Soldier5Iron _weapon = null;
+        Soldier6Cannon _weapon = null;
 
         bool isThrow = false;
         while (!_target._isDeath && _target._lineNumber == _lineNumber && !isThrow)
@@ -119,16 +120,16 @@ public class SoldierFive : CSoldier
                     break;
 
                 case STATUS.ATTACK:
-                    distance = SetAnimation(_animationName[1]);
-                    shotTime = distance * 0.34f;
+                    length = SetAnimation(_animationName[1]);
+                    shotTime = length * 0.45f;
 
-                    while (fs < distance)
+                    while (fs < length)
                     {
                         fs += Time.deltaTime * _bossIceSkillSpeed;
                         if (fs > shotTime && !isShot)
                         {
                             SoundManager.Instance.PlayOneshot(AUDIOMIXERGROUP.EFFECT_MASTER, _audioSource, AUDIOCLIP.SOLDIERSHOT);
-                            _weapon = (Soldier5Iron)ObjectPool.Instance.GetObject(POOL_NAME.SOLDIER05_IRON);
+                            _weapon = (Soldier6Cannon)ObjectPool.Instance.GetObject(POOL_NAME.SOLDIER06_CANNON);
                             _weapon.Init(_property._atk, _target, _transform.position);
                             isShot = true;
                         }
@@ -174,11 +175,11 @@ public class SoldierFive : CSoldier
     {
         base.ObjectOff();
 
-        ObjectPool.Instance.ReturnObject(POOL_NAME.SOLDIER05, this);
+        ObjectPool.Instance.ReturnObject(POOL_NAME.SOLDIER06, this);
     }
 
     protected override void ThrowMesh(float power, float delay)
     {
-        ObjectPool.Instance.GetObject(POOL_NAME.SOLDIER05_DEATH).InitDeathMesh(_transform.position, power, delay, 2f);
+        ObjectPool.Instance.GetObject(POOL_NAME.SOLDIER06_DEATH).InitDeathMesh(_transform.position, power, delay, 2f);
     }
 }

@@ -84,10 +84,9 @@ public class Wolf05 : CWolf
 		float aniLenth = 0f;
 		while (!_isDeath && !_bossPattern._isPatternEnd)
 		{
-			STATUS status = _status;
-			if (status != STATUS.IDLE)
+			if (_status != STATUS.IDLE)
 			{
-				if (status == STATUS.KNOCKBACK)
+				if (_status == STATUS.KNOCKBACK)
 				{
 					_nearBossAttackDelay += Time.deltaTime;
 					if (_nearBossAttackDelay >= delay)
@@ -147,7 +146,7 @@ public class Wolf05 : CWolf
 						if (_bossPattern._one <= 0)
 						{
 							_bossPattern._currentRow++;
-							_bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + 15u);
+							_bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + (int)BOSS_STOP_POS_INDEX.TITLE_FAR_1_3);
 							_throwingSpeed = 0.8f;
 							_bossPattern._direction = BOSS_MOVE_DIRECTION.VERTICAL;
 						}
@@ -155,9 +154,9 @@ public class Wolf05 : CWolf
 						{
 							_bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
 							_bossPattern._dstLine = (int)_lineNumber + UnityEngine.Random.Range(-1, 2);
-							_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-							_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
-							_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + ((long)_bossPattern._dstLine - (long)((ulong)_lineNumber)));
+							_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+							_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
+							_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + (_bossPattern._dstLine - _lineNumber));
 						}
 						break;
 					}
@@ -174,7 +173,7 @@ public class Wolf05 : CWolf
 							else
 							{
 								_throwingSpeed = 1f;
-								_bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + 10u);
+								_bossStopIndex = (BOSS_STOP_POS_INDEX)(_lineNumber + (int)BOSS_STOP_POS_INDEX.TITLE_FAR_2_3);
 							}
 							_bossPattern._direction = BOSS_MOVE_DIRECTION.VERTICAL;
 						}
@@ -182,9 +181,9 @@ public class Wolf05 : CWolf
 						{
 							_bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
 							_bossPattern._dstLine = (int)_lineNumber + UnityEngine.Random.Range(-1, 2);
-							_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-							_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
-							_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + ((long)_bossPattern._dstLine - (long)((ulong)_lineNumber)));
+							_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+							_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
+							_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + (_bossPattern._dstLine - _lineNumber));
 						}
 						break;
 					}
@@ -200,9 +199,9 @@ public class Wolf05 : CWolf
 						{
 							_bossPattern._direction = BOSS_MOVE_DIRECTION.HORIZONTAL;
 							_bossPattern._dstLine = (int)_lineNumber + UnityEngine.Random.Range(-1, 2);
-							_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, 4);
-							_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, 0);
-							_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + ((long)_bossPattern._dstLine - (long)((ulong)_lineNumber)));
+							_bossPattern._dstLine = Mathf.Min(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_4);
+							_bossPattern._dstLine = Mathf.Max(_bossPattern._dstLine, (int)LINE_NUMBER.LINE_0);
+							_bossStopIndex = (BOSS_STOP_POS_INDEX)((int)_bossStopIndex + (_bossPattern._dstLine - _lineNumber));
 						}
 						break;
 					}
@@ -216,11 +215,9 @@ public class Wolf05 : CWolf
 	}
 	private void OnTriggerEnter(UnityEngine.Collider col)
 	{
-		STATUS status = _status;
-		if (status == STATUS.IDLE || status == STATUS.MOVE)
+		if (_status == STATUS.IDLE || _status == STATUS.MOVE)
 		{
-			string text = col.tag.ToUpper();
-			if (text == "SOLDIER")
+			if (col.tag.ToUpper() == "SOLDIER")
 			{
 				_target = col.GetComponent<CSoldier>();
 				if (_target._lineNumber != _lineNumber)
@@ -303,7 +300,7 @@ public class Wolf05 : CWolf
 		}
 		else
 		{
-			SoundManager.Instance.PlayOneshot(AUDIOMIXERGROUP.EFFECT_MASTER, _audioSource, (AUDIOCLIP)((!_isFullcharging) ? UnityEngine.Random.Range(1, 4) : 29));
+			SoundManager.Instance.PlayOneshot(AUDIOMIXERGROUP.EFFECT_MASTER, _audioSource, (AUDIOCLIP)((!_isFullcharging) ? UnityEngine.Random.Range((int)AUDIOCLIP.WOLFDEATH1, (int)AUDIOCLIP.WOLFDEATH3 + 1) : (int)AUDIOCLIP.WOLF_DIE));
 		}
 	}
 }

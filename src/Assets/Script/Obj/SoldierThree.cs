@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public class SoldierOne : CSoldier
+public class SoldierThree : CSoldier
 {
     public override void Awake()
     {
@@ -46,7 +46,7 @@ public class SoldierOne : CSoldier
                             for (int i = 0; i < wolfList.Count; i++)
                             {
                                 //즉, 울프는 solider의 앞에 있는 것이므로 검색이 멈춤.
-                                if (wolfList[i]._transform.position.z > this._transform.position.z && !wolfList[i]._isWaitForTutorial)
+                                if (wolfList[i]._transform.position.z > this._transform.position.z)
                                 {
                                     _target = wolfList[i];
                                     index = i;
@@ -61,9 +61,9 @@ public class SoldierOne : CSoldier
                             }
 
                             distance = (_target._transform.position - _transform.position).sqrMagnitude;
-                            for (int i = index + 1; i < wolfList.Count; i++)
+                            for (int i = 1; i < wolfList.Count; i++)
                             {
-                                if (wolfList[i]._transform.position.z < this._transform.position.z || wolfList[i]._isWaitForTutorial)
+                                if (wolfList[i]._transform.position.z < this._transform.position.z)
                                 {
                                     continue;
                                 }
@@ -101,12 +101,12 @@ public class SoldierOne : CSoldier
     {
         SetStatus(STATUS.ATTACK);
 
-        float distance = 0f;
+        float length = 0f;
         float shotTime = 0f;
         bool isShot = false;
 
         float fs = 0;
-        Soldier1Stick _weapon = null;
+        Soldier3Arrow _weapon = null;
 
         bool isThrow = false;
         while (!_target._isDeath && _target._lineNumber == _lineNumber && !isThrow)
@@ -119,16 +119,16 @@ public class SoldierOne : CSoldier
                     break;
 
                 case STATUS.ATTACK:
-                    distance = SetAnimation(_animationName[1]);
-                    shotTime = distance * 0.34f;
+                    length = SetAnimation(_animationName[1]);
+                    shotTime = length * 0.34f;
 
-                    while (fs < distance)
+                    while (fs < length)
                     {
                         fs += Time.deltaTime * _bossIceSkillSpeed;
                         if (fs > shotTime && !isShot)
                         {
                             SoundManager.Instance.PlayOneshot(AUDIOMIXERGROUP.EFFECT_MASTER, _audioSource, AUDIOCLIP.SOLDIERSHOT);
-                            _weapon = (Soldier1Stick)ObjectPool.Instance.GetObject(POOL_NAME.SOLDIER01_STICK);
+                            _weapon = (Soldier3Arrow)ObjectPool.Instance.GetObject(POOL_NAME.SOLDIER03_ARROW);
                             _weapon.Init(_property._atk, _target, _transform.position);
                             isShot = true;
                         }
@@ -174,11 +174,11 @@ public class SoldierOne : CSoldier
     {
         base.ObjectOff();
 
-        ObjectPool.Instance.ReturnObject(POOL_NAME.SOLDIER01, this);
+        ObjectPool.Instance.ReturnObject(POOL_NAME.SOLDIER03, this);
     }
 
     protected override void ThrowMesh(float power, float delay)
     {
-        ObjectPool.Instance.GetObject(POOL_NAME.SOLDIER01_DEATH).InitDeathMesh(_transform.position, power, delay, 2f);
+        ObjectPool.Instance.GetObject(POOL_NAME.SOLDIER03_DEATH).InitDeathMesh(_transform.position, power, delay, 2f);
     }
 }
