@@ -28,7 +28,7 @@ public class ContinueThreeLog : SingletonMonoBehaviour<ContinueThreeLog> {//스�
 
 	#region private 변수
 	GameObject _gameobject;
-	Vector3 _zeroVector = Vector3.zero;
+	Vector3 _startLocalPos = Vector3.zero;
 	WaitForSeconds _wait;
 	Dictionary<uint, uint> _wolfAttackInfo  = new Dictionary<uint, uint>();//공격한 늑대 리스트
 
@@ -77,16 +77,16 @@ public class ContinueThreeLog : SingletonMonoBehaviour<ContinueThreeLog> {//스�
 		_wolfAttackInfo.Clear();
 
 		_atk = SingletonMonoBehaviour<SkillManager>.Instance.GetAtkValue((int)SKILL_TYPE.LOG);
-		_zeroVector.x = -4f;
-		_moveTr[0].localPosition = _zeroVector;
+		_startLocalPos.x = -4f;
+		_moveTr[0].localPosition = _startLocalPos;
 		_moveTr[0].forward = (_endPos[0].position - _startPos[0].position).normalized;
 
-		_zeroVector.x = 0f;
-		_moveTr[1].localPosition = _zeroVector;
+		_startLocalPos.x = 0f;
+		_moveTr[1].localPosition = _startLocalPos;
 		_moveTr[1].forward = (_endPos[1].position - _startPos[1].position).normalized;
 
-		_zeroVector.x = 4f;
-		_moveTr[2].localPosition = _zeroVector;
+		_startLocalPos.x = 4f;
+		_moveTr[2].localPosition = _startLocalPos;
 		_moveTr[2].forward = (_endPos[2].position - _startPos[2].position).normalized;
 
 		for(int i = 0; i < _logDamage.Length; i++) {

@@ -18,7 +18,7 @@ public class LogDamage : MonoBehaviour
 
     private int _index = 0;
 
-    private bool _isGround = false;
+    private bool _isFalling = false;
 
     private AudioSource _audioSource;
 
@@ -47,7 +47,7 @@ public class LogDamage : MonoBehaviour
 
     public void Shot()
     {
-        _isGround = true;
+        _isFalling = true;
     }
 
     private void OnTriggerEnter(Collider col)
@@ -65,7 +65,7 @@ public class LogDamage : MonoBehaviour
                     _logManager.CheckGround(_index);
                 }
 
-                _isGround = false;
+                _isFalling = false;
 
                 _rigidbody.constraints = RigidbodyConstraints.None;
                 break;
@@ -101,7 +101,7 @@ public class LogDamage : MonoBehaviour
 
     private void Update()
     {
-        if(_isGround)
+        if(_isFalling)
         {
             _transform.Translate(-Vector3.up * Time.deltaTime * 10.0f, Space.World);
         }

@@ -10,7 +10,7 @@ public class ThreeLog : MonoBehaviour
         private set;
     }
     private GameObject _gameobject;
-    private Vector3 _zeroVector = Vector3.zero;
+    private Vector3 _startLocalPos = Vector3.zero;
     public float _speed = 8.0f;
     public float _rotSpeed = 500.0f;
     private WaitForSeconds _wait;
@@ -42,14 +42,14 @@ public class ThreeLog : MonoBehaviour
         _atk = SingletonMonoBehaviour<SkillManager>.Instance.GetAtkValue(SKILL_TYPE.LOG.ToInt());
         _gameobject.SetActive(true);
         _wolfAttackInfo.Clear();
-        _zeroVector.x = -4;
-        _moveTr[0].localPosition = _zeroVector;
+        _startLocalPos.x = -4;
+        _moveTr[0].localPosition = _startLocalPos;
         _moveTr[0].forward = (_endPos[0].position - _startPos[0].position).normalized;
-        _zeroVector.x = 0;
-        _moveTr[1].localPosition = _zeroVector;
+        _startLocalPos.x = 0;
+        _moveTr[1].localPosition = _startLocalPos;
         _moveTr[1].forward = (_endPos[1].position - _startPos[1].position).normalized;
-        _zeroVector.x = 4;
-        _moveTr[2].localPosition = _zeroVector;
+        _startLocalPos.x = 4;
+        _moveTr[2].localPosition = _startLocalPos;
         _moveTr[2].forward = (_endPos[2].position - _startPos[2].position).normalized;
 
         for (int a = 0; a < _logDamage.Length; a++)
