@@ -178,12 +178,12 @@ public class Dagger : CWeapon {
 				}
 
 				if (isAttack) {
-					bool isDeart = _targetWolf.SetDamage(GetDamage(_isMaxPower, 1f), true, _isMaxPower, col.contacts[0].point, 10f, true, _isCritical);
+					bool isDead = _targetWolf.SetDamage(GetDamage(_isMaxPower, 1f), true, _isMaxPower, col.contacts[0].point, 10f, true, _isCritical);
 					_attackCount++;
 					_wolfAttackInfo[index]--;
 					SingletonMonoBehaviour<SoundManager>.Instance.PlayOneshot(AUDIOMIXERGROUP.EFFECT_MASTER, _audioSource, _isMaxPower ? Random.Range(0, 2) == 0 ? AUDIOCLIP.BREAK_HIT2 : AUDIOCLIP.BREAK_HIT1 : AUDIOCLIP.BREAK_HIT);
 
-					if (!isDeart) {
+					if (!isDead) {
 						_isSetWolf = true;
 						_collider.enabled = false;
 						_rigidBody.isKinematic = true;

@@ -241,7 +241,7 @@ public class Log : CWeapon
                     return;
                 }
 
-                bool result = true;
+                bool isAttack = true;
 
                 uint index = 0;
                 _targetWolf = col.transform.GetComponent<CWolf>();
@@ -251,7 +251,7 @@ public class Log : CWeapon
                 {
                     if(_wolfAttackInfo[index] <= 0)
                     {
-                        result = false;
+                        isAttack = false;
                     }
                 }
                 else
@@ -259,7 +259,7 @@ public class Log : CWeapon
                     _wolfAttackInfo.Add(index, _isAttackCount);
                 }
 
-                if(result)
+                if(isAttack)
                 {
                     _targetWolf.SetDamage(GetDamage(_isMaxPower, 1.0f), true, _isMaxPower, _transform.position, 50.0f, true, _isCritical);
 

@@ -136,7 +136,7 @@ public class Plunger : CWeapon {
 				_isMove = false;
 			}
 			//늑대 쪽으로 대미지 X
-			bool isReturn = true;
+			bool isAttack = true;
 			uint idx = 0;
 			
 			//늑대 스크립트 내용 참조.
@@ -150,15 +150,15 @@ public class Plunger : CWeapon {
 				
 				if (_wolfAttackInfo [idx] <= 0u) {
 					//남은 선형 공격력도 없다면 철회.
-					isReturn = false;
+					isAttack = false;
 				}
 			} else {
 				//최초 인식.
 				_wolfAttackInfo.Add (idx, _isAttackCount);
 			}
 			
-			if(isReturn) {
-				bool isAllDeath  = _targetWolf.SetDamage(GetDamage(_isMaxPower, 1f), true, _isMaxPower, col.contacts[0].point, 10f, true, _isCritical);
+			if(isAttack) {
+				bool isDead  = _targetWolf.SetDamage(GetDamage(_isMaxPower, 1f), true, _isMaxPower, col.contacts[0].point, 10f, true, _isCritical);
 
 				_attackCount++;
 
@@ -169,7 +169,7 @@ public class Plunger : CWeapon {
 				SingletonMonoBehaviour<SoundManager>.Instance.PlayOneshot(AUDIOMIXERGROUP.EFFECT_MASTER, _audioSource, _isMaxPower ? Random.Range(0, 2) == 0 ? AUDIOCLIP.WEAPON_BOOM1 : AUDIOCLIP.WEAPON_BOOM3 : AUDIOCLIP.WEAPON_BOOM2);
 
 				//늑대에 달라붙다.
-				if(isAllDeath == false){
+				if(isDead == false){
 					_isSetWolf = true;					//이걸로 탄을 이벤트로 끄지 않음.
 					_collider.enabled = false;			//충돌체 삭제.
 					_rigidBody.isKinematic = true;		//물리도 삭

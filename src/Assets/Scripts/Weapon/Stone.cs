@@ -156,7 +156,7 @@ public class Stone : CWeapon {
 				_rigidBody.AddForce(Vector3.Reflect(_addForceDirection.normalized, col.contacts[0].normal).normalized * 300f, ForceMode.Acceleration);
 			}
 			//늑대 쪽으로 대미지 X
-			bool isReturn = true;
+			bool isAttack = true;
 			uint idx = 0;
 			
 			//늑대 스크립트 내용 참조.
@@ -170,14 +170,14 @@ public class Stone : CWeapon {
 				
 				if (_wolfAttackInfo [idx] <= 0u) {
 					//남은 선형 공격력도 없다면 철회.
-					isReturn = false;
+					isAttack = false;
 				}
 			} else {
 				//최초 인식.
 				_wolfAttackInfo.Add (idx, _isAttackCount);
 			}
 			
-			if(isReturn) {
+			if(isAttack) {
 				_targetWolf.SetDamage(GetDamage(_isMaxPower, 1f), true, _isMaxPower, col.contacts[0].point, 10f, true, _isCritical);
 
 				_attackCount++;
