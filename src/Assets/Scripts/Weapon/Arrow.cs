@@ -112,11 +112,11 @@ public class Arrow : MonoBehaviour
         SoundManager.Instance.PlayOneshot(AUDIOMIXERGROUP.EFFECT_MASTER, _audioSource, AUDIOCLIP.SKILL_ARROW);
         yield return StartCoroutine("Line6");
 
-        System.Collections.IEnumerator it = StageManager.Instance._currentWolf.Values.GetEnumerator();
+        var it = StageManager.Instance._currentWolf.Values.GetEnumerator();
 
         while(it.MoveNext())
         {
-            ((CWolf)it.Current).SetDamage(_atk, true, false, null, 10, false, false);
+            it.Current.SetDamage(_atk, true, false, null, 10, false, false);
         }
 
         _wait = new WaitForSeconds(2.0f);

@@ -47,7 +47,7 @@ public class Bear : CWeapon
         StartCoroutine(_movePorc);
     }
 
-    System.Collections.IEnumerator RotateProc()
+    IEnumerator RotateProc()
     {
         _rigidBody.constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezeRotationZ;
         _rotateeStop = false;
@@ -60,7 +60,7 @@ public class Bear : CWeapon
         _rigidBody.constraints = RigidbodyConstraints.None;
     }
 
-    System.Collections.IEnumerator MoveProc()
+    IEnumerator MoveProc()
     {
         float fs = 0.0f;
         float speedFs = 0.0f;

@@ -46,7 +46,7 @@ public class Bomb : CWeapon
         StartCoroutine(_movePorc);
     }
 
-    System.Collections.IEnumerator RotateProc()
+    IEnumerator RotateProc()
     {
         _rigidBody.constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezeRotationZ;
         _rotateeStop = false;
@@ -59,7 +59,7 @@ public class Bomb : CWeapon
         _rigidBody.constraints = RigidbodyConstraints.None;
     }
 
-    System.Collections.IEnumerator MoveProc()
+    IEnumerator MoveProc()
     {
         float fs = 0.0f;
         float speedFs = 0.0f;

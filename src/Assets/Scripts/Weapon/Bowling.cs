@@ -38,7 +38,7 @@ public class Bowling : CWeapon
         _velocity = Vector3.zero;
     }
 
-    System.Collections.IEnumerator RotateProc()
+    IEnumerator RotateProc()
     {
         _rigidBody.constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezeRotationZ;
         _rotateeStop = false;
@@ -51,7 +51,7 @@ public class Bowling : CWeapon
         _rigidBody.constraints = RigidbodyConstraints.None;
     }
 
-    System.Collections.IEnumerator MoveProc()
+    IEnumerator MoveProc()
     {
         float fs = 0.0f;
 

@@ -32,7 +32,7 @@ public class Log : CWeapon
 
     private Quaternion _initRot;
 
-    private System.Collections.IEnumerator _breakLogProc;
+    private IEnumerator _breakLogProc;
 
     public override void Awake()
     {
@@ -292,7 +292,7 @@ public class Log : CWeapon
         }
     }
 
-    System.Collections.IEnumerator OffEventProc()
+    IEnumerator OffEventProc()
     {
         for(int x = 0; x < _trail.Length; ++x)
         {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-public class WolfHpCompare : System.Collections.Generic.IComparer<CWolf>
+public class WolfHpCompare : IComparer<CWolf>
 {
     public WolfHpCompare() { }
 
@@ -108,9 +108,9 @@ public class Missile : MonoBehaviour
 
         _missileWolf.Clear();
 
-        foreach (CWolf _wolf in SingletonMonoBehaviour<StageManager>.Instance._currentWolf.Values)
+        foreach (CWolf wolf in SingletonMonoBehaviour<StageManager>.Instance._currentWolf.Values)
         {
-            _missileWolf.Add(_wolf);
+            _missileWolf.Add(wolf);
         }
 
         _missileWolf.Sort(new WolfHpCompare());
