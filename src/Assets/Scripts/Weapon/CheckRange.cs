@@ -19,7 +19,7 @@ public class CheckRange : MonoBehaviour {
 
 	void OnTriggerEnter(Collider col) {
 		switch (col.tag.ToLower()) {
-			case "wolf":
+			case CWeapon.wolfTag:
 				_target = col.GetComponent<CWolf>();
 
 				if (!_target._isDeath) {
@@ -28,7 +28,7 @@ public class CheckRange : MonoBehaviour {
 					}
 				}
 				break;
-			case "vihicle":
+			case CWeapon.vihicleTag:
 				_vihicleTarget = col.GetComponent<CVihicle>();
 				if (!_vihicleTarget._isDeath) {
 					if (_vihicleAction != null) {
