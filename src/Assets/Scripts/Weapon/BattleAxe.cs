@@ -116,7 +116,7 @@ public class BattleAxe : CWeapon
                 }
                 else
                 {
-                    _wolfAttackInfo.Add(wolfIndex, _isAttackCount);
+                    _wolfAttackInfo.Add(wolfIndex, _hitsPerWolf);
                 }
                 if (isInWolf)
                 {

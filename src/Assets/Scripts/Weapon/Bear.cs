@@ -199,7 +199,7 @@ public class Bear : CWeapon
                 isAttack = false;
         }
         else
-            _wolfAttackInfo.Add(index, _isAttackCount);
+            _wolfAttackInfo.Add(index, _hitsPerWolf);
 
         if (isAttack == true)
         {

@@ -223,7 +223,7 @@ public class Bomb : CWeapon
                 isAttack = false;
         }
         else
-            _wolfAttackInfo.Add(index, _isAttackCount);
+            _wolfAttackInfo.Add(index, _hitsPerWolf);
 
         if (isAttack == true)
         {

@@ -125,7 +125,7 @@ public class Bowling : CWeapon
                         isAttack = false;
                 }
                 else
-                    _wolfAttackInfo.Add(index, _isAttackCount);
+                    _wolfAttackInfo.Add(index, _hitsPerWolf);
 
                 if (isAttack == true)
                 {

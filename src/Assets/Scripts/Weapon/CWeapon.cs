@@ -55,7 +55,7 @@ public class CWeapon : CObject
     protected float _reduceSpeedTime = 2.0f;
 
     protected Dictionary<uint, uint> _wolfAttackInfo = new Dictionary<uint, uint>();
-    public uint _isAttackCount
+    public uint _hitsPerWolf
     {
         get;
         private set;
@@ -171,7 +171,7 @@ public class CWeapon : CObject
         _canAttack = true;
         _offEventProc = null;
 
-		_isAttackCount = 1;
+		_hitsPerWolf = 1;
 
 		_gameobject.SetActive(true);
 

@@ -174,7 +174,7 @@ public class Dagger : CWeapon {
 						isAttack = false;
 					}
 				} else {
-					_wolfAttackInfo.Add(index, _isAttackCount);
+					_wolfAttackInfo.Add(index, _hitsPerWolf);
 				}
 
 				if (isAttack) {

@@ -178,7 +178,7 @@ public class FireJar : CWeapon {
 				isAttack = false;
 			}
 		} else {
-			_wolfAttackInfo.Add(index, _isAttackCount);
+			_wolfAttackInfo.Add(index, _hitsPerWolf);
 		}
 
 		if (isAttack) {

@@ -108,7 +108,7 @@ public class IronBall : CWeapon {//## 아이언볼 ##
 						isAttack = false;
 					}
 				} else {
-					_wolfAttackInfo.Add(index, _isAttackCount);
+					_wolfAttackInfo.Add(index, _hitsPerWolf);
 				}
 
 				if (isAttack) {

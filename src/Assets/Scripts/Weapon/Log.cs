@@ -256,7 +256,7 @@ public class Log : CWeapon
                 }
                 else
                 {
-                    _wolfAttackInfo.Add(index, _isAttackCount);
+                    _wolfAttackInfo.Add(index, _hitsPerWolf);
                 }
 
                 if(isAttack)

@@ -154,7 +154,7 @@ public class Plunger : CWeapon {
 				}
 			} else {
 				//최초 인식.
-				_wolfAttackInfo.Add (idx, _isAttackCount);
+				_wolfAttackInfo.Add (idx, _hitsPerWolf);
 			}
 			
 			if(isAttack) {

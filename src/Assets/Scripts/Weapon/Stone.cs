@@ -174,7 +174,7 @@ public class Stone : CWeapon {
 				}
 			} else {
 				//최초 인식.
-				_wolfAttackInfo.Add (idx, _isAttackCount);
+				_wolfAttackInfo.Add (idx, _hitsPerWolf);
 			}
 			
 			if(isAttack) {

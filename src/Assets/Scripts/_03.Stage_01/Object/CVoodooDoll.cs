@@ -136,7 +136,7 @@ public class VoodooDoll : CWeapon
                 }
                 else
                 {
-                    _wolfAttackInfo.Add(index, _isAttackCount);
+                    _wolfAttackInfo.Add(index, _hitsPerWolf);
                 }
 
 
