@@ -15,11 +15,11 @@ public class DustLinger : CObject
         base.Awake();
         _particle = _transform.GetComponent<ParticleSystem>();
 
-        ParticleSystem[] temp = _particle.GetComponentsInChildren<ParticleSystem>(true);
-        _modules = new ParticleSystem.MainModule[temp.Length];
-        for (int i = 0; i < temp.Length; i++)
+        ParticleSystem[] particles = _particle.GetComponentsInChildren<ParticleSystem>(true);
+        _modules = new ParticleSystem.MainModule[particles.Length];
+        for (int i = 0; i < particles.Length; i++)
         {
-            _modules[i] = temp[i].main;
+            _modules[i] = particles[i].main;
         }
     }
 
