@@ -32,7 +32,7 @@ public class Log : CWeapon
 
     private Quaternion _initRot;
 
-    private System.Collections.IEnumerator _breakLogProc;
+    private IEnumerator _breakLogProc;
 
     public override void Awake()
     {
@@ -241,7 +241,7 @@ public class Log : CWeapon
                     return;
                 }
 
-                bool result = true;
+                bool isAttack = true;
 
                 uint index = 0;
                 _targetWolf = col.transform.GetComponent<CWolf>();
@@ -251,15 +251,15 @@ public class Log : CWeapon
                 {
                     if(_wolfAttackInfo[index] <= 0)
                     {
-                        result = false;
+                        isAttack = false;
                     }
                 }
                 else
                 {
-                    _wolfAttackInfo.Add(index, _isAttackCount);
+                    _wolfAttackInfo.Add(index, _hitsPerWolf);
                 }
 
-                if(result)
+                if(isAttack)
                 {
                     _targetWolf.SetDamage(GetDamage(_isMaxPower, 1.0f), true, _isMaxPower, _transform.position, 50.0f, true, _isCritical);
 
@@ -292,7 +292,7 @@ public class Log : CWeapon
         }
     }
 
-    System.Collections.IEnumerator OffEventProc()
+    IEnumerator OffEventProc()
     {
         for(int x = 0; x < _trail.Length; ++x)
         {
