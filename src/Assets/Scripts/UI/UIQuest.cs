@@ -46,7 +46,7 @@ public class UIQuest : SingletonMonoBehaviour<UIQuest>
 	public void CheckNewReward(List<string> keys, List<int> steps)
 	{
 		Dictionary<string, string> questData = SingletonMonoBehaviour<GameManager>.Instance._playData._questInfo;
-		string[] qprgress = null;
+		string[] parts = null;
 
 		int stepValue = 0;
 
@@ -57,14 +57,14 @@ public class UIQuest : SingletonMonoBehaviour<UIQuest>
 			if (!questData.ContainsKey(keys[loop]))
                 continue;
 
-			qprgress = questData[keys[loop]].Split(',');
-            if(qprgress[1].Equals(compareComp))
+			parts = questData[keys[loop]].Split(',');
+            if(parts[1].Equals(compareComp))
 				continue;
 
-			qprgress = keys[loop].Split(',');
+			parts = keys[loop].Split(',');
 
 			_sb.Length = 0;
-			_data = SingletonMonoBehaviour<GameData>.Instance.GetGameData(_sb.AppendFormat("select * from quest WHERE category = '{0}' AND id = '{1}'", new object[] { qprgress[0].Replace("'", "''"), qprgress[1].Replace("'", "''") }).ToString());
+			_data = SingletonMonoBehaviour<GameData>.Instance.GetGameData(_sb.AppendFormat("select * from quest WHERE category = '{0}' AND id = '{1}'", new object[] { parts[0].Replace("'", "''"), parts[1].Replace("'", "''") }).ToString());
 
 			_sb.Length = 0;
 
@@ -97,14 +97,14 @@ public class UIQuest : SingletonMonoBehaviour<UIQuest>
 		for (int _category = 1; _category <= _maxCategory; _category++)
 		{
 			_sb.Length = 0;
-			List<Hashtable> _data = SingletonMonoBehaviour<GameData>.Instance.GetGameData(_sb.AppendFormat("select * from quest WHERE category = '{0}'", _category).ToString());
+			List<Hashtable> data = SingletonMonoBehaviour<GameData>.Instance.GetGameData(_sb.AppendFormat("select * from quest WHERE category = '{0}'", _category).ToString());
 
-			for (int loop = 0; loop < _data.Count; loop++)
+			for (int loop = 0; loop < data.Count; loop++)
 			{
 				_sb.Length = 0;
-				_sb.AppendFormat("{0},{1}", _data[loop]["category"].ToString(), _data[loop]["id"].ToString());
+				_sb.AppendFormat("{0},{1}", data[loop]["category"].ToString(), data[loop]["id"].ToString());
 
-				_step = Convert.ToInt32(_data[loop]["step"].ToString());
+				_step = Convert.ToInt32(data[loop]["step"].ToString());
 
 				if (!questData.ContainsKey(_sb.ToString()))
 					continue;
@@ -298,7 +298,7 @@ public class UIQuest : SingletonMonoBehaviour<UIQuest>
 				{
 					_value = questData[_sb.ToString()].Split(',');
 					questInfo._currentStep = Convert.ToInt32(_value[0]);
-					questInfo._isComplete = (Convert.ToInt32(_value[1]) == 1) ? true : false;
+					questInfo._isComplete = Convert.ToInt32(_value[1]) == 1;
 				}
 
 				if (questInfo._currentStep >= questInfo._descStep && !questInfo._isComplete)
