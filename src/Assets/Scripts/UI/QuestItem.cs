@@ -56,7 +56,7 @@ public class QuestItem : MonoBehaviour
                                            Mathf.Min(currentStep, _info._descStep),
                                            _info._descStep);
 
-        bool isComplete = false;
+        bool showReward = false;
 
         if (_info._canRewarded)
         {
@@ -79,7 +79,7 @@ public class QuestItem : MonoBehaviour
                 _price.enabled = true;
 
                 _completeLabel.enabled = false;
-                isComplete = true;
+                showReward = true;
             }
         }
         else
@@ -91,10 +91,10 @@ public class QuestItem : MonoBehaviour
             _price.enabled = true;
 
             _completeLabel.enabled = false;
-            isComplete = true;
+            showReward = true;
         }
 
-        if (isComplete)
+        if (showReward)
         {
             //쓰는것은 같음
             switch (_info._rewardType)
