@@ -10,7 +10,7 @@ public class UIDeck : SingletonMonoBehaviour<UIDeck>
     private UISprite[] _forwardSpr;
     private UISprite[] _shadowSpr;
     private UISprite[] _selectSpr;
-    private UISprite[] _photopr;
+    private UISprite[] _photoSpr;
     private UILabel[] _levelLb;
     private UISprite[] _propertySpr;
     private UILabel[] _attackLb;
@@ -44,7 +44,7 @@ public class UIDeck : SingletonMonoBehaviour<UIDeck>
         _shadowSpr = new UISprite[_count];
         _selectSpr = new UISprite[_count];
 
-        _photopr = new UISprite[_count];
+        _photoSpr = new UISprite[_count];
         _levelLb = new UILabel[_count];
 
         _propertySpr = new UISprite[_count];
@@ -60,7 +60,7 @@ public class UIDeck : SingletonMonoBehaviour<UIDeck>
             _shadowSpr[i] = panel.FindChild("Back/Shadow").GetComponent<UISprite>();
             _selectSpr[i] = panel.FindChild("Back/SelectSpr").GetComponent<UISprite>();
             
-            _photopr[i] = panel.FindChild("Back/Forward/Photo").GetComponent<UISprite>();
+            _photoSpr[i] = panel.FindChild("Back/Forward/Photo").GetComponent<UISprite>();
             _levelLb[i] = panel.FindChild("Back/Level").GetComponent<UILabel>();
             if (panel.FindChild("Back/Forward/Property") != null)
                 _propertySpr[i] = panel.FindChild("Back/Forward/Property").GetComponent<UISprite>();
@@ -590,7 +590,7 @@ public class UIDeck : SingletonMonoBehaviour<UIDeck>
 
     public void UpgradeEffect(int panelindex)
     {
-        bool smallEffect = (int) _currentSelect != panelindex ? true : false;
+        bool smallEffect = (int) _currentSelect != panelindex;
 
 		Vector3 ppos = LobbyManager.Instance._uiCamera.WorldToViewportPoint (_unitPanels [panelindex].transform.position);
 		ppos = LobbyManager.Instance._particleCam.ViewportToWorldPoint (ppos);
@@ -615,7 +615,7 @@ public class UIDeck : SingletonMonoBehaviour<UIDeck>
                     case CURRENT_SELECT.CHARACTER:
                         {
                             Unit_Info info = _characterInfo[SingletonMonoBehaviour<GameManager>.Instance._playData._characterId];
-                            _photopr[(int)_currentSelect].spriteName = info._spritename;
+                            _photoSpr[(int)_currentSelect].spriteName = info._spritename;
                             _sb.Length = 0;
                             info._level = SingletonMonoBehaviour<GameManager>.Instance._playData.GetSelectedCharacterLevel(info._id);
                             _levelLb[(int)_currentSelect].text = _sb.AppendFormat("LV.{0}", info._level).ToString();
@@ -640,7 +640,7 @@ public class UIDeck : SingletonMonoBehaviour<UIDeck>
                         {
                             {
                                 Unit_Info info = _weaponInfo[SingletonMonoBehaviour<GameManager>.Instance._playData._weaponId];
-                                _photopr[(int)_currentSelect].spriteName = info._spritename;
+                                _photoSpr[(int)_currentSelect].spriteName = info._spritename;
                                 _sb.Length = 0;
                                 info._level = SingletonMonoBehaviour<GameManager>.Instance._playData.GetSelectedWeaponLevel(info._id);
                                 _levelLb[(int)_currentSelect].text = _sb.AppendFormat("LV.{0}", info._level).ToString();
@@ -663,7 +663,7 @@ public class UIDeck : SingletonMonoBehaviour<UIDeck>
                     case CURRENT_SELECT.HOUSE:
                         {
                             Unit_Info info = _houseInfo[SingletonMonoBehaviour<GameManager>.Instance._playData._houseId];
-                            _photopr[(int)_currentSelect].spriteName = info._spritename;
+                            _photoSpr[(int)_currentSelect].spriteName = info._spritename;
                             _sb.Length = 0;
                             info._level = SingletonMonoBehaviour<GameManager>.Instance._playData.GetSelectedHouseLevel(info._id);
                             _levelLb[(int)_currentSelect].text = _sb.AppendFormat("LV.{0}", info._level).ToString();
@@ -708,7 +708,7 @@ public class UIDeck : SingletonMonoBehaviour<UIDeck>
                     IDnIDX id = SingletonMonoBehaviour<GameManager>.Instance._playData.GetEquipSoldierToArray()[tabIndex - 3];
                     Unit_Info info = _soldierInfo[id._id];
                     info._index = id._idx;
-                    _photopr[tabIndex].spriteName = info._spritename;
+                    _photoSpr[tabIndex].spriteName = info._spritename;
                     _sb.Length = 0;
                     info._level = SingletonMonoBehaviour<GameManager>.Instance._playData.GetSoldierLevel(info._id, info._index);
                     _levelLb[tabIndex].text = _sb.AppendFormat("LV.{0}", info._level).ToString();
@@ -751,7 +751,7 @@ public class UIDeck : SingletonMonoBehaviour<UIDeck>
                 {
                     Unit_Info info = _soldierInfo[idX[i]._id];
                     info._index = idX[i]._idx;
-                    _photopr[i + 3].spriteName = info._spritename;
+                    _photoSpr[i + 3].spriteName = info._spritename;
                     _sb.Length = 0;
                     info._level = SingletonMonoBehaviour<GameManager>.Instance._playData.GetSoldierLevel(info._id, info._index);
                     _levelLb[i + 3].text = _sb.AppendFormat("LV.{0}", info._level).ToString();
@@ -791,7 +791,7 @@ public class UIDeck : SingletonMonoBehaviour<UIDeck>
             case TOP_INFO_REFRESH_KIND.ALL:
                 {
                     Unit_Info info = _characterInfo[SingletonMonoBehaviour<GameManager>.Instance._playData._characterId];
-                    _photopr[0].spriteName = info._spritename;
+                    _photoSpr[0].spriteName = info._spritename;
                     _sb.Length = 0;
                     info._level = SingletonMonoBehaviour<GameManager>.Instance._playData.GetSelectedCharacterLevel(info._id);
                     _levelLb[0].text = _sb.AppendFormat("LV.{0}", info._level).ToString();
@@ -812,7 +812,7 @@ public class UIDeck : SingletonMonoBehaviour<UIDeck>
                     _playerAddHp = info._hp * 0.01f;
 
                     info = _weaponInfo[SingletonMonoBehaviour<GameManager>.Instance._playData._weaponId];
-                    _photopr[1].spriteName = info._spritename;
+                    _photoSpr[1].spriteName = info._spritename;
                     _sb.Length = 0;
                     info._level = SingletonMonoBehaviour<GameManager>.Instance._playData.GetSelectedWeaponLevel(info._id);
                     _levelLb[1].text = _sb.AppendFormat("LV.{0}", info._level).ToString();
@@ -831,7 +831,7 @@ public class UIDeck : SingletonMonoBehaviour<UIDeck>
 
 
                     info = _houseInfo[SingletonMonoBehaviour<GameManager>.Instance._playData._houseId];
-                    _photopr[2].spriteName = info._spritename;
+                    _photoSpr[2].spriteName = info._spritename;
                     _sb.Length = 0;
                     info._level = SingletonMonoBehaviour<GameManager>.Instance._playData.GetSelectedHouseLevel(info._id);
                     _levelLb[2].text = _sb.AppendFormat("LV.{0}", info._level).ToString();
@@ -853,7 +853,7 @@ public class UIDeck : SingletonMonoBehaviour<UIDeck>
                     {
                         info = _soldierInfo[idX[i]._id];
                         info._index = idX[i]._idx;
-                        _photopr[i + 3].spriteName = info._spritename;
+                        _photoSpr[i + 3].spriteName = info._spritename;
                         _sb.Length = 0;
                         info._level = SingletonMonoBehaviour<GameManager>.Instance._playData.GetSoldierLevel(info._id, info._index);
                         _levelLb[i + 3].text = _sb.AppendFormat("LV.{0}", info._level).ToString();
@@ -926,7 +926,7 @@ public class UIDeck : SingletonMonoBehaviour<UIDeck>
         var ie = _characterInfo.Values.GetEnumerator();
         while (ie.MoveNext())
         {
-            Unit_Info info = (Unit_Info)ie.Current;
+            Unit_Info info = ie.Current;
             if ( SingletonMonoBehaviour<GameManager>.Instance._playData.IsOwnCharacter(info._id))
                 continue;
             else if (IsLock(info._unlockWave))
@@ -937,7 +937,7 @@ public class UIDeck : SingletonMonoBehaviour<UIDeck>
         ie = _weaponInfo.Values.GetEnumerator();
         while (ie.MoveNext())
         {
-            Unit_Info info = (Unit_Info)ie.Current;
+            Unit_Info info = ie.Current;
             if (SingletonMonoBehaviour<GameManager>.Instance._playData.IsOwnWeapon(info._id))
                 continue;
             else if (IsLock(info._unlockWave))
@@ -948,7 +948,7 @@ public class UIDeck : SingletonMonoBehaviour<UIDeck>
         ie = _houseInfo.Values.GetEnumerator();
         while (ie.MoveNext())
         {
-            Unit_Info info = (Unit_Info)ie.Current;
+            Unit_Info info = ie.Current;
             if (SingletonMonoBehaviour<GameManager>.Instance._playData.IsOwnHouse(info._id))
                 continue;
             else if (IsLock(info._unlockWave))
@@ -959,7 +959,7 @@ public class UIDeck : SingletonMonoBehaviour<UIDeck>
         ie = _soldierInfo.Values.GetEnumerator();
         while (ie.MoveNext())
         {
-            Unit_Info info = (Unit_Info)ie.Current;
+            Unit_Info info = ie.Current;
             for(int loop = 0; loop < 5; loop++)
             {
                 _sb.Length = 0;
