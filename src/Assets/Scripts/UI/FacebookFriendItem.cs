@@ -36,8 +36,7 @@ public class FacebookFriendItem : MonoBehaviour
 
     private void ClickItem(string param)
     {
-        bool tempBool = true;
-        _info._isCheck ^= tempBool;
+        _info._isCheck ^= true;
         _check.enabled = _info._isCheck;
         SingletonMonoBehaviour<UIFacebookFriends>.Instance.ClickItem(_info);
     }

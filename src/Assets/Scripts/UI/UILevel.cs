@@ -167,7 +167,6 @@ public class UILevel : SingletonMonoBehaviour<UILevel>
         {
             yield return null;
         }
-        int rt = SingletonMonoBehaviour<GameManager>.Instance._playData._tier;
         SingletonMonoBehaviour<LobbyManager>.Instance.RefreshLevelBadge();
         StartCoroutine("SpecialChoiceProc");
     }
