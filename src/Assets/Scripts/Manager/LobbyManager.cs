@@ -48,7 +48,7 @@ public class LobbyManager : SingletonMonoBehaviour<LobbyManager>
 	private float _heartFs;
 	private float _coinFs;
 	private float _meatFs;
-	private float _timeTime;
+	private float _currentTime;
 	private bool _heartTimeCheck = false; 
 	private bool _isCoinTimeCheck = false;
 	private bool _isMeatTimeCheck = false;
@@ -397,8 +397,8 @@ public class LobbyManager : SingletonMonoBehaviour<LobbyManager>
 			return;
 		}
 
-		_timeTime = Time.time;
-		if(_heartTimeCheck && _timeTime - _heartFs >= 1F) //0초 이하의 시간체크
+		_currentTime = Time.time;
+		if(_heartTimeCheck && _currentTime - _heartFs >= 1F) //0초 이하의 시간체크
 		{			
 			_heartCheckTimeSpan = new System.TimeSpan(_heartEndTime - SingletonMonoBehaviour<GameManager>.Instance.GetUtcTime().Ticks);
 			if(_heartCheckTimeSpan.Ticks <= 1L)
@@ -420,10 +420,10 @@ public class LobbyManager : SingletonMonoBehaviour<LobbyManager>
 				_tempSb.Length = 0;
 				_heartTime.text = _tempSb.AppendFormat("{0:00}:{1:00}", _heartCheckTimeSpan.Minutes , _heartCheckTimeSpan.Seconds).ToString();
 			}
-			_heartFs = _timeTime;
+			_heartFs = _currentTime;
 		}
 
-		if(_isCoinTimeCheck && _timeTime - _coinFs >= 1F)
+		if(_isCoinTimeCheck && _currentTime - _coinFs >= 1F)
 		{
 
 			_coinCheckTimeSpan = new System.TimeSpan(_freeCoinEndTime - SingletonMonoBehaviour<GameManager>.Instance.GetUtcTime().Ticks);
@@ -436,10 +436,10 @@ public class LobbyManager : SingletonMonoBehaviour<LobbyManager>
 				CheckFreeIconAni();
 			}
 
-			_coinFs = _timeTime;
+			_coinFs = _currentTime;
 		}
 
-		if(_isMeatTimeCheck && _timeTime - _meatFs >= 1F)
+		if(_isMeatTimeCheck && _currentTime - _meatFs >= 1F)
 		{
 			
 			_meatCheckTimeSpan = new System.TimeSpan(_freeMeatEndTime - SingletonMonoBehaviour<GameManager>.Instance.GetUtcTime().Ticks);
@@ -451,7 +451,7 @@ public class LobbyManager : SingletonMonoBehaviour<LobbyManager>
 				SingletonMonoBehaviour<GameManager>.Instance.SavePlayInfo();
 				CheckFreeIconAni();
 			}
-			_meatFs = _timeTime;
+			_meatFs = _currentTime;
 		}
 	}
 
@@ -819,7 +819,7 @@ public class LobbyManager : SingletonMonoBehaviour<LobbyManager>
 	IEnumerator SoldierAniRandomPlay()
 	{
 		int Count = 0;
-		int Random = 0;
+		int waitFrames = 0;
 		WaitForSeconds wait = new WaitForSeconds(7F);
 		string[] aniName = new string[3]{"idle" , "attack" , "emoji"};
 		int idx = 0;
@@ -827,8 +827,8 @@ public class LobbyManager : SingletonMonoBehaviour<LobbyManager>
 		{
 			Count = 0;
 			_soldierAni[idx].Play(aniName[0]);
-			Random = UnityEngine.Random.Range(1, 15);
-			while(Count < Random)
+			waitFrames = UnityEngine.Random.Range(1, 15);
+			while(Count < waitFrames)
 			{
 				Count++;
 				yield return null;
@@ -961,7 +961,6 @@ public class LobbyManager : SingletonMonoBehaviour<LobbyManager>
 
 	IEnumerator TogglePorc()
 	{
-		bool v = true;
 		if(_isToggleOn)
 		{
 			_toggleBtnAnimation.Play(_toggleAniNames[1]);
@@ -974,7 +973,7 @@ public class LobbyManager : SingletonMonoBehaviour<LobbyManager>
 		{
 			yield return null;
 		}
-		_isToggleOn ^= v;
+		_isToggleOn ^= true;
 		if(_isToggleOn)
 		{
 			_toggleArrow.flip = UIBasicSprite.Flip.Horizontally;
