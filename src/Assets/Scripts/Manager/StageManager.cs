@@ -427,9 +427,9 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 			return;
 		}
 		//리소스에서 읽어오기
-		GameObject pp = Resources.Load<GameObject>(string.Format("Prefab/Player/{0}", data[0]["prefab"].ToString()));
-		GameObject matchObject = GameObject.Instantiate(pp);
-		_player = matchObject.GetComponent<CPlayer>();
+		GameObject prefab = Resources.Load<GameObject>(string.Format("Prefab/Player/{0}", data[0]["prefab"].ToString()));
+		GameObject playerObject = GameObject.Instantiate(prefab);
+		_player = playerObject.GetComponent<CPlayer>();
 		#region 전역에서 사용하게 변환
 		_player._transform.parent = _firePosTr;
 		_player._transform.localPosition = Vector3.zero;
@@ -459,8 +459,8 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 			return;
 		}
 		//리소스에서 읽어오기
-		GameObject pp = Resources.Load<GameObject>(string.Format("Prefab/House/{0}", data[0]["prefab"].ToString()));
-		_house = GameObject.Instantiate(pp).GetComponent<CHouse>();
+		GameObject prefab = Resources.Load<GameObject>(string.Format("Prefab/House/{0}", data[0]["prefab"].ToString()));
+		_house = GameObject.Instantiate(prefab).GetComponent<CHouse>();
 		#region 집 위치 설정
 		_house._transform.parent = GameObject.Find("ObjectPosition/PigBase/HomePos").transform;
 		_house._transform.localPosition = new Vector3(0, -12.3f, 0);
@@ -494,15 +494,15 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 		POOL_NAME poolName = POOL_NAME.SOLDIER01;
 		for (int i = 0; i < GameManager.Instance._playData._soldierIds.Length; i++)
 		{
-			IDnIDX data1 = GameManager.Instance._playData.GetEquipSoldierIndex(i);
+			IDnIDX equipSoldier = GameManager.Instance._playData.GetEquipSoldierIndex(i);
 			_sb.Length = 0;
-			data = GameData.Instance.GetGameData(_sb.AppendFormat("select * from soldier where id = {0}", data1._id).ToString());
+			data = GameData.Instance.GetGameData(_sb.AppendFormat("select * from soldier where id = {0}", equipSoldier._id).ToString());
 			
 			SOLDIER_PROPERTY soldierProperty = new SOLDIER_PROPERTY();
 			if(data.Count > 0) {
 				_sb.Length = 0;
 				soldierProperty._id = Convert.ToInt32(data[0]["id"].ToString());
-				soldierProperty._level = GameManager.Instance._playData.GetSoldierLevel(data1._id, data1._idx);
+				soldierProperty._level = GameManager.Instance._playData.GetSoldierLevel(equipSoldier._id, equipSoldier._idx);
 				_sb.Length = 0;
 				levelData = GameData.Instance.GetGameData(_sb.AppendFormat("select * from soldierlevel WHERE id = '{0}' orderby level", soldierProperty._id)
 					.ToString());
@@ -527,7 +527,7 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 				soldierProperty._speed = GameManager.CultureNumeric(data[0]["speed"].ToString()) * 0.01f;
 				#endregion
 
-				switch(data1._id) {
+				switch(equipSoldier._id) {
 					case 1:
 						poolName = POOL_NAME.SOLDIER01;
 						break;
@@ -654,25 +654,25 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 		_windDirection = direction;
 	}
 
-	public void ShotBall(Vector3 _destPos) {
+	public void ShotBall(Vector3 destPos) {
 		_player.ShotAnimation();
 
 		switch(_player.GetBallProperty._poolName) {
 			case POOL_NAME.DAGGER:
 				_fireBall = ObjectPool.Instance.GetObject(_player.GetBallProperty._poolName);
-				_fireBall.InitBall(_firePos, _destPos, _player.GetBallProperty._atk, TouchManager.Instance._aim, null);
+				_fireBall.InitBall(_firePos, destPos, _player.GetBallProperty._atk, TouchManager.Instance._aim, null);
 				for(int i = 0 ; i < 3; i++) {
 					if(i == 1) {
 						continue;
 					}
-					_daggerTransform.position = _destPos;
+					_daggerTransform.position = destPos;
 					_daggerTransform.RotateAround(TouchManager.Instance.StartPoint, Vector3.up, -7.5f + (7.5f * i));
 					ObjectPool.Instance.GetObject(_player.GetBallProperty._poolName).InitBall(_firePos, _daggerTransform.position, _player.GetBallProperty._atk, null, _fireBall as CWeapon);
 				}
 				break;
 			default:
 				_fireBall = ObjectPool.Instance.GetObject(_player.GetBallProperty._poolName);
-				_fireBall.InitBall(_firePos, _destPos, _player.GetBallProperty._atk, TouchManager.Instance._aim, null);
+				_fireBall.InitBall(_firePos, destPos, _player.GetBallProperty._atk, TouchManager.Instance._aim, null);
 				break;
 		}
 
@@ -978,7 +978,7 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 		};
 		FireBaseAnalyticsManager.Instance.SendLog(FireBaseAnalyticsManager.Instance._eventWaveClear, wave);
 
-		IngameUIManager.Instance.OnWaveEndPopup(starCount, delegate(bool ValueType) {
+		IngameUIManager.Instance.OnWaveEndPopup(starCount, delegate(bool value) {
 			#region Task #243 퇴각 시 진행했던 내용 보상
 			//현재 코인 기록
 			FireBaseDatabaseManager.Instance.SetCoin(_waveCoin + Mathf.CeilToInt(_waveCoin * _coinPercent));
@@ -1093,7 +1093,7 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 		int result = 0;
 
 		CObject temp = null;
-		CWolf w = null;
+		CWolf wolf = null;
 		bool isBoss = false;
 
 		POOL_NAME idx = POOL_NAME.WOLF01;
@@ -1183,17 +1183,17 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 		#endregion
 
 		temp = ObjectPool.Instance.GetObject(idx);
-		w = temp.InitWolf(_wolfProperty[name.Replace("_b", string.Empty)], _wolfStartPos[line], _wolfForward[line], line, isBoss, false);
+		wolf = temp.InitWolf(_wolfProperty[name.Replace("_b", string.Empty)], _wolfStartPos[line], _wolfForward[line], line, isBoss, false);
 		result = 1;		//늑대 출현
 
 		if(!GameManager.Instance._isSkipTutorial && _currentWave == 2 && isBoss && GameManager.Instance._playData._tutorialIndex < 4) {
 			TutorialManager.Instance.StartTutorial(4);
-			TutorialManager.Instance.SetTutorialBoss(w);
+			TutorialManager.Instance.SetTutorialBoss(wolf);
 		}
 
-		if(null != w) {
-			_currentWolf.Add(w._index, w);
-			_wolfPerLine[line].Add(w);
+		if(null != wolf) {
+			_currentWolf.Add(wolf._index, wolf);
+			_wolfPerLine[line].Add(wolf);
 		}
 
 		return result;
@@ -1204,7 +1204,7 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 		int result = 0;
 
 		CObject temp = null;
-		CWolf w = null;
+		CWolf wolf = null;
 
 		POOL_NAME idx = POOL_NAME.WOLF01;
 
@@ -1235,14 +1235,14 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 		}
 
 		temp = ObjectPool.Instance.GetObject(idx);
-		w = temp.InitWolf(_wolfProperty[name.Replace("_b", string.Empty)], startPos, _wolfForward[line], line, false, true, throwSpeed);
+		wolf = temp.InitWolf(_wolfProperty[name.Replace("_b", string.Empty)], startPos, _wolfForward[line], line, false, true, throwSpeed);
 		result = 1;		//늑대 출현
 
 		//늑대의 경우 돌리는 시간이 있음
 		WaveManager.Instance.AddWolfCount(_currentSection);
-		if(null != w) {
-			_currentWolf.Add(w._index, w);
-			_wolfPerLine[line].Add(w);
+		if(null != wolf) {
+			_currentWolf.Add(wolf._index, wolf);
+			_wolfPerLine[line].Add(wolf);
 		}
 
 		return result;
@@ -1255,12 +1255,12 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 	/// <param name="oriLine"></param>
 	/// <param name="changeLine"></param>
 	public void ChangeWolfPerLine(CWolf wolf, uint oriLine, uint changeLine) {
-		List<CWolf> td = _wolfPerLine[oriLine];
+		List<CWolf> wolves = _wolfPerLine[oriLine];
 		uint targetIdx = wolf._index;
-		for(int i = 0 ; i < td.Count; i++) {
-			if(td[i]._index == targetIdx) {
-				td.RemoveAt(i);
-				_wolfPerLine[oriLine] = td;
+		for(int i = 0 ; i < wolves.Count; i++) {
+			if(wolves[i]._index == targetIdx) {
+				wolves.RemoveAt(i);
+				_wolfPerLine[oriLine] = wolves;
 				_wolfPerLine[changeLine].Add(wolf);
 				break;
 			}
@@ -1269,11 +1269,11 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 
 	//죽은 늑대 제거
 	private void RemoveCurrentWolf(uint index, uint lineNumber) {
-		List<CWolf> temp = _wolfPerLine[lineNumber];
-		for(int i = 0; i < temp.Count; i++) {
-			if(temp[i]._index == index) {
-				temp.RemoveAt(i);
-				_wolfPerLine[lineNumber] = temp;
+		List<CWolf> wolves = _wolfPerLine[lineNumber];
+		for(int i = 0; i < wolves.Count; i++) {
+			if(wolves[i]._index == index) {
+				wolves.RemoveAt(i);
+				_wolfPerLine[lineNumber] = wolves;
 				break;
 			}
 		}
@@ -1690,8 +1690,8 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 	#endregion
 
 	//늑대 사망
-	public void WolfKillCount(int coin, bool _isBoss) {
-		if(!_isBoss) {
+	public void WolfKillCount(int coin, bool isBoss) {
+		if(!isBoss) {
 			_wolfKillCount++;			//도망 늑대 카운트
 			_waveWolfKillCount++;		//웨이브 중 도망간 늑대 카운트
 		}
