@@ -95,7 +95,7 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 #endregion
 
 	[System.NonSerialized]
-	public bool					_drwaGizmo = false;
+	public bool					_drawGizmo = false;
 	public Transform[]			left;
 	public Transform[]			right;
 
@@ -1445,11 +1445,11 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 		}
 
 		_preMaterial = material;
-		_flashProc = FlushProc();
+		_flashProc = FlashProc();
 		StartCoroutine(_flashProc);
 	}
 
-	private IEnumerator FlushProc() {
+	private IEnumerator FlashProc() {
 		for(int i = 0; i < _preMaterial.Length; i++) {
 			_preMaterial[i].SetColor(_wolfWhitColor, _flashColor);
 		}
@@ -1810,7 +1810,7 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 	}
 
 	void OnDrawGizmos() {
-		if(_drwaGizmo) {
+		if(_drawGizmo) {
 			Gizmos.color = Color.red;
 			for(int i = 0; i < 7; i++) {
 				Gizmos.DrawLine(left[i].position, right[i].position);
