@@ -1536,7 +1536,7 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 		switch(kind) {
 			#region 보급
 			case FILED_ITEM_KIND.REPAIR :
-				float hp = (float)_player._fullHp * value;
+				float hp = _player._fullHp * value;
 				_player.AddHp(hp);
 				IngameUIManager.Instance.SetAddHp(hp);
 				for(int i = 0; i < _soldiers.Length; i++) {
@@ -1733,7 +1733,7 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 		}
 		else {
 			_comboCount++;
-			IngameUIManager.Instance.ChargningValue((float)_comboCount / (float)_maxCombo);
+			IngameUIManager.Instance.ChargningValue((float)_comboCount / _maxCombo);
 		}
 		//최대 콤보 보다 많을 경우
 		if(_comboCount >= _maxCombo) {

@@ -38,7 +38,7 @@ public class CHouse : MonoBehaviour
         _material = _renderer.material;
 
         _damageParticles = new ParticleSystem[5];
-        for (int i = 0; i < (int)_damageParticles.Length; i++)
+        for (int i = 0; i < _damageParticles.Length; i++)
         {
             _sb.Length = 0;
             _damageParticles[i] = _transform.FindChild(_sb.AppendFormat("burn/{0}", i + 1).ToString()).GetComponent<ParticleSystem>();
@@ -76,7 +76,7 @@ public class CHouse : MonoBehaviour
 
     public void DamageParticleOn(float percent)
     {
-        for (int i = 0; i < (int)_damageParticles.Length; i++)
+        for (int i = 0; i < _damageParticles.Length; i++)
         {
             if (_dmgSectionBase * (i + 1) < percent)
             {
