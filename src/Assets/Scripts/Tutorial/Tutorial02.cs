@@ -365,8 +365,7 @@ public class Tutorial02 : TutorialBase {
 
 
     private CWolf GetTutorialWolf(uint line) {
-        POOL_NAME poolKind = POOL_NAME.WOLF01;
-        return SingletonMonoBehaviour<ObjectPool>.Instance.GetObject(poolKind).InitWolf(SingletonMonoBehaviour<StageManager>.Instance._wolfProperty["wolf01"],
+        return SingletonMonoBehaviour<ObjectPool>.Instance.GetObject(POOL_NAME.WOLF01).InitWolf(SingletonMonoBehaviour<StageManager>.Instance._wolfProperty["wolf01"],
             SingletonMonoBehaviour<StageManager>.Instance._wolfStartPos[line],
             SingletonMonoBehaviour<StageManager>.Instance._wolfForward[line],
             line, false, false, 0.5f, isTutorial: true);

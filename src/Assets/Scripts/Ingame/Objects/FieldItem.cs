@@ -82,8 +82,6 @@ public class FieldItem : CObject {
     }
 
     IEnumerator DelayOff() {
-        bool c = true;
-        
         yield return _wait;
         float fs = 0;
         float twinkleFs = 0;
@@ -107,7 +105,7 @@ public class FieldItem : CObject {
             twinkleFs += deltaTime * speed;
             if (twinkleFs >= 1) {
                 twinkleFs = 0;
-                switchAlpha ^= c;
+                switchAlpha = !switchAlpha;
             }
             yield return null;
         }
