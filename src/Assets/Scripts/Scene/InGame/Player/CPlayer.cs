@@ -93,8 +93,8 @@ public class CPlayer : MonoBehaviour
     {
         SetProperty(characterData);
         _sb.Length = 0;
-        string clipName = _sb.Append("prefab").ToString();
-        _animation = _transform.FindChild(characterData[0][clipName].ToString()).GetComponent<Animation>();
+        string column = _sb.Append("prefab").ToString();
+        _animation = _transform.FindChild(characterData[0][column].ToString()).GetComponent<Animation>();
         SetAnimation(_animationName[0]);
         
         _sb.Length = 0;
@@ -105,10 +105,10 @@ public class CPlayer : MonoBehaviour
         _catchBallTr.localPosition = Vector3.zero;
         GameObject.Destroy(instBall.GetComponent<Rigidbody>());
         GameObject.Destroy(instBall.GetComponent<AudioSource>());
-        TrailRenderer[] tras = instBall.GetComponent<CWeapon>()._trail;
-        for (int i = 0; i < tras.Length; i++)
+        TrailRenderer[] trails = instBall.GetComponent<CWeapon>()._trail;
+        for (int i = 0; i < trails.Length; i++)
         {
-            GameObject.Destroy(tras[i]);
+            GameObject.Destroy(trails[i]);
         }
         _catchBall = _catchBallTr.gameObject.AddComponent<PlayerHandleWeapon>();
 
@@ -140,11 +140,11 @@ public class CPlayer : MonoBehaviour
     {
         _property = new PLAYER_PROPERTY();
         _sb.Length = 0;
-        string clipName = _sb.Append("name").ToString();
-        _property._name = characterData[0][clipName].ToString();
+        string column = _sb.Append("name").ToString();
+        _property._name = characterData[0][column].ToString();
         _sb.Length = 0;
-        clipName = _sb.Append("id").ToString();
-        _property._id = System.Convert.ToInt32(characterData[0][clipName].ToString());
+        column = _sb.Append("id").ToString();
+        _property._id = System.Convert.ToInt32(characterData[0][column].ToString());
         _sb.Length = 0;
         List<Hashtable> levelData = SingletonMonoBehaviour<GameData>.Instance.GetGameData(_sb.AppendFormat(
             "select * from piglevel WHERE id = '{0}' orderby level", _property._id).ToString());
@@ -153,14 +153,14 @@ public class CPlayer : MonoBehaviour
         _property._addAtkPercent = GameManager.CultureNumeric(levelData[_property._level - 1]["atk"].ToString()) * 0.01f;
         _chargingSpeed = GameManager.CultureNumeric(characterData[0]["charging"].ToString());
 
-        string s = string.Format("select * from weapon where id = {0}", SingletonMonoBehaviour<GameManager>.Instance._playData._weaponId);
-        List<Hashtable> weaponData = SingletonMonoBehaviour<GameData>.Instance.GetGameData(s);
+        string query = string.Format("select * from weapon where id = {0}", SingletonMonoBehaviour<GameManager>.Instance._playData._weaponId);
+        List<Hashtable> weaponData = SingletonMonoBehaviour<GameData>.Instance.GetGameData(query);
         _weaponProperty = new BALL_PROPERTY();
         if (weaponData.Count > 0)
         {
             _sb.Length = 0;
-            clipName = _sb.Append("id").ToString();
-            _weaponProperty._id = System.Convert.ToInt32(weaponData[0][clipName].ToString());
+            column = _sb.Append("id").ToString();
+            _weaponProperty._id = System.Convert.ToInt32(weaponData[0][column].ToString());
             _weaponProperty._level = SingletonMonoBehaviour<GameManager>.Instance._playData._ownWeaponId[_weaponProperty._id];
             _sb.Length = 0;
             levelData = SingletonMonoBehaviour<GameData>.Instance.GetGameData(_sb.AppendFormat("select * from weaponlevel WHERE id = '{0}' orderby level", _weaponProperty._id).ToString());
