@@ -126,7 +126,7 @@ public class CPlayer : MonoBehaviour
         _fullChargeObj = _fullChargeParticle.gameObject;
 
         GameObject.Destroy(instBall.GetComponent<CWeapon>());
-        instBall.gameObject.SetActive(true);
+        instBall.SetActive(true);
         SetAnimationSpeed(1f, false);
 
         // set particle position
