@@ -1617,7 +1617,7 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 				_soldiers[i].OnFieldAttack();
 			}
 		}
-		for(int i = 5 ; i < _soldiers.Length; i++) {
+		for(int i = _soldierCount ; i < _soldiers.Length; i++) {
 			if(null != _soldiers[i] ) {
 				_soldiers[i].OnFieldAttack();
 			}
@@ -1634,7 +1634,7 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 			}
 		}
 
-		for(int i = 5; i < _soldiers.Length; i++) {
+		for(int i = _soldierCount; i < _soldiers.Length; i++) {
 			if(null != _soldiers[i]) {
 				_soldiers[i].OffFieldAttack();
 			}
@@ -1653,7 +1653,7 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 				_soldiers[i].OnFieldShield();
 			}
 		}
-		for(int i = 5; i < _soldiers.Length; i++) {
+		for(int i = _soldierCount; i < _soldiers.Length; i++) {
 			if(null != _soldiers[i]) {
 				_soldiers[i].OnFieldShield();
 			}
@@ -1668,7 +1668,7 @@ public class StageManager : SingletonMonoBehaviour<StageManager>
 				_soldiers[i].OffFieldShield();
 			}
 		}
-		for(int i = 5; i < _soldiers.Length; i++) {
+		for(int i = _soldierCount; i < _soldiers.Length; i++) {
 			if(null != _soldiers[i]) {
 				_soldiers[i].OffFieldShield();
 			}
