@@ -76,24 +76,21 @@ public class Configuration : SingletonMonoBehaviour<Configuration>
 
     private void ClickBgm(string param)
     {
-        bool tempBool = true;
-        SingletonMonoBehaviour<GameManager>.Instance.isBgm ^= tempBool;
+        SingletonMonoBehaviour<GameManager>.Instance.isBgm ^= true;
         SingletonMonoBehaviour<SoundManager>.Instance.SwitchBgm(SingletonMonoBehaviour<GameManager>.Instance.isBgm);
         CheckSound();
     }
 
     private void ClickEffect(string param)
     {
-        bool tempBool = true;
-        SingletonMonoBehaviour<GameManager>.Instance.isEffect ^= tempBool;
+        SingletonMonoBehaviour<GameManager>.Instance.isEffect ^= true;
         SingletonMonoBehaviour<SoundManager>.Instance.SwitchEffect(SingletonMonoBehaviour<GameManager>.Instance.isEffect);
         CheckSound();
     }
 
     private void ClickBlood(string param)
     {
-        bool tempBool = true;
-        SingletonMonoBehaviour<GameManager>.Instance.isBlood ^= tempBool;
+        SingletonMonoBehaviour<GameManager>.Instance.isBlood ^= true;
         CheckBlood();
     }
 
@@ -102,59 +99,59 @@ public class Configuration : SingletonMonoBehaviour<Configuration>
         switch (SingletonMonoBehaviour<MessageManager>.Instance._language)
         {
             case LANGUAGE.KOR:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Korean.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Korean.ToInt());
                 _languagelabel.text = "한국어";
                 break;
             case LANGUAGE.ENG:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.English.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.English.ToInt());
                 _languagelabel.text = "ENGLISH";
                 break;
             case LANGUAGE.ESP:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Spanish.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Spanish.ToInt());
                 _languagelabel.text = "Español";
                 break;
             case LANGUAGE.FRE:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.French.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.French.ToInt());
                 _languagelabel.text = "français";
                 break;
             case LANGUAGE.DEA:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.German.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.German.ToInt());
                 _languagelabel.text = "Deutsch";
                 break;
             case LANGUAGE.POR:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Portuguese.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Portuguese.ToInt());
                 _languagelabel.text = "Português";
                 break;
             case LANGUAGE.RUS:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Russian.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Russian.ToInt());
                 _languagelabel.text = "русский";
                 break;
             case LANGUAGE.JAP:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Japanese.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Japanese.ToInt());
                 _languagelabel.text = "日本語";
                 break;
             case LANGUAGE.CHN:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Chinese.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Chinese.ToInt());
                 _languagelabel.text = "繁體中文";
                 break;
             case LANGUAGE.THA:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Thai.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Thai.ToInt());
                 _languagelabel.text = "ไทย";
                 break;
             case LANGUAGE.IDS:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Indonesian.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Indonesian.ToInt());
                 _languagelabel.text = "Indonesia";
                 break;
             case LANGUAGE.VIT:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Vietnamese.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Vietnamese.ToInt());
                 _languagelabel.text = "Tiếng Việt";
                 break;
             case LANGUAGE.ITA:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Italian.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Italian.ToInt());
                 _languagelabel.text = "Italiano";
                 break;
             default:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.English.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.English.ToInt());
                 _languagelabel.text = "ENGLISH";
                 break;
         }
@@ -168,55 +165,55 @@ public class Configuration : SingletonMonoBehaviour<Configuration>
         switch (SingletonMonoBehaviour<MessageManager>.Instance._language)
         {
             case LANGUAGE.KOR:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.English.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.English.ToInt());
                 _languagelabel.text = "ENGLISH";
                 break;
             case LANGUAGE.ENG:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Spanish.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Spanish.ToInt());
                 _languagelabel.text =  "Español";
                 break;
             case LANGUAGE.ESP:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.French.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.French.ToInt());
                 _languagelabel.text = "français";
                 break;
             case LANGUAGE.FRE:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.German.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.German.ToInt());
                 _languagelabel.text = "Deutsch";
                 break;
             case LANGUAGE.DEA:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Portuguese.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Portuguese.ToInt());
                 _languagelabel.text = "Português";
                 break;
             case LANGUAGE.POR:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Russian.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Russian.ToInt());
                 _languagelabel.text = "русский";
                 break;
             case LANGUAGE.RUS:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Japanese.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Japanese.ToInt());
                 _languagelabel.text = "日本語";
                 break;
             case LANGUAGE.JAP:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Chinese.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Chinese.ToInt());
                 _languagelabel.text = "繁體中文";
                 break;
             case LANGUAGE.CHN:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Thai.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Thai.ToInt());
                 _languagelabel.text = "ไทย";
                 break;
             case LANGUAGE.THA:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Indonesian.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Indonesian.ToInt());
                 _languagelabel.text = "Indonesia";
                 break;
             case LANGUAGE.IDS:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Vietnamese.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Vietnamese.ToInt());
                 _languagelabel.text = "Tiếng Việt";
                 break;
             case LANGUAGE.VIT:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Italian.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Italian.ToInt());
                 _languagelabel.text = "Italiano";
                 break;
             case LANGUAGE.ITA:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Korean.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Korean.ToInt());
                 _languagelabel.text = "한국어";
                 break;
         }
@@ -235,55 +232,55 @@ public class Configuration : SingletonMonoBehaviour<Configuration>
         switch (SingletonMonoBehaviour<MessageManager>.Instance._language)
         {
             case LANGUAGE.KOR:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Italian.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Italian.ToInt());
                 _languagelabel.text = "Italiano";
                 break;
             case LANGUAGE.ENG:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Korean.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Korean.ToInt());
                 _languagelabel.text = "한국어";
                 break;
             case LANGUAGE.ESP:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.English.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.English.ToInt());
                 _languagelabel.text = "ENGLISH";
                 break;
             case LANGUAGE.FRE:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Spanish.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Spanish.ToInt());
                 _languagelabel.text = "Español";
                 break;
             case LANGUAGE.DEA:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.French.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.French.ToInt());
                 _languagelabel.text = "français";
                 break;
             case LANGUAGE.POR:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.German.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.German.ToInt());
                 _languagelabel.text = "Deutsch";
                 break;
             case LANGUAGE.RUS:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Portuguese.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Portuguese.ToInt());
                 _languagelabel.text = "Português";
                 break;
             case LANGUAGE.JAP:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Russian.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Russian.ToInt());
                 _languagelabel.text = "русский";
                 break;
             case LANGUAGE.CHN:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Japanese.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Japanese.ToInt());
                 _languagelabel.text = "日本語";
                 break;
             case LANGUAGE.THA:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Chinese.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Chinese.ToInt());
                 _languagelabel.text = "繁體中文";
                 break;
             case LANGUAGE.IDS:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Thai.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Thai.ToInt());
                 _languagelabel.text = "ไทย";
                 break;
             case LANGUAGE.VIT:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Indonesian.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Indonesian.ToInt());
                 _languagelabel.text = "Indonesia";
                 break;
             case LANGUAGE.ITA:
-                EncryptedPlayerPrefs.SetInt("language", (int)SystemLanguage.Vietnamese.ToInt());
+                EncryptedPlayerPrefs.SetInt("language", SystemLanguage.Vietnamese.ToInt());
                 _languagelabel.text = "Tiếng Việt";
                 break;
         }
@@ -334,8 +331,7 @@ public class Configuration : SingletonMonoBehaviour<Configuration>
         string subject = MyEscapeURL(_subject);
         _sb.Length = 0;
         _emailSb.Length = 0;
-        string appVersion = string.Empty;
-        appVersion = Application.version;
+        string appVersion = Application.version;
         _sb.AppendFormat("{0}\n\n\n\n________\n\n{1}\n\nUserId : {2}\n\nVersion : {3}\n\nModel : {4}\n\nOS : {5}\n\n________",
             SingletonMonoBehaviour<MessageManager>.Instance.GetMessage(126),
             SingletonMonoBehaviour<MessageManager>.Instance.GetMessage(127),
@@ -365,8 +361,7 @@ public class Configuration : SingletonMonoBehaviour<Configuration>
 
     private void ClickNoti(string param)
     {
-        bool tempBool = true;
-        SingletonMonoBehaviour<GameManager>.Instance.isNotification ^= tempBool;
+        SingletonMonoBehaviour<GameManager>.Instance.isNotification ^= true;
         SingletonMonoBehaviour<FireBaseDatabaseManager>.Instance.SetNotification(SingletonMonoBehaviour<GameManager>.Instance.isNotification);
         SingletonMonoBehaviour<GameManager>.Instance.SavePlayInfo(null);
         CheckNoti();
