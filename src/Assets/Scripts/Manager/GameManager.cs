@@ -22,7 +22,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 
     //옵션들
     bool _isBgmOn;
-    bool _isEfffectOn;
+    bool _isEffectOn;
     bool _isBloodOn;
     bool _isNotification;
 
@@ -58,7 +58,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
     //로딩화면 페이드 인, 아웃시 사용되는 변수
     UIPanel _loadingCirclePanel = null;
     UITexture _loadingCircleTexture = null;
-    Material _loadingCircleMatrial = null;
+    Material _loadingCircleMaterial = null;
     int _circleDistance;
     #endregion
 
@@ -316,7 +316,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
     /// <returns></returns>
     IEnumerator GetGameBaseInfo()
     {
-        bool _updateCheck = false;
+        bool updateCheck = false;
         using (WWW www = new WWW(_getInfoUrl))
         {
             yield return www;
@@ -348,41 +348,41 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 
                 if (Convert.ToInt32(splitText[2]) > 0)
                 {
-                    _updateCheck = true;
+                    updateCheck = true;
                 }
 
-                if (_updateCheck)
+                if (updateCheck)
                 {
-                    string[] preEditString = _gameVersion.Split('.');
+                    string[] clientVersionSplit = _gameVersion.Split('.');
                     string[] serverVersionSplit = splitText[1].Split('.');
-                    string tempEdit = string.Empty;
-                    string tempServerEdit = string.Empty;
-                    if (preEditString[preEditString.Length - 1].Length == 1)
+                    string clientVersionText = string.Empty;
+                    string serverVersionText = string.Empty;
+                    if (clientVersionSplit[clientVersionSplit.Length - 1].Length == 1)
                     {
-                        tempEdit = string.Format("{0}{1}0{2}", preEditString[0], preEditString[1], preEditString[2]);
+                        clientVersionText = string.Format("{0}{1}0{2}", clientVersionSplit[0], clientVersionSplit[1], clientVersionSplit[2]);
                     }
                     else
                     {
-                        for (int i = 0; i < preEditString.Length; i++)
+                        for (int i = 0; i < clientVersionSplit.Length; i++)
                         {
-                            tempEdit = string.Format("{0}{1}", tempEdit, preEditString[i]);
+                            clientVersionText = string.Format("{0}{1}", clientVersionText, clientVersionSplit[i]);
                         }
                     }
 
                     if (serverVersionSplit[serverVersionSplit.Length - 1].Length == 1)
                     {
-                        tempServerEdit = string.Format("{0}{1}0{2}", serverVersionSplit[0], serverVersionSplit[1], serverVersionSplit[2]);
+                        serverVersionText = string.Format("{0}{1}0{2}", serverVersionSplit[0], serverVersionSplit[1], serverVersionSplit[2]);
                     }
                     else
                     {
                         for (int i = 0; i < serverVersionSplit.Length; i++)
                         {
-                            tempServerEdit = string.Format("{0}{1}", tempServerEdit, serverVersionSplit[i]);
+                            serverVersionText = string.Format("{0}{1}", serverVersionText, serverVersionSplit[i]);
                         }
                     }
 
-                    int clientVersion = int.Parse(tempEdit);
-                    int serverVersion = int.Parse(tempServerEdit);
+                    int clientVersion = int.Parse(clientVersionText);
+                    int serverVersion = int.Parse(serverVersionText);
 
                     if (clientVersion < serverVersion)//클라가 낮을때
                     {
@@ -391,13 +391,13 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
                 }
 
                 //공지 데이터 초기화
-                int tmpValue = (splitText.Length - 4) / 2;
-                _noticeUrl = new string[tmpValue];
-                _noticeLink = new string[tmpValue];
+                int noticeCount = (splitText.Length - 4) / 2;
+                _noticeUrl = new string[noticeCount];
+                _noticeLink = new string[noticeCount];
 
                 int tmpIndex = 3;
 
-                for (int i = 0; i < tmpValue; i++)
+                for (int i = 0; i < noticeCount; i++)
                 {
                     _noticeUrl[i] = splitText[tmpIndex++];
                     _noticeLink[i] = splitText[tmpIndex++];
@@ -423,9 +423,9 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
     }
     #endregion
     #region 서버시간 새로고침
-    public void RefreshLocalTime(Action<bool> _action = null)
+    public void RefreshLocalTime(Action<bool> action = null)
     {
-        _refreshTimeAction = _action;
+        _refreshTimeAction = action;
         StartCoroutine("RefreshLocalTimeProc");
     }
 
@@ -606,20 +606,20 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
                 for (int j = 0; j < tempList.Count; j++)
                 {
                     //각 아이템 정보를 저장
-                    LEVEL_DATA tdata = new LEVEL_DATA();
+                    LEVEL_DATA levelData = new LEVEL_DATA();
 
                     _stringBuilder.Length = 0;
                     _stringBuilder.Append("atk_type");
-                    tdata._hasProperty = tempList[j].ContainsKey(_stringBuilder.ToString());
-                    if(tdata._hasProperty)
+                    levelData._hasProperty = tempList[j].ContainsKey(_stringBuilder.ToString());
+                    if(levelData._hasProperty)
                     {
-                         tdata._type = Convert.ToInt32(tempList[j][_stringBuilder.ToString()].ToString());
+                         levelData._type = Convert.ToInt32(tempList[j][_stringBuilder.ToString()].ToString());
                     }
 
                     //사진 파일명 저장
                     _stringBuilder.Length = 0;
                     _stringBuilder.Append("picture");
-                    tdata._photoName = tempList[j][_stringBuilder.ToString()].ToString();
+                    levelData._photoName = tempList[j][_stringBuilder.ToString()].ToString();
                     //Wave 구간값을 설정
 
                     _stringBuilder.Length = 0;
@@ -629,32 +629,32 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
                     switch (i)
                     {
                         case 0:
-                            tdata._itemType = LEVEL_DATA_KIND.PLAYER;
-                            _playerLevelData[waveType].Add(tdata);
+                            levelData._itemType = LEVEL_DATA_KIND.PLAYER;
+                            _playerLevelData[waveType].Add(levelData);
                             break;
                         case 1:
-                            tdata._itemType = LEVEL_DATA_KIND.SOLDIER;
-                            _soldierLevelData[waveType].Add(tdata);
+                            levelData._itemType = LEVEL_DATA_KIND.SOLDIER;
+                            _soldierLevelData[waveType].Add(levelData);
                             break;
                         case 2:
-                            tdata._itemType = LEVEL_DATA_KIND.HOME;
-                            _houseLevelData[waveType].Add(tdata);
+                            levelData._itemType = LEVEL_DATA_KIND.HOME;
+                            _houseLevelData[waveType].Add(levelData);
                             break;
                         case 3:
-                            tdata._itemType = LEVEL_DATA_KIND.WEAPON;
-                            _weaponLevelData[waveType].Add(tdata);
+                            levelData._itemType = LEVEL_DATA_KIND.WEAPON;
+                            _weaponLevelData[waveType].Add(levelData);
                             break;
                         case 4:
-                            tdata._itemType = LEVEL_DATA_KIND.SKILL;
-                            _skillLevelData[waveType].Add(tdata);
+                            levelData._itemType = LEVEL_DATA_KIND.SKILL;
+                            _skillLevelData[waveType].Add(levelData);
                             break;
                         case 5:
-                            tdata._itemType = LEVEL_DATA_KIND.FIELD_ITEM;
-                            _fieldLevelData[waveType].Add(tdata);
+                            levelData._itemType = LEVEL_DATA_KIND.FIELD_ITEM;
+                            _fieldLevelData[waveType].Add(levelData);
                             break;
                         case 6:
-                            tdata._itemType = LEVEL_DATA_KIND.WOLF;
-                            _wolfLevelData.Add(Convert.ToInt32(tempList[j][_stringBuilder.ToString()].ToString()), tdata);
+                            levelData._itemType = LEVEL_DATA_KIND.WOLF;
+                            _wolfLevelData.Add(Convert.ToInt32(tempList[j][_stringBuilder.ToString()].ToString()), levelData);
                             break;
                     }
                 }
@@ -679,7 +679,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 
         _loadingCirclePanel = transform.FindChild("SystemUIRoot/LoadFadePanel").GetComponent<UIPanel>();
         _loadingCircleTexture = _loadingCirclePanel.transform.FindChild("LoadCircle").GetComponent<UITexture>();
-        _loadingCircleMatrial = _loadingCircleTexture.material;
+        _loadingCircleMaterial = _loadingCircleTexture.material;
     }
 
 
@@ -713,7 +713,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
     /// <summary>
     /// 인게임 -> 타이틀 또는 타이틀 -> 인게임
     /// </summary>
-    public void LoadLevel(string sceneName, EventDelegate.Callback _delegate = null, bool isLoadingScene = false)
+    public void LoadLevel(string sceneName, EventDelegate.Callback callBack = null, bool isLoadingScene = false)
     {
         if (_isLoading)
         { return; }
@@ -723,17 +723,17 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 
         if (!isLoadingScene)
         {
-            StartCoroutine(LoadLevelProc(sceneName, _delegate));
+            StartCoroutine(LoadLevelProc(sceneName, callBack));
         }
         else
         {
             _loadingSceneName = sceneName;
-            _loadingDelegate = _delegate;
-            StartCoroutine(LoadLevelProc("loading", _delegate));
+            _loadingDelegate = callBack;
+            StartCoroutine(LoadLevelProc("loading", callBack));
         }
     }
 
-    IEnumerator LoadLevelProc(string sceneName, EventDelegate.Callback _delegate)
+    IEnumerator LoadLevelProc(string sceneName, EventDelegate.Callback callBack)
     {
         _isLoading = true;
 
@@ -744,9 +744,9 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         }
 
 
-        if (_delegate != null)
+        if (callBack != null)
         {
-            _delegate();
+            callBack();
         }
 
         _isLoading = false;
@@ -828,8 +828,8 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         }
         set
         {
-            _isEfffectOn = value;
-            EncryptedPlayerPrefs.SetInt("Effect", (int)(_isEfffectOn ? TRUE_OR_FALSE.TRUE1 : TRUE_OR_FALSE.FALSE0));
+            _isEffectOn = value;
+            EncryptedPlayerPrefs.SetInt("Effect", (int)(_isEffectOn ? TRUE_OR_FALSE.TRUE1 : TRUE_OR_FALSE.FALSE0));
         }
     }
 
@@ -928,7 +928,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 
     }
 
-    IEnumerator FadeInProc(float inTime, Color? col, EventDelegate.Callback callBAck, bool isLinear)
+    IEnumerator FadeInProc(float inTime, Color? col, EventDelegate.Callback callBack, bool isLinear)
     {
         _fadeSpr.color = col != null ? new Color(col.Value.r, col.Value.g, col.Value.b, 0) : new Color(1, 1, 1, 0);
         _isFade = true;
@@ -949,9 +949,9 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         _fadeSpr.alpha = 0f;
         _fadeCollider.enabled = false;
         _fadeSpr.enabled = false;
-        if (callBAck != null)
+        if (callBack != null)
         {
-            callBAck();
+            callBack();
         }
         _isFade = false;
         _fadeInAction = null;
@@ -996,18 +996,18 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
     {
         _isFade = true;
         _loadingCircleTexture.enabled = true;
-        _loadingCircleMatrial.SetFloat(_circleDistance, 0f);
+        _loadingCircleMaterial.SetFloat(_circleDistance, 0f);
         _loadingCirclePanel.Refresh();
         float fs = 0f;
         while (fs < 1.0f)
         {
             fs += Time.unscaledDeltaTime / outTime;
-            _loadingCircleMatrial.SetFloat(_circleDistance, Mathf.Lerp(0, 0.8f, fs));
+            _loadingCircleMaterial.SetFloat(_circleDistance, Mathf.Lerp(0, 0.8f, fs));
             _loadingCirclePanel.Refresh();
             yield return null;
         }
 
-        _loadingCircleMatrial.SetFloat(_circleDistance, 0.8f);
+        _loadingCircleMaterial.SetFloat(_circleDistance, 0.8f);
         _loadingCirclePanel.Refresh();
         _loadingCircleTexture.enabled = false;
         if (_callBack != null)
@@ -1022,17 +1022,17 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
     {
         _isFade = true;
         _loadingCircleTexture.enabled = true;
-        _loadingCircleMatrial.SetFloat(_circleDistance, 0.8f);
+        _loadingCircleMaterial.SetFloat(_circleDistance, 0.8f);
         _loadingCirclePanel.Refresh();
         float fs = 0f;
         while (fs < 1.0f)
         {
             fs += Time.unscaledDeltaTime / outTime;
-            _loadingCircleMatrial.SetFloat(_circleDistance, Mathf.Lerp(0.8f, 0f, fs));
+            _loadingCircleMaterial.SetFloat(_circleDistance, Mathf.Lerp(0.8f, 0f, fs));
             _loadingCirclePanel.Refresh();
             yield return null;
         }
-        _loadingCircleMatrial.SetFloat(_circleDistance, 0f);
+        _loadingCircleMaterial.SetFloat(_circleDistance, 0f);
         _loadingCirclePanel.Refresh();
         _loadingCircleTexture.enabled = !isEndOff;
         if (_callBack != null)
