@@ -80,8 +80,7 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 	/// </summary>
 	/// <param name="strTableName">Table name.</param>
 	private void Read_GameData(string strTableName) {
-		List<List<string>> allData = new List<List<string>>();
-		allData = Read_TextAsset("GameDataText/" + strTableName);
+		List<List<string>> allData = Read_TextAsset("GameDataText/" + strTableName);
 		if ( allData.Count < 1 ) return;
 		List<string> attribute = new List<string>(allData[0]);
 		List<Hashtable> gameData = new List<Hashtable>();
@@ -131,9 +130,9 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 			if ( cardProperty.Length < 1 ) continue;
 			List<string> resAttribute = new List<string>();
 			for(int j=0; j<cardProperty.Length; j++ ) {
-				string filedData = cardProperty[j].Replace("\n",string.Empty).Trim();
-				filedData = filedData.Replace("@",",");
-				resAttribute.Add(filedData);
+				string fieldData = cardProperty[j].Replace("\n",string.Empty).Trim();
+				fieldData = fieldData.Replace("@",",");
+				resAttribute.Add(fieldData);
 			}
 			if ( resAttribute.Count < 1 ) continue;
 			resData.Add(resAttribute);
@@ -144,19 +143,19 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 	/// query를 파싱해서 Hashtable로 만들어 주는 매서드
 	/// </summary>
 	/// <returns>Hasht 테이블</returns>
-	/// <param name="strQury">Str qury.</param>
-	public List<Hashtable> GetGameData(string strQury) {
+	/// <param name="strQuery">Str query.</param>
+	public List<Hashtable> GetGameData(string strQuery) {
 
 		List<Hashtable> queryData = new List<Hashtable>();
 
 		if (hashItemListData == null) return queryData;
 
-		string[] queryBuffer = strQury.Split(' ');
+		string[] queryBuffer = strQuery.Split(' ');
 
 
 		string strFromTable=string.Empty, strSelectProp=string.Empty, strWhereProp=string.Empty, strOrderBy=string.Empty, strLimit=string.Empty;
 
-		bool bSelect = false,bFrom = false,bWhere = false, bOrderBy = false, bLmit = false;
+		bool bSelect = false,bFrom = false,bWhere = false, bOrderBy = false, bLimit = false;
 		#region GameData Query Parse
 		for ( int i = 0; i < queryBuffer.Length; ++i ) {
 			try {
@@ -174,13 +173,13 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 						bOrderBy = true;
 						continue;
 					case ENUM_QUERY_KEYWORDS.eLimit : 
-						bLmit = true;
+						bLimit = true;
 						continue;
 
 				}
 			} catch ( Exception ) {
 			}
-			if ( bLmit ) 
+			if ( bLimit ) 
 				strLimit += queryBuffer[i];
 			else if ( bOrderBy )
 				strOrderBy = strOrderBy+queryBuffer[i]+"/";
@@ -292,8 +291,7 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 			int end = Math.Min(int.Parse(sTemp[0])+int.Parse(sTemp[1]),result.Count);
 
 			for ( int i = start; i < end; ++i ) {
-				Hashtable hTemp = result[i] as Hashtable;
-				temp.Add(hTemp);
+				temp.Add(result[i]);
 			}
 			result = temp;
 		}
