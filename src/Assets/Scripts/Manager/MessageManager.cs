@@ -8,7 +8,7 @@ public class MessageManager : SingletonMonoBehaviour<MessageManager>
     public LANGUAGE _language { get; private set; }
 
     private List<Hashtable> _messageList;
-    private StringBuilder _quaery;
+    private StringBuilder _query;
     private StringBuilder _languageCode = new StringBuilder();
 
     private List<Hashtable> _loadingList;
@@ -71,15 +71,15 @@ public class MessageManager : SingletonMonoBehaviour<MessageManager>
 
     public void LoadMessage()
     {
-        _quaery = new StringBuilder("select * from message");
-        _messageList = SingletonMonoBehaviour<GameData>.Instance.GetGameData(_quaery.ToString());
+        _query = new StringBuilder("select * from message");
+        _messageList = SingletonMonoBehaviour<GameData>.Instance.GetGameData(_query.ToString());
         if (_messageList.Count <= 0)
         {
         }
-        _quaery.Length = 0;
+        _query.Length = 0;
 
-        _quaery = new StringBuilder("select * from loading");
-        _loadingList = SingletonMonoBehaviour<GameData>.Instance.GetGameData(_quaery.ToString());
+        _query = new StringBuilder("select * from loading");
+        _loadingList = SingletonMonoBehaviour<GameData>.Instance.GetGameData(_query.ToString());
         if (_loadingList.Count <= 0)
         {
         }
