@@ -101,7 +101,7 @@ public class PlayData
 
     #region Setter
     public void SetUserId(string id) { _userId = id; }
-    public void SetTiear(int tier) { _tier = tier; }
+    public void SetTier(int tier) { _tier = tier; }
     public void SetBestScore(int score) { _bestScore = score; }
     public void SetTutorialIndex(int index) { _tutorialIndex = index; }
     public void SetCoin(int coin) { _coin = coin; }

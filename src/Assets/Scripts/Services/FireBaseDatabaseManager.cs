@@ -794,7 +794,7 @@ public class FireBaseDatabaseManager : SingletonMonoBehaviour <FireBaseDatabaseM
             _updateData[string.Format("{0}/{1}", _playDataPath, _tier)] = tier;
             UpdateData ();
         }
-        SingletonMonoBehaviour<GameManager>.Instance._playData.SetTiear (tier);
+        SingletonMonoBehaviour<GameManager>.Instance._playData.SetTier (tier);
 
         SingletonMonoBehaviour<GameManager>.Instance.OffLoading ();
     }
