@@ -223,50 +223,50 @@ public class FireBaseDatabaseManager : SingletonMonoBehaviour <FireBaseDatabaseM
     void SetLocalDaily()
     {
         _dailyInfo = new DAILY_INFO[9];
-        DAILY_INFO daily1 = new DAILY_INFO ();
-        daily1._dailyItem = 0;
-        daily1._dailyCount = 500;
-        _dailyInfo [0] = daily1;
+        DAILY_INFO daily = new DAILY_INFO ();
+        daily._dailyItem = 0;
+        daily._dailyCount = 500;
+        _dailyInfo [0] = daily;
 
-        daily1 = new DAILY_INFO ();
-        daily1._dailyItem = 0;
-        daily1._dailyCount = 1000;
-        _dailyInfo [1] = daily1;
+        daily = new DAILY_INFO ();
+        daily._dailyItem = 0;
+        daily._dailyCount = 1000;
+        _dailyInfo [1] = daily;
 
-        daily1 = new DAILY_INFO ();
-        daily1._dailyItem = 1;
-        daily1._dailyCount = 10;
-        _dailyInfo [2] = daily1;
+        daily = new DAILY_INFO ();
+        daily._dailyItem = 1;
+        daily._dailyCount = 10;
+        _dailyInfo [2] = daily;
 
-        daily1 = new DAILY_INFO ();
-        daily1._dailyItem = 0;
-        daily1._dailyCount = 1000;
-        _dailyInfo [3] = daily1;
+        daily = new DAILY_INFO ();
+        daily._dailyItem = 0;
+        daily._dailyCount = 1000;
+        _dailyInfo [3] = daily;
 
-        daily1 = new DAILY_INFO ();
-        daily1._dailyItem = 0;
-        daily1._dailyCount = 2000;
-        _dailyInfo [4] = daily1;
+        daily = new DAILY_INFO ();
+        daily._dailyItem = 0;
+        daily._dailyCount = 2000;
+        _dailyInfo [4] = daily;
 
-        daily1 = new DAILY_INFO ();
-        daily1._dailyItem = 1;
-        daily1._dailyCount = 30;
-        _dailyInfo [5] = daily1;
+        daily = new DAILY_INFO ();
+        daily._dailyItem = 1;
+        daily._dailyCount = 30;
+        _dailyInfo [5] = daily;
 
-        daily1 = new DAILY_INFO ();
-        daily1._dailyItem = 0;
-        daily1._dailyCount = 2000;
-        _dailyInfo [6] = daily1;
+        daily = new DAILY_INFO ();
+        daily._dailyItem = 0;
+        daily._dailyCount = 2000;
+        _dailyInfo [6] = daily;
 
-        daily1 = new DAILY_INFO ();
-        daily1._dailyItem = 0;
-        daily1._dailyCount = 5000;
-        _dailyInfo [7] = daily1;
+        daily = new DAILY_INFO ();
+        daily._dailyItem = 0;
+        daily._dailyCount = 5000;
+        _dailyInfo [7] = daily;
 
-        daily1 = new DAILY_INFO ();
-        daily1._dailyItem = 1;
-        daily1._dailyCount = 50;
-        _dailyInfo [8] = daily1;
+        daily = new DAILY_INFO ();
+        daily._dailyItem = 1;
+        daily._dailyCount = 50;
+        _dailyInfo [8] = daily;
 
         _dailyInfoComplete = true;
     }
