@@ -6,9 +6,9 @@ public struct PRODUCT_INFO {
     public int     _presentCount;
     public PURCHASE_KIND _purchaseKind;
 
-    public PRODUCT_INFO(decimal price, string str, string id, bool hasReceipt) {
+    public PRODUCT_INFO(decimal price, string priceString, string id, bool hasReceipt) {
         _price        = price;
-        _priceString  = str;
+        _priceString  = priceString;
         _id           = id;
         _hasReceipt   = hasReceipt;
         _presentCount = 0;
